@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Dradavio.Achievement
+{
+    public class LastStand : Achievement
+    {
+        public override List<AchievementCheck> CheckPoints { get; } = new() { AchievementCheck.StatUpdate };
+        public override DataStatType StatType => DataStatType.MonsterKilled;
+        public override bool CheckOnStatUpdate(DataStat dataStat)
+        {
+            // Completes once the same MonsterKilled stat reaches 20000.
+            return dataStat.Value >= 20000;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+namespace Dradavio
+{
+    public class ActorEffectReleaseStateBehavior : ActorEffectStateBehavior
+    {
+        private float count;
+
+        public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            base.OnStateExit(animator, stateInfo, layerIndex);
+            // The release flag is cleared only after half the clip played; a shorter release
+            // leaves the flag set and keeps idle from cycling.
+            if (count >= stateInfo.length / 2)
+            {
+                animator.GetComponentInParent<ActorEffectUnit>().AniReleaseExit();
+            }
+        }
+
+        public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            count += Time.deltaTime;
+            base.OnStateUpdate(animator, stateInfo, layerIndex);
+        }
+
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+            base.OnStateEnter(animator, stateInfo, layerIndex);
+            count = 0;
+            var actoreffctUnit = animator.GetComponentInParent<ActorEffectUnit>();
+            // While release plays, the unit ignores idle endings so it does not jump to a new idle
+            // position mid release.
+            actoreffctUnit.ReleaseAniEnter();
+        }
+    }
+}

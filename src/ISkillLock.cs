@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    public interface ISkillLock
+    {
+        public bool IsLock { get; set; }
+    }
+}

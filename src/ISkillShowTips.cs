@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Dradavio
+{
+    public interface ISkillShowTips
+    {
+        public string Tips { get; set; }
+
+    }
+}

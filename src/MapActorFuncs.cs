@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Dradavio
+{
+    public abstract class MapActorFuncs : MapActorSkill
+    {
+        public MapActorFuncs(Actor actor) : base(actor)
+        {
+        }
+    }
+}

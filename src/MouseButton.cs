@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum MouseButton
+    {
+        LeftButton,
+        RightButton,
+        MiddleButton,
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Dradavio
+{
+    public enum NodeSelState
+    {
+        Default,
+        Selected,
+        ReplaceSelected,
+        PositionSelected,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum ReplaceableCheck
+    {
+        TotallyReplaced,
+        ReplacedToInventory,
+        None,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Dradavio
+{
+    public enum SkillDurationType
+    {
+        normal,
+        trap,
+        summon,
+        keep,
+    }
+}

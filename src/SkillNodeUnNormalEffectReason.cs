@@ -1,0 +1,11 @@
+namespace Dradavio
+{
+    public enum SkillNodeUnNormalEffectReason
+    {
+        LowSummonCount,
+        LowAtkSpeed,
+        LowRecover,
+        ChildNoHurt,
+        LowDamageEffect,
+    }
+}

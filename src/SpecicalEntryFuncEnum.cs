@@ -1,0 +1,12 @@
+namespace Dradavio
+{
+    public enum SpecicalEntryFuncEnum
+    {
+        None,
+        ExbulletToChain,
+        PenetreAllEnemy,
+        ExbulletToMaxBullet,
+        ProjectDamageAddScaleToDotDamage,
+        CritTransToDamageEfficiency,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Swift.AStar
+{
+    public interface IIndexedObject
+    {
+        /// <summary>
+        /// Settable, so the container can assign the index.
+        /// </summary>
+        public int Index { get; set; }
+    }
+}
