@@ -1,7 +1,4 @@
-using Spine.Unity;
-using Spine.Unity.Examples;
 using UnityEngine;
-using Spine.Unity.AttachmentTools;
 using Swift;
 
 namespace Dradavio

@@ -99,7 +99,7 @@ namespace Dradavio
             // Using the controller's own world position as the spawn point keeps the unit at the
             // follow target when one is given.
             Vector2 pos = transform.TransformPoint(Vector3.zero);
-            var vec = MapEx.GetRandomDir(Vector3.zero);
+            var vec = MapEx.GetRandomDir(Vector3.zero, SRandom.I);
             InitActorBuffSkill(buff, actorObj, pos, vec, true, unitTid, fllowTrans);
         }
 

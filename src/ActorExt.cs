@@ -268,7 +268,7 @@ namespace Dradavio
         /// Throws if the actor has no map. Gives null when nothing matches. Unlike IsEnemy alone,
         /// this also requires that the searching actor itself is outside the player's sight.
         /// </summary>
-        public static Actor GetFarthestEnemy(this Actor target, Func<Actor, bool> filter)
+        public static Actor GetFarthestEnemy(this Actor target, Func<Actor, bool> filter = null)
         {
 
             Actor FarthestActor = null;
@@ -320,7 +320,7 @@ namespace Dradavio
         /// <summary>
         /// Distance r is inclusive. The list is in map order and may be empty, never null.
         /// </summary>
-        public static List<Actor> GetActorsInRange(this Actor actor, float r, bool containSelf, Func<Actor, bool> filter)
+        public static List<Actor> GetActorsInRange(this Actor actor, float r, bool containSelf = false, Func<Actor, bool> filter = null)
         {
 
             List<Actor> r1 = new List<Actor>();
@@ -346,7 +346,7 @@ namespace Dradavio
         /// <summary>
         /// Picks the enemy that passes the filter at the smallest distance. HP is not read.
         /// </summary>
-        public static Actor GetHPLowestEnemy(this Actor target, Func<Actor, bool> filter)
+        public static Actor GetHPLowestEnemy(this Actor target, Func<Actor, bool> filter = null)
         {
 
             Actor LowestHealth = null;
@@ -424,7 +424,7 @@ namespace Dradavio
             var enemys = roomData.GetAllEnemys(target, null);
             return enemys.GetRandomOne(RandomSeed);
         }
-        public static Actor GetWithBuffEnemy(this Actor target, string buffID, Func<Actor, bool> filter)
+        public static Actor GetWithBuffEnemy(this Actor target, string buffID, Func<Actor, bool> filter = null)
         {
             Actor actor = null;
 

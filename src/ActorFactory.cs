@@ -106,7 +106,7 @@ namespace Dradavio
                 SingletonObj<EventHub>.I.NotifyOnCreatActorWithMaxHP(csvActor, ref maxhp, ref changeHpByLevel);
                 if (!changeHpByLevel)
                 {
-                    if (csvActor.monstertype != MonsterType.CommonMonster)
+                    if (csvActor.monstertype != MonsterType.Normal)
                     {
                         if (player.CurCsvLevel != null)
                         {

@@ -15,7 +15,7 @@ namespace Dradavio
 
         private Dictionary<Actor, Action<Actor>> ActorAddDoneActionDic = new Dictionary<Actor, Action<Actor>>();
 
-        public void AddActor(Actor actor, Action<Actor> afterDone)
+        public void AddActor(Actor actor, Action<Actor> afterDone = null)
         {
             ActorAddDoneActionDic[actor] = afterDone;
             SingletonObj<EventHub>.I.NotifyOnAddActor(actor);
@@ -128,7 +128,7 @@ namespace Dradavio
             }
         }
 
-        public void ActorAddMaxHP(Actor actor, int max, bool syncHP)
+        public void ActorAddMaxHP(Actor actor, int max, bool syncHP = true)
         {
             // Actors locked to one max HP ignore increases once MaxHP is at least 1.
             if (actor.MaxHPIsOne && actor.MaxHP >= 1)

@@ -393,7 +393,7 @@ namespace Dradavio
 
         public void SetContent(IActorShowContent showContent)
         {
-            if(showContent.contentType == ActorShowContentType.SkillNode)
+            if(showContent.contentType == EnumActorContent.Organ)
             {
                 CsvSkillNode csvnode = CsvManager.Instance.GetCsvSkillNode(showContent.contentID);
                 ItemContenRender.sprite = AssetManager.LoadSkillIcon(csvnode.icon, this.gameObject);

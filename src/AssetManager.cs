@@ -604,19 +604,19 @@ public class AssetManager : AssetManagerBase
         return instance.LoadSync<AnimatorOverrideController>(resPath, refObj);
     }
 
-    public static AnimatorOverrideController LoadBulletDeathAni(string aniFolder, string assetName, GameObject refObj)
+    public static AnimatorOverrideController LoadBulletDeathAni(string aniFolder, string assetName, GameObject refObj = null)
     {
         var resPath = GetBulletDeathAniPath(aniFolder, assetName);
         return instance.LoadSync<AnimatorOverrideController>(resPath, refObj);
     }
 
-    public static AnimatorOverrideController LoadBulletHitAni(string aniFolder, string assetName, GameObject refObj)
+    public static AnimatorOverrideController LoadBulletHitAni(string aniFolder, string assetName, GameObject refObj = null)
     {
         var resPath = GetBulletHitAniPath(aniFolder, assetName);
         return instance.LoadSync<AnimatorOverrideController>(resPath, refObj);
     }
 
-    public static AnimatorOverrideController LoadBulletDestroyAni(string aniFolder, string assetName, GameObject refObj)
+    public static AnimatorOverrideController LoadBulletDestroyAni(string aniFolder, string assetName, GameObject refObj = null)
     {
         var resPath = GetBulletDestroyAniPath(aniFolder, assetName);
         return instance.LoadSync<AnimatorOverrideController>(resPath, refObj);

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Spine;
-using Spine.Unity;
 using Swift;
 using UnityEngine.Audio;
 using UnityEngine.UI;

@@ -52,7 +52,7 @@ namespace Dradavio
                 int damage = ReleaseNode.Damage * consumeLayer;
                 SkillNodeEx.CreateAreaskill(ReleaseNode, Releaser, Utils.ToV3(Owner.Pos), 0, 0,
                     ReleaseNode.CsvSkillNode.areaeffect_id,
-                    radius, damage, wrapSkill: this);
+                    radius, damage, createBuff: this);
                 SingletonObj<EventHub>.I.NotifyOnBuffExplode(this);
             }
         }

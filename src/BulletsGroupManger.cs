@@ -89,7 +89,7 @@ namespace Dradavio
             AddBulletGroup(FC.CreateUID(), bulletObj);
         }
 
-        public bool CheckCanTrack(BulletObj bulletObj, Actor target, bool IfTrueAddToList)
+        public bool CheckCanTrack(BulletObj bulletObj, Actor target, bool IfTrueAddToList = true)
         {
             if (bulletObj.BulletsGroupHashcode == null)
             {

@@ -96,7 +96,7 @@ namespace Dradavio
                 }
             }
 
-            DamageCalc.Excute(null, target, baseDamage: hurt);
+            DamageCalc.Excute(null, target, damage: hurt);
             if (Owner.IsDead())
             {
                 return;

@@ -27,7 +27,7 @@ namespace Dradavio
         public int[] pages {
             get {
                 // Any input mode other than GamePad uses the keyboard pages.
-                var isGamepad = CustomInputManager.Instance.CurInputMode == InputMode.GamePad;
+                var isGamepad = CustomInputManager.Instance.CurInputMode == InputMode.Gamepad;
                 return isGamepad ? gamepad_pages : keyboard_pages;
             }
         }

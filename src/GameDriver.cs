@@ -102,7 +102,7 @@ namespace Dradavio
         /// List.Add does not check for duplicates, so registering twice runs the callback twice;
         /// Remove drops only the first match.
         /// </summary>
-        public void RegUpdate(IUpdate obj, bool add)
+        public void RegUpdate(IUpdate obj, bool add = true)
         {
             if (add)
                 IUpdates.Add(obj);

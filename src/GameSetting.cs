@@ -1,5 +1,4 @@
 using Swift;
-using Swift.MathLib;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

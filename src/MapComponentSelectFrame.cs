@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using static UISkillWorkshopUtils;
+using static Dradavio.UISkillWorkshopUtils;
 
 namespace Dradavio
 {

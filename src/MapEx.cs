@@ -47,7 +47,7 @@ namespace Dradavio
 
         // 根据矩形范围 返回当前地图上的角色列表
         public static List<Actor> GetActorsInRectangle(this MapRoomData roomData,
-            Vector2 pos, Vector2 dir, float width, float heigh, Func<Actor, bool> filter)
+            Vector2 pos, Vector2 dir, float width, float heigh, Func<Actor, bool> filter = null)
         {
             List<Actor> atorsInRectangle = new List<Actor>();
 
@@ -85,7 +85,7 @@ namespace Dradavio
 
         // 根据扇形范围 返回地图上的角色列表
         public static List<Actor> GetActorsInSector(this MapRoomData roomData, Vector2 so, float r, float ha,
-            Vector2 dir, Func<Actor, bool> filter)
+            Vector2 dir, Func<Actor, bool> filter = null)
         {
             List<Actor> atorsInSector = new List<Actor>();
 
@@ -401,7 +401,7 @@ namespace Dradavio
             {
                 if (Vector2.Distance(v1, v2) != (2 * r))
                     return res;
-                res.Add(new Vector2(x0, (y0 + y1_) / 2));
+                res.Add(new Vector2((float)x0, (float)((y0 + y1_) / 2)));
             }
 
             // Centers equidistant from both points satisfy x = xm - k*y. Substituting into

@@ -256,7 +256,7 @@ namespace Dradavio
 
             // Pooled objects may already carry a shadow from an earlier use. The check keeps it to
             // one shadow.
-            if (csvActor.size != BoxLevel.None && ao.ActorEffectDownTrans.Find("actor_shadow") == null)
+            if (csvActor.size != ActorSize.None && ao.ActorEffectDownTrans.Find("actor_shadow") == null)
             {
                 GameObject shadow = new GameObject("actor_shadow", typeof(SpriteRenderer));
                 shadow.transform.SetParent(ao.ActorEffectDownTrans);

@@ -334,7 +334,7 @@ namespace Dradavio
                     CloseMapScene(CurMapScene);
                     SingletonObj<EventHub>.I.NotifyOnStopAllSE();
                     RecoverPlayer();
-                    UIManager.Instance.ShowUIContent<UILobby>().ShowUI();
+                    UIManager.Instance.ShowUIContent<UILobby>("UILobby").ShowUI();
                 });
             }
 

@@ -100,7 +100,7 @@ namespace Dradavio
             }
             // KillEliteOrBoss nodes skip bosses and normal monsters, so only elite targets are
             // marked. DirectKillEnemy nodes never mark; they act on death instead.
-            if (CsvSkillNode.event_id == NodeEvent.KillEliteOrBoss && (target.Csv.monstertype == MonsterType.BOSS)|| (CsvSkillNode.event_id == NodeEvent.KillEliteOrBoss && target.Csv.monstertype == MonsterType.Normal)
+            if (CsvSkillNode.event_id == NodeEvent.KillEliteOrBoss && (target.Csv.monstertype == MonsterType.Boss)|| (CsvSkillNode.event_id == NodeEvent.KillEliteOrBoss && target.Csv.monstertype == MonsterType.Normal)
                 ||CsvSkillNode.event_id == NodeEvent.DirectKillEnemy)
             {
                 return;

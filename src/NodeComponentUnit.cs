@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static UISkillWorkshopUtils;
+using static Dradavio.UISkillWorkshopUtils;
 
 namespace Dradavio
 {
@@ -65,7 +65,7 @@ namespace Dradavio
             SkillNodeIcon.ShowData(node, SkillNodeIcon.Mode.Inventory);
 
             // The map outputs are not needed in inventory mode and are discarded.
-            DrawSkillNodeMap(this, node, false, out var _, out var _, out var _);
+            this.DrawSkillNodeMap(node, false, out var _, out var _, out var _);
         }
 
         public void OnGet()
@@ -80,7 +80,7 @@ namespace Dradavio
         {
             // Drag callbacks are cleared so a reused unit never calls the handlers of its previous
             // owner.
-            ReleaseAllMapItem(this);
+            this.ReleaseAllMapItem();
             Action_OnBeginDrag = null;
             Action_OnDrag = null;
             Action_OnEndDrag = null;

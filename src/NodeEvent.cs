@@ -22,5 +22,15 @@ namespace Dradavio
         HitEliteOrBoss,
         HitHealEnemy,
         PickUpCell,
+        /// <summary>
+        /// Passed on by nodes: Kill when an effect node kills its target, CausedDamage when a
+        /// buff of a buff node is on a unit that dies, FailToAdd when such a buff is removed,
+        /// DeadTrigger when a summoned or supplied actor is removed. Appended, so the numbers
+        /// above stay.
+        /// </summary>
+        Kill,
+        FailToAdd,
+        CausedDamage,
+        DeadTrigger,
     }
 }

@@ -8,5 +8,12 @@ namespace Dradavio
         Selected,
         ReplaceSelected,
         PositionSelected,
+        /// <summary>
+        /// Other screens' names for the same states: Select is Selected; UnSelected and
+        /// NotActive show no frame, as Default.
+        /// </summary>
+        Select = Selected,
+        UnSelected = Default,
+        NotActive = Default,
     }
 }

@@ -140,7 +140,7 @@ namespace Dradavio
         /// Order matters: actor scale, then parent effect, then depth attenuation. Example:
         /// 2*1.5*1.2*(1-0.2) = 2.88.
         /// </summary>
-        public static float GetSummonWithAddScale(float basicCount, Actor atker, SkillNode node)
+        public static float GetSummonWithAddScale(this float basicCount, Actor atker, SkillNode node)
         {
             if (atker == null || node == null || !node.IsConnectWithBrain)
             {
@@ -174,7 +174,7 @@ namespace Dradavio
         }
 
 
-        public static float GetDurationEffectWithAddScale(float basicTime, SkillNode node, Actor atker)
+        public static float GetDurationEffectWithAddScale(this float basicTime, SkillNode node, Actor atker)
         {
             if (atker == null || node == null || !node.IsConnectWithBrain)
             {
@@ -193,7 +193,7 @@ namespace Dradavio
         }
 
 
-        public static float GetRecoverPowerWithAddScale(float basicValue, Actor actor, SkillNode node)
+        public static float GetRecoverPowerWithAddScale(this float basicValue, Actor actor, SkillNode node)
         {
             if (actor == null )
             {
@@ -356,7 +356,7 @@ namespace Dradavio
         }
 
 
-        public static float GetBulletSpeedWithAddScale(float basic, Actor atker, SkillNode node)
+        public static float GetBulletSpeedWithAddScale(this float basic, Actor atker, SkillNode node)
         {
             if (atker == null || node == null || !node.IsConnectWithBrain)
             {
@@ -366,6 +366,14 @@ namespace Dradavio
             float addScale = atker.BulletSpeedAddScale;
 
             return basic * (1 + addScale);
+        }
+
+        /// <summary>
+        /// Int speeds (ProjectileNode stores its speed as an int) take the same scaling.
+        /// </summary>
+        public static float GetBulletSpeedWithAddScale(this int basic, Actor atker, SkillNode node)
+        {
+            return GetBulletSpeedWithAddScale((float)basic, atker, node);
         }
 
 

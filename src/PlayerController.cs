@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Dradavio.UI;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
 
@@ -111,7 +110,7 @@ namespace Dradavio
         {
             if (GameData.GetData().MouseMove == false)
                 return;
-            if(CustomInputManager.Instance.CurInputMode != CurInputType.KeyboardAndMouse)
+            if(CustomInputManager.Instance.CurInputMode != InputMode.Keyboard)
                 return;
 
             if (Mouse.current == null)
@@ -140,7 +139,7 @@ namespace Dradavio
         {
             // In mouse-move mode the key handling is skipped completely, so keys cannot overwrite
             // the mouse direction.
-            if (GameData.GetData().MouseMove && CustomInputManager.Instance.CurInputMode == CurInputType.KeyboardAndMouse)
+            if (GameData.GetData().MouseMove && CustomInputManager.Instance.CurInputMode == InputMode.Keyboard)
                 return;
             if (move_up && move_down)
             {

@@ -4,13 +4,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using Dradavio.Achievement;
 using System.Linq;
-using SwiftFramwork;
 
 namespace Dradavio {
     using SkillNodeFilter = Predicate<(KeyValuePair<int, CsvSkillNode>, SkillBigNodeType, SkillColor)>;
 
     [Unique]
-    public class PlayerManager : Component, IUpdate {
+    public class PlayerManager : Swift.Component, IUpdate {
         public static PlayerManager I;
 
         public Player Me { get { return Player.GetPlayer(); } }
@@ -878,7 +877,7 @@ namespace Dradavio {
             Player.GetPlayer().FinishLevel(win);
         }
 
-        void OnFinishAchievement(Achievement achievement)
+        void OnFinishAchievement(Achievement.Achievement achievement)
         {
             // Null-conditional: nothing is recorded when no player exists.
             Player.GetPlayer()?.PlayerGameData.Achievements.Add(achievement.ID);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using static UISkillWorkshopUtils;
+using static Dradavio.UISkillWorkshopUtils;
 
 namespace Dradavio
 {
@@ -39,7 +39,7 @@ namespace Dradavio
             base.Update();
             // Follows the mouse every frame only in keyboard and mouse mode; in other modes the
             // position is set only in ShowData.
-            if (CustomInputManager.Instance.CurInputMode == InputMode.KeyAndMouse)
+            if (CustomInputManager.Instance.CurInputMode == InputMode.Keyboard)
             {
                 // 强制同步位置
                 UpdatePosition();
@@ -54,14 +54,14 @@ namespace Dradavio
             // map.
             if (onlySelf)
             {
-                var icon = GetMapSkillNodeUnit(this);
+                var icon = this.GetMapSkillNodeUnit();
                 icon.Initialize();
                 icon.ShowData(node, SkillNodeIcon.Mode.OtherMap);
                 icon.transform.localPosition = new Vector3(DragModeOffset, 0, 0);
             }
             else
             {
-                DrawSkillNodeMap(this, node, false, out var _, out var _, out var _);
+                this.DrawSkillNodeMap(node, false, out var _, out var _, out var _);
             }
             // Placed at the pointer at once, so the first frame does not show it at its old
             // position.
@@ -70,7 +70,7 @@ namespace Dradavio
 
         public void Hide()
         {
-            ReleaseAllMapItem(this);
+            this.ReleaseAllMapItem();
             this.gameObject.SetActive(false);
         }
 

@@ -6,7 +6,7 @@ namespace Dradavio
 {
     public static class PotionUtils
     {
-        public static float GetPotionValueWithKey(Dictionary<int,float> dic, PotionModifierEnum modifierEnum)
+        public static float GetPotionValueWithKey(this Dictionary<int,float> dic, PotionModifierEnum modifierEnum)
         {
             float v;
             dic.TryGetValue((int) modifierEnum, out v);

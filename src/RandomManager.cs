@@ -395,7 +395,7 @@ namespace Dradavio
         /// Fun mode is checked before daily challenge, so a run flagged as both uses the fun-mode
         /// rules.
         /// </summary>
-        public SkillNode[] GetRandomSkillNode(Player p, int num, int rarityUP = 0)
+        public SkillNode[] GetRandomSkillNode(Player p, int num = 1, int rarityUP = 0)
         {
             if (p.FunMode)
             {

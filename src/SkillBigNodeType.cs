@@ -8,5 +8,9 @@ namespace Dradavio
         Trigger = 1,
         Effector,
         Brain,
+        /// <summary>
+        /// The initial node is the brain: its child slots take triggers.
+        /// </summary>
+        Initial = Brain,
     }
 }

@@ -28,6 +28,25 @@ namespace Dradavio
         {
         }
 
+        /// <summary>
+        /// Lazily yields children that are not disposed and implement T, like
+        /// SkillTriggerNode.GetEffectChildNodes does for effects.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<T> GetTrigggerChildNodes<T>() where T : ITriggerBase
+        {
+            foreach (var child in GetChildNode)
+            {
+                if (child.Disposeed)
+                {
+                    continue;
+                }
+                if (child is T triggerNode)
+                {
+                    yield return triggerNode;
+                }
+            }
+        }
+
         public virtual bool CanEffectActor(Actor sender, Actor actor)
         {
             // With no sender, enemies are judged from the player's side.

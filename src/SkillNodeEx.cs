@@ -419,7 +419,7 @@ namespace Dradavio
             return (maxDepth + 2, cap);
         }
 
-        public static int ChildNodeCount(this SkillNode node ,bool containsSelf)
+        public static int ChildNodeCount(this SkillNode node ,bool containsSelf = false)
         {
             var total = 0;
             ForeachNodeFromParent(node,(n) =>
@@ -435,7 +435,7 @@ namespace Dradavio
         /// bonuses for Debuff and AttackTrigger nodes. Repeats of a basic_id earn the same-node
         /// bonus.
         /// </summary>
-        public static int ChildNodeCapacity(this SkillNode node, bool containsSelf)
+        public static int ChildNodeCapacity(this SkillNode node, bool containsSelf = false)
         {
             var total = 0;
             var player = Player.GetPlayer();
@@ -731,7 +731,7 @@ namespace Dradavio
         /// actor is still in the list, so an actor removed from the list earlier is not killed a
         /// second time.
         /// </summary>
-        public static void SummonActor(this SummonEffectNode node, Actor summoner, int actorID, Pos pos, Action<Actor> afterAdd)
+        public static void SummonActor(this SummonEffectNode node, Actor summoner, int actorID, Pos pos, Action<Actor> afterAdd = null)
         {
             var tmpActor = SingletonObj<ActorFactory>.I.CreateActor(actorID, pos.x, pos.y, a =>
              {

@@ -202,6 +202,10 @@ namespace Dradavio
             MainMap,
             OtherMap,
             Inventory,
+            /// <summary>
+            /// The workshop's name for an icon drawn on its map, which is MainMap.
+            /// </summary>
+            Map = MainMap,
         }
 
         #endregion

@@ -62,7 +62,7 @@ namespace Dradavio
                 else
                 {
                     //NOTE:如果大脑无法生效，这是基础设施出现了故障
-                    if (root.UnEffectReason == BrainUnEffect.AbnormalReasons)
+                    if (root.UnEffectReason == BrainUnEffectReason.AbnormalReasons)
                     {
                         StringBuilder sb = new StringBuilder();
                         sb.AppendLine($"brain abnormal uneffect ,count = {root.UnEffectReasons.Count}");

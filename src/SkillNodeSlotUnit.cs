@@ -144,6 +144,11 @@ namespace Dradavio
             /// 不可放下节点
             /// </summary>
             NotAvailable,
+            /// <summary>
+            /// Other screens' names for NotAvailable.
+            /// </summary>
+            Unavailable = NotAvailable,
+            Forbidden = NotAvailable,
         }
         #endregion
     }

@@ -134,7 +134,7 @@ namespace Dradavio
             BGMPlayer.RecoverBgmVolume();
         }
 
-        public void PlaySE(string seName, bool freezeEnable)
+        public void PlaySE(string seName, bool freezeEnable = false)
         {
             var player = ObjectPool<SoundEffectPlayer>.I.Get();
             if (player == null)

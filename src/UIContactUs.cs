@@ -116,7 +116,7 @@ namespace Dradavio
             {
                 // Simplified Chinese gets its own chat group link; every other language falls
                 // through to the shared invite.
-                case GameLanguage.Schinese:
+                case GameLanguage.Chinese_Simplified:
                     Application.OpenURL("https://chat-group.example/join");
                     return;
             }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Swift;
-using Swift.Builder;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;

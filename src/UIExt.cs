@@ -201,10 +201,10 @@ public static class UIExt {
     /// <summary>
     /// b true registers this object with GameDriver, false unregisters it.
     /// </summary>
-    public static void RegUpdate<T>(this T mb, bool b) where T : MonoBehaviour, IUpdate {
+    public static void RegUpdate<T>(this T mb, bool b = true) where T : MonoBehaviour, IUpdate {
         GameDriver.I.RegUpdate(mb, b);
     }
-    public static void RegFixedUpdate<T>(this T mb, bool b) where T : MonoBehaviour, IFixedUpdate {
+    public static void RegFixedUpdate<T>(this T mb, bool b = true) where T : MonoBehaviour, IFixedUpdate {
         GameDriver.I.RegFixedUpdate(mb, b);
     }
     /// <summary>
@@ -237,7 +237,7 @@ public static class UIExt {
     /// yMin -50, spacing 10, viewport 400. Top is 240 and bottom is -40, so a content y of 300 is
     /// set to 240 and a y of 0 is left alone.
     /// </summary>
-    public static void MakeSureScrollShowContentVertical(this ScrollRect scroll, Transform trans, float spacing) {
+    public static void MakeSureScrollShowContentVertical(this ScrollRect scroll, Transform trans, float spacing = 5f) {
         if (trans is not RectTransform rect) { return; }
         float topscrollv = -(rect.localPosition.y + rect.rect.yMax) - spacing;
         topscrollv = topscrollv.SetMin(0);
@@ -285,7 +285,7 @@ public static class UIExt {
     /// <param name="content">显示文案</param>
     /// <param name="onConfirm"></param>
     /// <param name="onReturn"></param>
-    public static void ShowGeneralConfirmReturn(this MonoBehaviour mono, string content, System.Action onConfirm, System.Action onReturn) {
+    public static void ShowGeneralConfirmReturn(this MonoBehaviour mono, string content, System.Action onConfirm, System.Action onReturn = null) {
         // The three confirm helpers open the same window on the General layer and differ only in
         // which ShowUI method they call.
         UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>("UIGeneralConfirmWindow", UILayerType.General).ShowUI(content, onConfirm, onReturn);
@@ -297,7 +297,7 @@ public static class UIExt {
     /// <param name="mono"></param>
     /// <param name="content"></param>
     /// <param name="onConfirm"></param>
-    public static void ShowGeneralConfirm(this MonoBehaviour mono, string content, System.Action onConfirm) {
+    public static void ShowGeneralConfirm(this MonoBehaviour mono, string content, System.Action onConfirm = null) {
         UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>("UIGeneralConfirmWindow", UILayerType.General).ShowUIConfirm(content, onConfirm);
     }
     /// <summary>

@@ -40,7 +40,7 @@ namespace Dradavio
         /// Every Show variant sets all three flags and callbacks. State from the previous use never
         /// carries over.
         /// </summary>
-        public void ShowUI(string content, Action onConfirm, Action onReturn)
+        public void ShowUI(string content, Action onConfirm, Action onReturn = null)
         {
             GeneralBottomBtns.Show((BottomBtnType.Confirm, OnClickConfirmBtn), (BottomBtnType.Return, OnClickReturnBtn));
             

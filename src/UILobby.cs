@@ -222,7 +222,7 @@ namespace Dradavio
                     bool flag = false;
                     foreach (var item in Player.GetPlayer().Brains)
                     {
-                        if (item.UnEffectReason != BrainListUnEffectReason.None)
+                        if (item.UnEffectReason != BrainUnEffectReason.NormalEffect)
                         {
                             flag = true;
                             break;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Swift.Builder;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;

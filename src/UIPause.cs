@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static HotkeyDefine;
-using static SkillNode;
+using static Dradavio.SkillNode;
 using static UnityEngine.UI.Navigation;
 
 namespace Dradavio

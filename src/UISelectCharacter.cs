@@ -1,12 +1,3 @@
-using SyneVo.GamePlay_SM;
-using SyneVo.GameUI_SM;
-using SyneVo.Input_SM;
-using SyneVo.Log_SM;
-using SyneVo.CSV;
-using SyneVo.DesignPattern_SM;
-using SyneVo.UIManager_SM;
-using SyneVo.AssetManagement_SM;
-using DL_Sys;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

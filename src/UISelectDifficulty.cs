@@ -1,13 +1,3 @@
-using SyneVo.Input_SM;
-using SyneVo.Log_SM;
-using SyneVo.GameUI_SM;
-using SyneVo.CSV;
-using SyneVo.AssetManagement_SM;
-using SyneVo.GamePlay_SM;
-using SyneVo.UIManager_SM;
-using SyneVo.DesignPattern_SM;
-using SyneVo.Sound_SM;
-using DL_Sys;
 using System.Linq;
 using System.Collections.Generic;
 using System;

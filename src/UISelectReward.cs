@@ -1,5 +1,4 @@
 using System;
-using Spine.Unity;
 using System.Collections.Generic;
 using System.Collections;
 using DG.Tweening;

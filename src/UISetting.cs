@@ -89,8 +89,8 @@ namespace Dradavio
             EffectAlphaBar.Action_OnClickRightBtn = OnMoveRightInBar;
             // Both pickers start at the saved value; the true flag is passed unchanged to
             // PageUpDown.
-            Language = new PageUpDown<GameLanguage>(Swift.Utils.EnumArray<GameLanguage>(), OnSetLanguageBtn, true, GameData.GetData().GameLanguage);
-            Resolution = new PageUpDown<GameResolution>(Swift.Utils.EnumArray<GameResolution>(), OnSetResolutionBtn, true, GameData.GetData().Resolution);
+            Language = new PageUpDown<GameLanguage>(Utils.EnumArray<GameLanguage>(), OnSetLanguageBtn, true, GameData.GetData().GameLanguage);
+            Resolution = new PageUpDown<GameResolution>(Utils.EnumArray<GameResolution>(), OnSetResolutionBtn, true, GameData.GetData().Resolution);
             
             LangPageUpBtn.AddClickOp(ClickLangPageUpBtn);
             LangPageDownBtn.AddClickOp(ClickLangPageDownBtn);

@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static CsvLocalizeMiscExt;
-using static CustomInputManager;
+using static Dradavio.CsvLocalizeMiscExt;
+using static Dradavio.CustomInputManager;
 using static UIExt;
-using HD = CustomInputManager.HotkeyDefine;
+using HD = HotkeyDefine;
 
 namespace Dradavio
 {
@@ -125,7 +125,7 @@ namespace Dradavio
             // Set when the player dismisses or skips the waiting window. A result that arrives
             // later is then recorded but does not act.
             bool stopped = false;
-            UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>(UIIds.UIGeneralConfirmWindow)
+            UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>(UIContentDefine.UIGeneralConfirmWindow)
                 .ShowUIReturnSkip(Localize("正在上传分数提示"),
                                   () => stopped = true,
                                   () =>
@@ -151,7 +151,7 @@ namespace Dradavio
                                           {
                                               // Retry calls this method again and starts a new
                                               // upload. Skip exits without a score.
-                                              UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>(UIIds.UIGeneralConfirmWindow)
+                                              UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>(UIContentDefine.UIGeneralConfirmWindow)
                                               .ShowUIConfirmSkip(Localize("上传失败重试提示"), () => CheckScoreNeedUploaded(callback), callback);
                                               return;
                                           }
@@ -220,19 +220,19 @@ namespace Dradavio
                 arl.AddRange(a.rewards);
             }
             if (arl.Count > 0)
-                UIManager.Instance.ShowUIContent<UIAchievementReward>(UIIds.UIAchievementReward).ShowUI(arl, retry ? player : null);
+                UIManager.Instance.ShowUIContent<UIAchievementReward>(UIContentDefine.UIAchievementReward).ShowUI(arl, retry ? player : null);
             else
             {
                 if (retry)
                     UISelectDifficulty.CreateNewGame(player.CharacterID, player.PlayerGameData.Difficulty, player.EndlessMode, player.FunMode, player.DailyChallenge, player.DailyChallengeContent);
                 else
-                    UIManager.Instance.ShowUIContent<UIStartGame>(UIIds.UIStartGame).ShowUI();
+                    UIManager.Instance.ShowUIContent<UIStartGame>(UIContentDefine.UIStartGame).ShowUI();
             }
         }
 
         void OnClickInventory()
         {
-            UIManager.Instance.ShowUIContent<UISkillViewOnly>(UIIds.UISkillViewOnly).ShowUI();
+            UIManager.Instance.ShowUIContent<UISkillViewOnly>(UIContentDefine.UISkillViewOnly).ShowUI();
         }
 
         void OnClickReserveBtn()
@@ -244,7 +244,7 @@ namespace Dradavio
                 ShowGeneralTip(this, Localize("没有器官可保留提示"));
                 return;
             }
-            UIManager.Instance.ShowUIContent<UIReserveOrgan>(UIIds.UIReserveOrgan).ShowUI();
+            UIManager.Instance.ShowUIContent<UIReserveOrgan>(UIContentDefine.UIReserveOrgan).ShowUI();
         }
 
         List<SkillNode> tempReserves = new List<SkillNode>();

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using static UIExt;
-using HD = CustomInputManager.HotkeyDefine;
+using HD = HotkeyDefine;
 
 namespace Dradavio
 {
@@ -42,7 +42,7 @@ namespace Dradavio
 
             foreach (var kv in CsvManager.Instance.GetCsvTerms())
             {
-                var unit = AssetManager.LoadUIPrefabs<TermUnit>(UIIds.TermUnit, true, TermListTrans);
+                var unit = AssetManager.LoadUIPrefabs<TermUnit>(UIContentDefine.TermUnit, true, TermListTrans);
                 unit.Show(kv.Value);
                 unit.Action_OnClickUnitBtn = OnClickUnitBtn;
                 TermUnits.Add(unit);
@@ -134,19 +134,19 @@ namespace Dradavio
             }
         }
 
-        private void OnDirectionMove(CustomInputManager.InputDirection dir)
+        private void OnDirectionMove(InputDirection dir)
         {
             switch (dir)
             {
-                case CustomInputManager.InputDirection.Up:
+                case InputDirection.Up:
                     OnHotkeyOpMoveUp();
                     break;
-                case CustomInputManager.InputDirection.Left:
+                case InputDirection.Left:
                     break;
-                case CustomInputManager.InputDirection.Down:
+                case InputDirection.Down:
                     OnHotkeyOpMoveDown();
                     break;
-                case CustomInputManager.InputDirection.Right:
+                case InputDirection.Right:
                     break;
             }
         }

@@ -61,20 +61,20 @@ namespace Dradavio
             HPRightBtn.AddClickOp(OnHPRightClick, true);
             FrequencyLeftBtn.AddClickOp(OnFrequencyLeftClick, true);
             FrequencyRightBtn.AddClickOp(OnFrequencyRightClick, true);
-            AddHotkeyDirctionInput(CustomInputManager.HotkeyDefine.DirectionMove, OnDirectionMove);
-            AddHotkeyButtonOp(CustomInputManager.HotkeyDefine.MoveDown, OnMoveDown);
-            AddHotkeyButtonOp(CustomInputManager.HotkeyDefine.MoveUp, OnMoveUp);
+            AddHotkeyDirctionInput(HotkeyDefine.DirectionMove, OnDirectionMove);
+            AddHotkeyButtonOp(HotkeyDefine.MoveDown, OnMoveDown);
+            AddHotkeyButtonOp(HotkeyDefine.MoveUp, OnMoveUp);
 
 
-            AddHotkeyButtonOp(CustomInputManager.HotkeyDefine.MoveLeft, OnMoveLeft);
-            AddHotkeyButtonOp(CustomInputManager.HotkeyDefine.MoveRight, OnMoveRight);
-            AddHotkeyButtonOp(CustomInputManager.HotkeyDefine.Escape, OnClickCloseBtn);
+            AddHotkeyButtonOp(HotkeyDefine.MoveLeft, OnMoveLeft);
+            AddHotkeyButtonOp(HotkeyDefine.MoveRight, OnMoveRight);
+            AddHotkeyButtonOp(HotkeyDefine.Escape, OnClickCloseBtn);
 
             // Analog and long-press input repeat every 0.1 s. Both vertical and horizontal moves
             // therefore repeat when held.
-            AddLongPressV2InputRepeatOp(CustomInputManager.HotkeyDefine.DirectionMove, 0.1f,OnDirectionMove);
-            AddLongPressButtonRepeatOp(CustomInputManager.HotkeyDefine.MoveLeft, 0.1f, OnMoveLeft);
-            AddLongPressButtonRepeatOp(CustomInputManager.HotkeyDefine.MoveRight, 0.1f, OnMoveRight);
+            AddLongPressV2InputRepeatOp(HotkeyDefine.DirectionMove, 0.1f,OnDirectionMove);
+            AddLongPressButtonRepeatOp(HotkeyDefine.MoveLeft, 0.1f, OnMoveLeft);
+            AddLongPressButtonRepeatOp(HotkeyDefine.MoveRight, 0.1f, OnMoveRight);
         }
 
         private void OnFrequencyRightClick()
@@ -123,20 +123,20 @@ namespace Dradavio
             if (CurSelectOption == TrainOption.Frequency) return;
             EnterOption(CurSelectOption + 1);
         }
-        private void OnDirectionMove(CustomInputManager.InputDirection dir)
+        private void OnDirectionMove(InputDirection dir)
         {
             switch (dir)
             {
-                case CustomInputManager.InputDirection.Up:
+                case InputDirection.Up:
                     OnMoveUp();
                     break;
-                case CustomInputManager.InputDirection.Down:
+                case InputDirection.Down:
                     OnMoveDown();
                     break;
-                case CustomInputManager.InputDirection.Left:
+                case InputDirection.Left:
                     OnMoveLeft();
                     break;
-                case CustomInputManager.InputDirection.Right:
+                case InputDirection.Right:
                     OnMoveRight();
                     break;
                 default:

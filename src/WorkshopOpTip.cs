@@ -32,6 +32,7 @@ namespace Dradavio{
 			/// Bit 19 is the highest in use; new entries need a bit not taken by any other value.
 			/// </summary>
 			[InspectorName("手柄替换模式中")] GP_ReplaceTip = 1<<19,
+			[InspectorName("键鼠拆分")] KB_TakeLeft = 1 << 20,
 		}
 
 		public enum OpMode {

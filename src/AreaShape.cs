@@ -1,0 +1,8 @@
+namespace Dradavio
+{
+    public enum AreaShape
+    {
+        Circle,
+        Rectangle,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum ChestType
+    {
+        Bronze,
+        Silver,
+        Gold,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dradavio
+{
+    public enum CreateActorType
+    {
+        Player,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dradavio
+{
+    public enum EnumBeamLinkType
+    {
+        Summon,
+        DamageMove,
+        Buff,
+        DeBuff,
+        BossOrEditorElite,
+        Supplies,
+        HealthEnemy,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dradavio
+{
+    public enum EnumCharacterType
+    {
+        General,
+        Buff,
+        Debuff,
+    }
+}

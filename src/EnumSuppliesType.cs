@@ -1,0 +1,10 @@
+namespace Dradavio
+{
+    public enum EnumSuppliesType
+    {
+        HP,
+        SHD,
+        Magnet,
+        Freeze,
+    }
+}

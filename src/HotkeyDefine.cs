@@ -1,0 +1,47 @@
+/// <summary>
+/// Every hotkey a screen or the player controller can listen to. The names are the field names of
+/// Dradavio.InputActionSet, whose actions report them, except DirectionMove, which is reported by
+/// the MoveStick action.
+/// </summary>
+public enum HotkeyDefine
+{
+    DirectionMove,
+    RightStick,
+    MoveUp,
+    MoveDown,
+    MoveLeft,
+    MoveRight,
+    Escape,
+    Detail,
+    GiveUp,
+    Confirm,
+    Inventory,
+    PageLeft,
+    PageRight,
+    ResetOrReroll,
+    GallerySkillLvUp,
+    GallerySkillLvDown,
+    EnterCultivation,
+    SwitchExperiment,
+    SkillNodeComponentOp,
+    SkillNodeRecycle,
+    SkillWorkShopA,
+    SkillWorkShopX,
+    SkillWorkShopY,
+    SkillWorkShopB,
+    SkillWorkShopRB,
+    SkillWorkShopLB,
+    SkillWorkShopLT,
+    SkillWorkShopRT,
+    SkillWorkShopComponent,
+    TrainOpenSetting,
+    GeneralLB,
+    GeneralRB,
+    Retry,
+    Reserve,
+    ReserveOp,
+    ResetOp,
+    GeneralKbX,
+    GeneralPadStart,
+    GeneralPadSelect,
+}

@@ -1,0 +1,10 @@
+namespace Dradavio
+{
+    /// <summary>
+    /// Colour of a skill node, named by PlayerManager's node filter alias.
+    /// </summary>
+    public enum SkillColor
+    {
+        None,
+    }
+}
