@@ -1486,7 +1486,7 @@ namespace Dradavio
             }
             OrganObjs.Add(organObj);
             organObj.Init(Animator, this.Actor, node, csvOrgan);
-            organObj.AdjustLayer();
+            organObj.AdjustLayer(null);
         }
 
         void PlayActorStateAni(string token, EntityState state)

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using UnityEngine;
+using Swift;
 using static Dradavio.Achievement.AchievementManager;
 
 namespace Dradavio

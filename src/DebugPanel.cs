@@ -2,6 +2,7 @@ using Dradavio;
 using Dradavio.Achievement;
 using System.Collections.Generic;
 using UnityEngine;
+using Swift;
 using UnityEngine.UI;
 
 namespace Dradavio

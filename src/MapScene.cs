@@ -1438,7 +1438,7 @@ namespace Dradavio
             {
                 return;// 这个情况不会出现.只是打死一个没刷新之前又打死了一个,理论上DT过高也是不会出现这种情况,防止一波
             }
-            if (GD.TrainFrequencyOption == UITrainingSetting.TrainFrequencyOptionIndex.Current)
+            if (GD.TrainFrequencyOption == TrainFrequencyOption.Never)
             {
                 // With the Current frequency no timer is started. The empty string marks "waiting
                 // without a task", so RefreshAllPuppet skips RemovetimeTask for it. The dummy

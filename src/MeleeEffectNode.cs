@@ -62,7 +62,7 @@ namespace Dradavio
 			//找出可以攻击的人
 			var map = MapSceneManager.CurMapScene.MapRoomData;
 			if (this.CsvSkillNode.entry != 38)
-				Effect(sender, sender, pos, map.GetAttackDir(sender, pos, this.CsvSkillNode.attacklogic));
+				Effect(sender, sender, pos, map.GetAttackDir(sender, pos, this.CsvSkillNode.attacklogic, null));
 			else
 				Effect(sender, sender, pos, Vector2.up);
 		}

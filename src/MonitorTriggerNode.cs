@@ -157,7 +157,7 @@ namespace Dradavio
             }
 
             // A supplies node takes precedence over a summon node when the actor has both.
-            var node = actor.SuppliesEffectNode;
+            SkillEffectNode node = actor.SuppliesEffectNode;
             if (node == null)
             {
                 node = actor.SummonEffectNode;

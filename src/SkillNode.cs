@@ -448,7 +448,9 @@ namespace Dradavio
         }
 
         public string[] ChildNodeUIDs = new string[0];
-        private SkillNode[] ChildNodes = new SkillNode[0];
+        protected SkillNode[] ChildNodes = new SkillNode[0];
+        /// <summary>True once the node is disposed; its parent then skips it when listing children.</summary>
+        public bool Disposeed { get; protected set; }
 
         /// <summary>
         /// 初始化子节点数量

@@ -128,7 +128,7 @@ namespace Dradavio
         {
             // The summon node is used unless null or its battle has ended; then the supplies node
             // is tried.
-            var node = obj.Actor.SummonEffectNode;
+            SkillEffectNode node = obj.Actor.SummonEffectNode;
 
             if (node == null || node.BattleEnd)
             {

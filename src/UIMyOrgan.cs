@@ -262,7 +262,7 @@ namespace Dradavio
 		private void ShowSkillWorkshop()
 		{
 			UISkillWorkshopUtils.DrawSkillNodeMap(this, BrainNode, true, out float xRight, out float yBottom, out float yTop,
-			action_setSkillNodeUnitEvent: SetSkillNodeUnitEvent, action_setSkillNodeSlotUnitEvent: SetSkillNodeSlotUnitEvent);
+			nodeAction: SetSkillNodeUnitEvent, slotAction: SetSkillNodeSlotUnitEvent);
 			
 			// xRight is a column index, so adding one turns it into a count of columns. For
 			// example, xRight = 4 gives a content width of 5 * MapNodeGapX.

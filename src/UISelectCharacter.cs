@@ -107,7 +107,7 @@ namespace Dradavio
             foreach (var item in csvCharacters)
             {
                 var csvCharacter = item.Value;
-                var unit = AssetManager.LoadUIPrefabs<SelCharacterUnit>("SelCharacterUnit", trans: CharacterListTrans);
+                var unit = AssetManager.LoadUIPrefabs<SelCharacterUnit>("SelCharacterUnit", true, CharacterListTrans);
                 unit.name = $"character_{index}";
                 unit.SetCharacter(csvCharacter, false);
                 unit.Action_OnClickUnitBtn = OnClickCharacterUnit;
@@ -171,7 +171,7 @@ namespace Dradavio
 
             while (hpShells.Count < csvActor.hp + csvActor.shell)
             {
-                hpShells.Add(AssetManager.LoadUIPrefabs<CharacterHpShell>("CharacterHpShell", trans: CharacterHPTrans));
+                hpShells.Add(AssetManager.LoadUIPrefabs<CharacterHpShell>("CharacterHpShell", true, CharacterHPTrans));
 
             }
             for (int i = 0; i < hpShells.Count; i++)

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
+using Swift;
 using UnityEngine.UI;
 
 namespace Dradavio
@@ -126,7 +127,7 @@ namespace Dradavio
             foreach (var item in csvMaps)
             {
                 var csvMap = item.Value;
-                var unit = AssetManager.LoadUIPrefabs<SelDifficultyUnit>("SelDifficultyUnit", trans: MapListTrans);
+                var unit = AssetManager.LoadUIPrefabs<SelDifficultyUnit>("SelDifficultyUnit", true, MapListTrans);
                 unit.name = $"map_{index}";
                 unit.SetMap(csvMap);
                 unit.Action_OnClickUnitBtn = OnClickMapUnit;

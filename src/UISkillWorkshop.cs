@@ -445,7 +445,7 @@ namespace Dradavio {
         private void ShowSkillWorkshop() {
             UISkillWorkshopUtils.DrawSkillNodeMap(
                 this, BrainNode, 
-                readOnly: true, 
+                showSlot: true, 
                 out float maxOffsetX, 
                 out float maxOffsetY, 
                 out float minOffsetY, 

@@ -126,7 +126,7 @@ namespace Dradavio
             // later is then recorded but does not act.
             bool stopped = false;
             UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>(UIContentDefine.UIGeneralConfirmWindow)
-                .ShowUIReturnSkip(Localize("正在上传分数提示"),
+                .ShowUIReturnSkip("正在上传分数提示".Localize(),
                                   () => stopped = true,
                                   () =>
                                   {
@@ -152,7 +152,7 @@ namespace Dradavio
                                               // Retry calls this method again and starts a new
                                               // upload. Skip exits without a score.
                                               UIManager.Instance.ShowUIContent<UIGeneralConfirmWindow>(UIContentDefine.UIGeneralConfirmWindow)
-                                              .ShowUIConfirmSkip(Localize("上传失败重试提示"), () => CheckScoreNeedUploaded(callback), callback);
+                                              .ShowUIConfirmSkip("上传失败重试提示".Localize(), () => CheckScoreNeedUploaded(callback), callback);
                                               return;
                                           }
                                           else
@@ -160,14 +160,14 @@ namespace Dradavio
                                               m_ScoreUploaded = true;
                                               successAni = true;
                                               UIManager.Instance.HideUIContent<UIGeneralConfirmWindow>();
-                                              ShowGeneralTip(this, Localize("上传成功提示"), callback);
+                                              this.ShowGeneralTip("上传成功提示".Localize(), callback);
                                           }
                                       },
                                       () =>
                                       {
                                           successAni = true;
                                           UIManager.Instance.HideUIContent<UIGeneralConfirmWindow>();
-                                          ShowGeneralTip(this, Localize("挑战内容过期提示"), callback);
+                                          this.ShowGeneralTip("挑战内容过期提示".Localize(), callback);
                                       });
         }
 
@@ -241,7 +241,7 @@ namespace Dradavio
             if (!player.EndlessMode || GameData.GetData().GetEndlessReservePoints() == 0) return;
             if (player.AllSkillNodes.Count == 0)
             {
-                ShowGeneralTip(this, Localize("没有器官可保留提示"));
+                this.ShowGeneralTip("没有器官可保留提示".Localize());
                 return;
             }
             UIManager.Instance.ShowUIContent<UIReserveOrgan>(UIContentDefine.UIReserveOrgan).ShowUI();

@@ -147,6 +147,19 @@ namespace Swift
         }
 
         /// <summary>
+        /// Removes the first item that matches; false when none does.
+        /// </summary>
+        public static bool Remove<T>(this List<T> list, Func<T, bool> match)
+        {
+            var i = list.FindIndex(x => match(x));
+            if (i < 0)
+                return false;
+
+            list.RemoveAt(i);
+            return true;
+        }
+
+        /// <summary>
         /// Sorts the list in place by key, keeping the order of equal keys, and returns it.
         /// </summary>
         public static List<T> SwiftSort<T>(this List<T> list, Func<T, int> key)

@@ -619,7 +619,7 @@ namespace UnityEngine.AddressableAssets
             Component component = null;
             if (componentType != null && componentType != typeof(Transform))
             {
-                if (NeedsRectTransform(componentType) && root.GetComponent<RectTransform>() == null)
+                if ((main.StartsWith(Prefix + "Prefabs/UI/", StringComparison.OrdinalIgnoreCase) || NeedsRectTransform(componentType)) && root.GetComponent<RectTransform>() == null)
                 {
                     root.AddComponent<RectTransform>();
                 }

@@ -260,11 +260,6 @@ namespace StandIn
             return result.ToArray();
         }
 
-        internal static int SceneRootCount
-        {
-            get { return GetSceneRoots().Length; }
-        }
-
         internal static void MarkDontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;
@@ -387,21 +382,6 @@ namespace StandIn
                 if ((object)found != null)
                 {
                     return found;
-                }
-            }
-            return null;
-        }
-
-        internal static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject root in s_Roots.ToArray())
-            {
-                foreach (GameObject go in Subtree(root))
-                {
-                    if (!go.m_Destroyed && go.activeInHierarchy && go.tag == tag)
-                    {
-                        return go;
-                    }
                 }
             }
             return null;
@@ -865,11 +845,6 @@ namespace StandIn
             }
             s_MessageCache[type] = table;
             return table;
-        }
-
-        internal static bool HasMessage(MonoBehaviour mb, Message m)
-        {
-            return GetMessages(mb.GetType())[(int)m] != null;
         }
 
         /// <summary>Calls the message on the most-derived declaring class; exceptions are logged.</summary>
