@@ -107,7 +107,15 @@ namespace Dradavio
             {
                 if (se && SoundManager.Instance != null)
                 {
-                    SoundManager.Instance.PlaySE("buttonclick", false);
+                    // A click sound that cannot play must not swallow the operation itself.
+                    try
+                    {
+                        SoundManager.Instance.PlaySE("buttonclick", false);
+                    }
+                    catch (Exception ex)
+                    {
+                        Debug.LogException(ex);
+                    }
                 }
                 CurOpName = opName;
                 try

@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Dradavio;
+using StandIn;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// The engine stand-in is one global frame loop: tests that step it run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>Starts the game as the host does (the boot scene, then frames) and drives its screens.</summary>
+    public static class GameBoot
+    {
+        /// <summary>One save folder for the test run: the game fixes its save paths on first use.</summary>
+        public static readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "dradavio-tests-" + Guid.NewGuid().ToString("N"));
+
+        static GameBoot()
+        {
+            Directory.CreateDirectory(SaveFolder);
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
+        }
+
+        /// <summary>A fresh process's start: the boot scene is loaded and runs until the start menu shows.</summary>
+        public static UIStartGame Start()
+        {
+            Engine.Reset();
+            // What a new process would not carry over: the event hub's subscribers and the screen cache.
+            typeof(SingletonObj<EventHub>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            UIManager.Instance = new UIManager();
+            Host.BootScene.Load();
+            Assert.True(RunUntil(() => Active<UIStartGame>() != null, 600), "the start menu did not show");
+            return Active<UIStartGame>();
+        }
+
+        /// <summary>Quits the way Unity does at exit (OnApplicationQuit saves).</summary>
+        public static void Quit()
+        {
+            Engine.Quit();
+        }
+
+        public static bool RunUntil(Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (done())
+                {
+                    return true;
+                }
+                Engine.Step();
+            }
+            return done();
+        }
+
+        /// <summary>The shown (active) screen of type T, or null.</summary>
+        public static T Active<T>() where T : UIContent
+        {
+            var screens = Field<System.Collections.Generic.Dictionary<string, UIMain>>(UIManager.Instance, "UIContainer");
+            return screens.Values.OfType<T>().FirstOrDefault(ui => ui != null && ui.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>A private field of a screen (its buttons are serialized private fields).</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null)
+                {
+                    return (T)f.GetValue(owner);
+                }
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>A pointer click, as the event system delivers it.</summary>
+        public static void Click(Button button)
+        {
+            button.OnPointerClick(new PointerEventData(EventSystem.current));
+            Engine.Step();
+        }
+    }
+}
