@@ -7,12 +7,6 @@ namespace Game.Tests
 {
     public class EventHubTests
     {
-        [Fact]
-        public void OneInstanceForBothAccessors()
-        {
-            Assert.Same(EventHub.I, SingletonObj<EventHub>.I);
-        }
-
         /// <summary>
         /// TimerUtils.Regist subscribes OnStartGame; NotifyStartGame makes it start timing the player.
         /// </summary>

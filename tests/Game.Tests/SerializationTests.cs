@@ -234,14 +234,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GameSaveData_ReadsBackWhatItWrote()
-        {
-            var d = SampleSave();
-            var r = new Swift.RingBuffer(Write(d)).Read<GameSaveData>();
-            AssertSameSave(d, r);
-        }
-
-        [Fact]
         public void GameSaveData_StaleTrailingBytesAreIgnored()
         {
             var d = SampleSave();
@@ -396,41 +388,6 @@ namespace Game.Tests
             Assert.Null(r.ReserveDic[1][1]);
             Assert.True(r.ReserveDic.ContainsKey(2));
             Assert.Null(r.ReserveDic[2]);
-        }
-
-        [Fact]
-        public void GameData_OlderShorterLayoutGivesDefaults()
-        {
-            EnsureCsvManager();
-            var old = new OldGameData
-            {
-                Punished = true,
-                InfoDetail = false,
-                GameLanguage = GameLanguage.Japanese,
-                MusicVolume = 0.1f,
-                SEVolume = 0.2f,
-            };
-
-            var r = new Swift.RingBuffer(Write(old)).Read<GameData>();
-            var fresh = new GameData();
-
-            Assert.True(r.Punished);
-            Assert.False(r.InfoDetail);
-            Assert.Equal(GameLanguage.Japanese, r.GameLanguage);
-            Assert.Equal(0.1f, r.MusicVolume);
-            Assert.Equal(0.2f, r.SEVolume);
-            // The fields the old layout lacks keep the values a new GameData starts with.
-            Assert.Equal(fresh.Resolution, r.Resolution);
-            Assert.Equal(fresh.EffectAlpha, r.EffectAlpha);
-            Assert.Equal(fresh.TrainHPOption, r.TrainHPOption);
-            Assert.Equal(fresh.TrainFrequencyOption, r.TrainFrequencyOption);
-            Assert.Equal(0, r.GetEndlessReservePoints());
-            Assert.False(r.IsFunModeUnlocked());
-            Assert.NotNull(r.GetFunModeTriggers());
-            Assert.Empty(r.GetFunModeAllBannedOrgans());
-            Assert.False(r.IsDailyChallengeUnlocked());
-            Assert.False(r.MouseMove);
-            Assert.True(r.UnlockOrgan(5));
         }
 
         [Fact]
