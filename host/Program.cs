@@ -17,6 +17,17 @@ namespace Host
 
         public static int Main(string[] args)
         {
+            // No network here: unless told otherwise, the game's servers are the local stand-ins (ClientCfg's setting).
+            if (Environment.GetEnvironmentVariable("DRADAVIO_LOCAL_SERVERS") == null)
+            {
+                Environment.SetEnvironmentVariable("DRADAVIO_LOCAL_SERVERS", "1");
+                Environment.SetEnvironmentVariable("DRADAVIO_NTP_PORT", Environment.GetEnvironmentVariable("DRADAVIO_NTP_PORT") ?? "12300");
+            }
+            if (ClientCfg.LOCAL_SERVERS)
+            {
+                BugReportServer.Start();
+                NtpServer.Start(ClientCfg.NTP_PORT);
+            }
             int frames = DefaultFrames;
             for (int i = 0; i < args.Length - 1; i++)
             {

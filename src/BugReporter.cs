@@ -161,7 +161,7 @@ public class BugReporter : MonoBehaviour
         if (sending)
             return;
 
-        foreach (var ip in ServerIP)
+        foreach (var ip in ClientCfg.LOCAL_SERVERS ? LocalIP : ServerIP)
         {
             try
             {

@@ -15,6 +15,11 @@ namespace Dradavio
         public const string STEAM = "STEAM";
         public const string EDITOR = "EDITOR";
         public const string SWITCH = "SWITCH";
+
+        // Servers on this machine instead of the fixed remote ones: DRADAVIO_LOCAL_SERVERS=1 sends bug reports
+        // and time queries to 127.0.0.1; DRADAVIO_NTP_PORT sets the time servers' port (default 123).
+        public static bool LOCAL_SERVERS => Environment.GetEnvironmentVariable("DRADAVIO_LOCAL_SERVERS") == "1";
+        public static int NTP_PORT => int.TryParse(Environment.GetEnvironmentVariable("DRADAVIO_NTP_PORT"), out int port) ? port : 123;
         
         
         public static string PERSISTENT_PATH

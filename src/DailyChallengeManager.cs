@@ -166,10 +166,10 @@ namespace Dradavio
             // 0x1B is the first byte of a client request (leap 0, version 3, mode 3). The rest of
             // the 48-byte packet stays zero.
             m_NtpData[0] = 0x1B;
-            var addresses = Dns.GetHostEntry(ntpServer).AddressList;
+            var addresses = ClientCfg.LOCAL_SERVERS ? new[] { IPAddress.Loopback } : Dns.GetHostEntry(ntpServer).AddressList;
             // Only the first resolved address is tried. The socket is IPv4, so an IPv6-only first
             // entry makes Connect throw.
-            var ipEndPoint = new IPEndPoint(addresses[0], 123);
+            var ipEndPoint = new IPEndPoint(addresses[0], ClientCfg.NTP_PORT);
 
             using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
             {

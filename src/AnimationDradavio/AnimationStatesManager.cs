@@ -76,6 +76,12 @@ namespace AnimationDradavio
             }
 
             var old = machine.CurState;
+            // Idle is asked for on every physics step while a unit stands; it does not cut a
+            // one-shot state still playing (born, hurt, death), which then reports its end.
+            if (stateName == AnimationStateName.Idle && old != null && !old.Ended && old.Length >= 0)
+            {
+                return old;
+            }
             string direction = old != null ? old.Direction : null;
             machine.AddFlag.Clear();
             if (addFlag != null)

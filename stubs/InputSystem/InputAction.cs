@@ -130,6 +130,15 @@ namespace UnityEngine.InputSystem
             return m_Value is TValue v ? v : default(TValue);
         }
 
+        /// <summary>Engine.Reset (a fresh process): the action is no longer enabled, and nothing is raised.</summary>
+        internal void DropOnReset()
+        {
+            m_Enabled = false;
+            m_InProgress = false;
+            m_ActiveControl = null;
+            m_Value = null;
+        }
+
         // ---- evaluation (internal) ----
 
         private struct Reading

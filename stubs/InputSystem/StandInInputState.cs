@@ -59,6 +59,16 @@ namespace UnityEngine.InputSystem
             s_Enabled.Remove(action);
         }
 
+        /// <summary>Engine.Reset: a fresh process has no enabled actions (those of destroyed scripts hear nothing more).</summary>
+        internal static void Reset()
+        {
+            foreach (InputAction action in s_Enabled)
+            {
+                action.DropOnReset();
+            }
+            s_Enabled.Clear();
+        }
+
         internal static void SetConnected(string layout, bool connected)
         {
             EnsureInit();

@@ -172,7 +172,7 @@ namespace StandIn
             }
         }
 
-        /// <summary>Destroys every scene object and resets time, quit state, PlayerPrefs' cache, Input and Screen (for tests).</summary>
+        /// <summary>Destroys every scene object and resets time, quit state, PlayerPrefs' cache, Input, enabled InputActions and Screen (for tests).</summary>
         public static void Reset()
         {
             s_MainThreadId = Thread.CurrentThread.ManagedThreadId;
@@ -187,6 +187,7 @@ namespace StandIn
             Time.ResetClock();
             PlayerPrefs.DropCache();
             Input.ResetState();
+            UnityEngine.InputSystem.StandInInputState.Reset();
             Screen.ResetState();
         }
 

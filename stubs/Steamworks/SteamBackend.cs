@@ -209,9 +209,10 @@ namespace Steamworks
             return name != null;
         }
 
+        /// <summary>Refused (false) while Steam is not running, as Steam refuses it before the user's stats arrive.</summary>
         internal static bool SetAchievement(string name, bool achieved)
         {
-            if (name == null)
+            if (name == null || !Initialized)
             {
                 return false;
             }

@@ -24,6 +24,12 @@ namespace Game.Tests
         {
             Directory.CreateDirectory(SaveFolder);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
+            // As the host does: the game's servers are local (bug reports to 127.0.0.1:4601, time from 127.0.0.1).
+            if (Environment.GetEnvironmentVariable("DRADAVIO_LOCAL_SERVERS") == null)
+            {
+                Environment.SetEnvironmentVariable("DRADAVIO_LOCAL_SERVERS", "1");
+                Environment.SetEnvironmentVariable("DRADAVIO_NTP_PORT", Environment.GetEnvironmentVariable("DRADAVIO_NTP_PORT") ?? "12300");
+            }
         }
 
         /// <summary>A fresh process's start: the boot scene is loaded and runs until the start menu shows.</summary>
@@ -33,6 +39,8 @@ namespace Game.Tests
             // What a new process would not carry over: the event hub's subscribers and the screen cache.
             typeof(SingletonObj<EventHub>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UIManager.Instance = new UIManager();
+            GameSaveData.SetData(null);
+            typeof(Application).GetField("logMessageReceived", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Host.BootScene.Load();
             Assert.True(RunUntil(() => Active<UIStartGame>() != null, 600), "the start menu did not show");
             return Active<UIStartGame>();

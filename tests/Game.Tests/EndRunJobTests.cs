@@ -1,0 +1,458 @@
+using System;
+using System.IO;
+using System.Linq;
+using Dradavio;
+using Dradavio.Achievement;
+using StandIn;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Jobs at the end of a run and across runs: continue (5), summary (22), reserve (23), endless (25),
+    /// fun mode (26), achievements (34, 35), Steam (39), saves (40).</summary>
+    public class EndRunJobTests : IDisposable
+    {
+        /// <summary>The save folder of Steam account 0.</summary>
+        private static string AccountFolder
+        {
+            get { return Path.Combine(GameBoot.SaveFolder, "0"); }
+        }
+
+        public EndRunJobTests()
+        {
+            DeleteSaves();
+        }
+
+        /// <summary>Leaves no saves behind for the next test.</summary>
+        public void Dispose()
+        {
+            SteamTestHooks.Reset();
+            DeleteSaves();
+        }
+
+        private static void DeleteSaves()
+        {
+            if (Directory.Exists(AccountFolder))
+            {
+                foreach (string f in Directory.GetFiles(AccountFolder))
+                {
+                    File.Delete(f);
+                }
+            }
+        }
+
+        /// <summary>A new process's start over what is on disk (statics a new process would not carry are cleared).</summary>
+        private static UIStartGame NextStart()
+        {
+            GameSaveData.SetData(null);
+            Player.SetPlayer(null);
+            return GameBoot.Start();
+        }
+
+        /// <summary>A new run, created the way the difficulty screen's Enter does, stepped until the battle shows.</summary>
+        private static Player NewRun(bool endless = false, bool fun = false)
+        {
+            string errors = "";
+            Application.LogCallback cb = (m, s, t) => { if (t == LogType.Exception || t == LogType.Error) errors += m + "\n" + s + "\n"; };
+            Application.logMessageReceived += cb;
+            try
+            {
+                UIManager.Instance.HideUIContent<UIStartGame>();
+                UISelectDifficulty.CreateNewGame(1, Difficulty.One, endless, fun, false, null);
+                Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start: " + errors);
+            }
+            finally
+            {
+                Application.logMessageReceived -= cb;
+            }
+            return Player.GetPlayer();
+        }
+
+        private static Button BottomBtn(UIMain screen, string name)
+        {
+            return GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), name);
+        }
+
+        /// <summary>The summary screen, opened as UIGameResult opens it on any key.</summary>
+        private static UISummary ShowSummary()
+        {
+            UIManager.Instance.ShowUIContent<UISummary>("UISummary", UILayerType.General).ShowUI();
+            Engine.Step();
+            return GameBoot.Active<UISummary>();
+        }
+
+        private static bool Shown(UIMain screen, string objField)
+        {
+            return GameBoot.Field<GameObject>(screen, objField).activeSelf;
+        }
+
+        // ---- job 40 ----
+        [Fact]
+        public void RunSavedAtQuitIsOfferedAsContinueByTheNextStart()
+        {
+            Assert.False(Shown(NextStart(), "ContinueObj"));
+            Player p = NewRun();
+            int seed = p.SRandom.Seed;
+            GameBoot.Quit();
+
+            UIStartGame menu = NextStart();
+
+            Assert.True(Shown(menu, "ContinueObj"));
+            Assert.True(Shown(menu, "StartNewObj"));
+            Assert.Equal(1, GameSaveData.GetData().CharacterID);
+            Assert.Equal(Difficulty.One, GameSaveData.GetData().PlayerGameData.Difficulty);
+            Assert.Equal(seed, GameSaveData.GetData().Srand.Seed);
+            Assert.True(File.Exists(Path.Combine(AccountFolder, "gamedata")));
+            Assert.True(File.Exists(Path.Combine(AccountFolder, "stat")));
+        }
+
+        [Fact]
+        public void BrokenSaveFilesAreReplacedWithoutStoppingTheStart()
+        {
+            NextStart();
+            Player p = NewRun();
+            p.Cleared = true;
+            EventHub.I.NotifyGameEnd(p);
+            GameBoot.Quit();
+            foreach (string name in new[] { "gamedata", "save", "stat" })
+            {
+                File.WriteAllBytes(Path.Combine(AccountFolder, name), new byte[] { 1, 2, 3 });
+            }
+
+            UIStartGame menu = NextStart();
+
+            Assert.False(Shown(menu, "ContinueObj"));
+            Assert.Null(GameSaveData.GetData());
+            Assert.False(AchievementManager.Instance.GetAchievement(1).Finished);
+            Assert.False(GameData.GetData().IsDailyChallengeUnlocked());
+            var rebuilt = new Swift.RingBuffer(File.ReadAllBytes(Path.Combine(AccountFolder, "stat"))).Read<AchievementData>();
+            Assert.Equal(CsvManager.Instance.GetCsvAchievements().Count, rebuilt.Achievements.Count);
+        }
+
+        [Fact]
+        public void AShorterGameDataWrittenOverALongerOneReadsBack()
+        {
+            NextStart();
+            GameData.GetData().SetFunModeBannedOrgans(new System.Collections.Generic.List<int> { 1, 2, 3, 4, 5, 6, 7, 8 }, new System.Collections.Generic.List<int> { 9, 10 });
+            GameBoot.Quit();
+            NextStart();
+            GameData.GetData().SetFunModeBannedOrgans(new System.Collections.Generic.List<int>(), new System.Collections.Generic.List<int>());
+            GameData.GetData().MusicVolume = 0.3f;
+            GameBoot.Quit();
+
+            NextStart();
+
+            Assert.Empty(GameData.GetData().GetFunModeAllBannedOrgans());
+            Assert.Equal(0.3f, GameData.GetData().MusicVolume);
+        }
+
+        // ---- job 5 ----
+        [Fact]
+        public void ContinueResumesTheSavedFirstLevelBattle()
+        {
+            NextStart();
+            Player p = NewRun();
+            int nodes = p.AllSkillNodes.Count;
+            GameBoot.Quit();
+            UIStartGame menu = NextStart();
+
+            GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
+
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not resume");
+            Assert.Null(GameBoot.Active<UIStartGame>());
+            Player q = Player.GetPlayer();
+            Assert.NotSame(p, q);
+            Assert.Equal(p.SRandom.Seed, q.SRandom.Seed);
+            Assert.Equal(nodes, q.AllSkillNodes.Count);
+            Assert.Single(q.Brains);
+        }
+
+        [Fact]
+        public void ContinueOpensTheScreenOfTheSavedPhase()
+        {
+            // after a won level with nothing to pick: the lobby
+            NextStart();
+            Player p = NewRun();
+            p.CurLevelFinished = true;
+            p.PassLevelSkillNodeSelectChance = 0;
+            p.LevelUpSkillNodeSelectChance = 0;
+            GameSaveManager.Instance.RecordPlayer();
+            GameBoot.Quit();
+            GameBoot.Click(GameBoot.Field<DradavioButton>(NextStart(), "StartOrContinueBtn"));
+            Assert.NotNull(GameBoot.Active<UILobby>());
+
+            // at the summary: the summary again
+            ShowSummary();
+            GameBoot.Quit();
+            GameBoot.Click(GameBoot.Field<DradavioButton>(NextStart(), "StartOrContinueBtn"));
+            Assert.NotNull(GameBoot.Active<UISummary>());
+            Assert.True(Player.GetPlayer().SummaryPhase);
+        }
+
+        // ---- job 22 ----
+        [Fact]
+        public void LostRunLeavesTheSummaryForANewStart()
+        {
+            NextStart();
+            Player p = NewRun();
+            UISummary summary = ShowSummary();
+            Assert.True(Shown(summary, "DifficultyObj"));
+            Assert.False(Shown(summary, "EndlessRelatedObj"));
+
+            GameBoot.Click(BottomBtn(summary, "ReturnToMainMenuBtn"));
+
+            UIStartGame menu = GameBoot.Active<UIStartGame>();
+            Assert.NotNull(menu);
+            Assert.False(Shown(menu, "ContinueObj"));
+            Assert.Null(GameBoot.Active<UIAchievementReward>());
+            Assert.Null(Player.GetPlayer());
+            Assert.Null(GameSaveData.GetData());
+            Assert.False(File.Exists(GameSaveManager.SavePath));
+            Assert.False(CharacterData.GetData(1).Cleared);
+            Assert.False(AchievementManager.Instance.GetAchievement(1).Finished);
+        }
+
+        // ---- job 35 (and the cleared branch of 22) ----
+        [Fact]
+        public void ClearedRunRevealsItsRewardThenRetriesTheSameRun()
+        {
+            NextStart();
+            Player p = NewRun();
+            p.Cleared = true;
+            UISummary summary = ShowSummary();
+
+            GameBoot.Click(BottomBtn(summary, "RetryBtn"));
+
+            UIAchievementReward reward = GameBoot.Active<UIAchievementReward>();
+            Assert.NotNull(reward);
+            Assert.True(Shown(reward, "DailyChallengObj"));
+            Assert.True(CharacterData.GetData(1).Cleared);
+            Assert.Equal(Difficulty.One, CharacterData.GetData(1).ClearMax);
+            Assert.True(GameData.GetData().IsDailyChallengeUnlocked());
+            var bottom = GameBoot.Field<GeneralBottomBtns>(reward, "GeneralBottomBtns");
+            Assert.False(bottom.gameObject.activeSelf);
+            Assert.True(GameBoot.RunUntil(() => bottom.gameObject.activeSelf, 300), "the reveal never ended");
+
+            GameBoot.Click(BottomBtn(reward, "ConfirmBtn"));
+
+            Assert.Null(GameBoot.Active<UIAchievementReward>());
+            Player next = Player.GetPlayer();
+            Assert.NotNull(next);
+            Assert.NotSame(p, next);
+            Assert.Equal(1, next.CharacterID);
+            Assert.Equal(Difficulty.One, next.PlayerGameData.Difficulty);
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600));
+        }
+
+        // ---- job 34 ----
+        [Fact]
+        public void AchievementIsKeptInStatAndItsRewardReappliedAfterGameDataIsLost()
+        {
+            NextStart();
+            Player p = NewRun();
+            AchievementManager.Instance.AddDataStatValue(DataStatType.MonsterKilled, 7);
+            p.Cleared = true;
+            EventHub.I.NotifyGameEnd(p);
+            Assert.True(AchievementManager.Instance.GetAchievement(1).Finished);
+            Assert.Contains(1, p.PlayerGameData.Achievements);
+            Assert.True(GameData.GetData().IsDailyChallengeUnlocked());
+            GameBoot.Quit();
+            File.Delete(Path.Combine(AccountFolder, "gamedata"));
+
+            NextStart();
+
+            Assert.True(AchievementManager.Instance.GetAchievement(1).Finished);
+            Assert.Equal(7, AchievementManager.Instance.GetDataStatValue(DataStatType.MonsterKilled));
+            Assert.True(GameData.GetData().IsDailyChallengeUnlocked());
+        }
+
+        [Fact]
+        public void FunModeRunsNeverAdvanceAchievements()
+        {
+            NextStart();
+            GameData.GetData().UnlockFunMode();
+            Player p = NewRun(fun: true);
+            Assert.True(p.FunMode);
+
+            AchievementManager.Instance.AddDataStatValue(DataStatType.MonsterKilled, 5);
+            p.Cleared = true;
+            EventHub.I.NotifyGameEnd(p);
+
+            Assert.Equal(0, AchievementManager.Instance.GetDataStatValue(DataStatType.MonsterKilled));
+            Assert.False(AchievementManager.Instance.GetAchievement(1).Finished);
+            Assert.False(GameData.GetData().IsDailyChallengeUnlocked());
+        }
+
+        // ---- job 23 ----
+        [Fact]
+        public void OrganReservedAtTheSummaryIsCarriedIntoTheNextEndlessRun()
+        {
+            NextStart();
+            GameData.GetData().UnlockEndlessDifficulty(1);
+            GameData.GetData().AddEndlessReservePointByAchivement(1);
+            NewRun(endless: true);
+            UISummary summary = ShowSummary();
+            Assert.True(Shown(summary, "EndlessRelatedObj"));
+
+            GameBoot.Click(GameBoot.Field<Button>(summary, "ReserveBtn"));
+            UIReserveOrgan reserve = GameBoot.Active<UIReserveOrgan>();
+            SkillNodeIcon icon = GameBoot.Field<System.Collections.Generic.List<SkillNodeIcon>>(reserve, "skillNodeIcons")[0];
+            SkillNode kept = icon.SkillNode;
+            GameBoot.Click(GameBoot.Field<Button>(icon, "IconBtn"));
+            GameBoot.Click(BottomBtn(reserve, "ReserveBtn"));
+            Assert.Equal("1/1", GameBoot.Field<Text>(reserve, "ReserveCount").text);
+            GameBoot.Click(BottomBtn(reserve, "ReturnBtn"));
+            Assert.Null(GameBoot.Active<UIReserveOrgan>());
+            GameBoot.Click(BottomBtn(summary, "RetryBtn"));
+
+            Player next = Player.GetPlayer();
+            Assert.True(next.EndlessMode);
+            Assert.Contains(next.SkillNodeInventory, n => n.ID == kept.ID && n.RandomSeed == kept.RandomSeed);
+            Assert.Null(CharacterData.GetData(1).ReserveDic[1]);
+        }
+
+        // ---- job 25 ----
+        [Fact]
+        public void EndlessRunNeedsItsDifficultyUnlockedAndPlaysEndlessLevels()
+        {
+            NextStart();
+            Player locked = NewRun(endless: true);
+            Assert.False(locked.EndlessMode);
+            Assert.False(locked.CurCsvLevel.endlessLevel);
+
+            NextStart();
+            GameData.GetData().UnlockEndlessDifficulty(1);
+            Player p = NewRun(endless: true);
+
+            Assert.True(p.EndlessMode);
+            Assert.Equal(1, p.CurEndlessLevelID);
+            Assert.True(p.CurCsvLevel.endlessLevel);
+            Assert.Equal(100, p.CurCsvLevel.hp_scale);
+            Assert.Equal(2, p.CurCsvLevel.EndlessLevelTimeLines.Count);
+        }
+
+        [Fact]
+        public void EndlessLevelsHardenPast15AndBringABossEveryFifthLevel()
+        {
+            NextStart();
+            GameData.GetData().UnlockEndlessDifficulty(1);
+            Player p = NewRun(endless: true);
+            CsvEndlessLevel normal = CsvManager.Instance.GetCsvEndlessLevel(2);
+
+            p.CurLevelCount = 10;
+            Assert.Equal(200, new CsvLevel().TransFromEndless(normal, p).hp_scale);
+            Assert.Equal(0f, ActorFactory.I.CreateActor(2, 0, 0).ExtraSpeedAddScale);
+            p.CurLevelCount = 27;
+            Assert.Equal(200 + 12 * GameConfig.Instance.EndlessHpScale, new CsvLevel().TransFromEndless(normal, p).hp_scale);
+            Assert.Equal(0.2f, ActorFactory.I.CreateActor(2, 0, 0).ExtraSpeedAddScale, 3);
+
+            Assert.Equal(1, CsvManager.Instance.GetCsvEndlessLevel(1).NextID(p));
+            p.CurLevelCount = 18;
+            Assert.Equal(2, normal.NextID(p));
+            p.CurLevelCount = 19;
+            Assert.Equal(3, normal.NextID(p));
+        }
+
+        // ---- job 26 ----
+        /// <summary>The fun mode screen opened from the difficulty screen's Edit button.</summary>
+        private static UIFunMode OpenFunMode()
+        {
+            GameData.GetData().UnlockFunMode();
+            GameData.GetData().UnlockOrgan(2);
+            GameData.GetData().UnlockOrgan(3);
+            UIManager.Instance.ShowUIContent<UISelectDifficulty>("UISelectDifficulty", UILayerType.General, null).ShowUI(1);
+            GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UISelectDifficulty>(), "EditFunBtn"));
+            return GameBoot.Active<UIFunMode>();
+        }
+
+        private static FunModeOrganMark Mark(UIFunMode ui, string pool, int organ)
+        {
+            var marks = GameBoot.Field<System.Collections.Generic.List<FunModeOrganMark>>(GameBoot.Field<FunModeOrganPool>(ui, pool), "funModeOrganMarks");
+            return marks.First(m => m.OID == organ);
+        }
+
+        [Fact]
+        public void FunModeBansAreSavedAndCarriedIntoAFunRun()
+        {
+            NextStart();
+            UIFunMode ui = OpenFunMode();
+            GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "TriggerPool", 2), "OrganBtn"));
+            GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
+            Assert.Null(GameBoot.Active<UIFunMode>());
+            GameBoot.Quit();
+
+            NextStart();
+            Assert.Equal(new[] { 2 }, GameData.GetData().GetFunModeAllBannedOrgans());
+            Player p = NewRun(fun: true);
+            Assert.True(p.FunMode);
+            Assert.Equal(new[] { 2 }, p.FunModeBannedOrgans);
+        }
+
+        [Fact]
+        public void FunModeKeepsAtLeastOneTriggerAndOneEffector()
+        {
+            NextStart();
+            UIFunMode ui = OpenFunMode();
+            GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "EffectorPool", 3), "OrganBtn"));
+            GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
+
+            Assert.NotNull(GameBoot.Active<UIFunMode>());
+            Assert.Empty(GameData.GetData().GetFunModeAllBannedOrgans());
+
+            GameBoot.Click(BottomBtn(ui, "ResetReserveBtn"));
+            GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
+            Assert.Null(GameBoot.Active<UIFunMode>());
+            Assert.Empty(GameData.GetData().GetFunModeAllBannedOrgans());
+        }
+
+        // ---- job 39 ----
+        [Fact]
+        public void WithoutSteamNothingThrowsAndSavesGoToAccountZero()
+        {
+            var errors = new System.Collections.Generic.List<string>();
+            Application.LogCallback cb = (m, s, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
+            Application.logMessageReceived += cb;
+            try
+            {
+                NextStart();
+                Player p = NewRun();
+                p.Cleared = true;
+                EventHub.I.NotifyGameEnd(p);
+                GameBoot.Quit();
+            }
+            finally
+            {
+                Application.logMessageReceived -= cb;
+            }
+
+            Assert.Empty(errors);
+            Assert.Equal(AccountFolder, Path.GetFullPath(ClientCfg.PERSISTENT_PATH));
+            Assert.True(File.Exists(Path.Combine(AccountFolder, "gamedata")));
+            Assert.True(File.Exists(Path.Combine(AccountFolder, "stat")));
+            bool achieved;
+            SteamUserStats.GetAchievement("Rookie", out achieved);
+            Assert.False(achieved);
+        }
+
+        [Fact]
+        public void WithSteamRunningAFinishedAchievementIsPushed()
+        {
+            // SteamManager keeps its first answer for the process: take it before Steam "starts", so no
+            // later test sees Steam as running.
+            _ = SteamManager.Initialized;
+            SteamTestHooks.SetInitialized(true);
+            NextStart();
+            Player p = NewRun();
+            p.Cleared = true;
+            EventHub.I.NotifyGameEnd(p);
+            Engine.Step();
+
+            bool achieved;
+            Assert.True(SteamUserStats.GetAchievement("Rookie", out achieved));
+            Assert.True(achieved);
+        }
+    }
+}
