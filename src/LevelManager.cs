@@ -379,13 +379,11 @@ namespace Dradavio{
             foreach(var l in LevelTriggers){
                 if(l is LevelTrigger t){
                     if(!AssetManager.LoadEnemyFormationSync(t.Formation).BossFormation) continue;
-                    // Next is in milliseconds but Elapsed is in seconds, as they are compared
-                    // here.
-                    if(!(t.Next>Elapsed &&    t.Next <CurLevel.duration)) continue;
+                    if(!(t.Next>Elapsed*1000 &&    t.Next <CurLevel.duration)) continue;
                     
                 }else if(l is EndlessLevelTrigger et){
                     if(et.TimeLine.MonsterType!=MonsterType.Boss && et.TimeLine.MonsterType!=MonsterType.EpicBoss ) continue;
-                    if(!(et.Next>Elapsed &&    et.Next <CurLevel.duration)) continue;
+                    if(!(et.Next>Elapsed*1000 &&    et.Next <CurLevel.duration)) continue;
                 }else if(l is EndlessRandomElite){
                     continue;
                 }else{

@@ -571,14 +571,14 @@ namespace Dradavio
             {
                 // Attaching under an already-connected parent propagates the connection down the
                 // whole subtree.
-                this.ForeachNodeFromParent(n => n.IsConnectWithBrain = true);
+                this.ForeachNodeFromParent(n => n.IsConnectWithBrain = true, true);
             }
 
         }
 
         public virtual void DetachFromParentNode(SkillNode parent)
         {
-            this.ForeachNodeFromParent(n => n.IsConnectWithBrain = false);
+            this.ForeachNodeFromParent(n => n.IsConnectWithBrain = false, true);
 
         }
 

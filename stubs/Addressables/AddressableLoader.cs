@@ -33,6 +33,7 @@
 //                                              across loaded assemblies); the first one becomes the node's
 //                                              component when the node has none
 //   "children":   { "Rotation": { NODE SPEC } } child GameObjects (made when missing), each with its node spec
+//   "layer":      "ActorPlayer"                this node's GameObject layer, by name (LayerMask's table)
 //   "arrays":     { "Units": 3 }               length of an array/list field of the node's component
 //                                              (UnityEngine.Object elements: blank children "Units0".."Units2")
 //   "fields":     { "Speed": 2.5,              plain values: numbers, strings, booleans, enum names,
@@ -827,6 +828,10 @@ namespace UnityEngine.AddressableAssets
         private static void ApplyNode(GameObject go, object main, JsonElement spec)
         {
             JsonElement value;
+            if (spec.TryGetProperty("layer", out value) && value.ValueKind == JsonValueKind.String)
+            {
+                go.layer = LayerMask.NameToLayer(value.GetString());
+            }
             if (spec.TryGetProperty("components", out value) && value.ValueKind == JsonValueKind.Array)
             {
                 foreach (JsonElement e in value.EnumerateArray())

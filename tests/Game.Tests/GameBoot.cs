@@ -36,8 +36,18 @@ namespace Game.Tests
         public static UIStartGame Start()
         {
             Engine.Reset();
-            // What a new process would not carry over: the event hub's subscribers and the screen cache.
+            // What a new process would not carry over: the event hub's subscribers, the game's other singletons
+            // (a second AnimationStateEventHub.Init would double every animation event), the screen cache.
             typeof(SingletonObj<EventHub>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            foreach (Type t in typeof(GameDriver).Assembly.GetTypes())
+            {
+                Type b = t.BaseType;
+                if (b != null && b.IsGenericType && !b.ContainsGenericParameters && b.GetGenericTypeDefinition() == typeof(SingletonObj<>))
+                {
+                    b.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                }
+            }
+            typeof(AnimationDradavio.AnimationStatesManager).GetField("_ins", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UIManager.Instance = new UIManager();
             GameSaveData.SetData(null);
             typeof(Application).GetField("logMessageReceived", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

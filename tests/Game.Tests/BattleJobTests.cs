@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Dradavio;
+using StandIn;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Battle jobs: entering a map, the timed level loop, the combat HUD, player control, the end of
+    /// a battle, the result screen, actors and damage, loot. Data: Difficulty One = level 1 (60 s);
+    /// Two = level 3 (1 s, waves of actor 2, next level 2: 2 s, last); Three = level 4 (boss level).
+    /// </summary>
+    public class BattleJobTests
+    {
+        /// <summary>Boots to the start menu; tutorials already seen unless asked otherwise.</summary>
+        private static List<string> Boot(bool tutorialsSeen = true)
+        {
+            GameBoot.Start();
+            PlayerPrefs.SetInt("tutorial1", tutorialsSeen ? 1 : 0);
+            PlayerPrefs.SetInt("tutorial" + TutorialKey.DropedCells, tutorialsSeen ? 1 : 0);
+            var errors = new List<string>();
+            Application.logMessageReceived += (msg, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception)
+                {
+                    errors.Add(msg + "\n" + stack);
+                }
+            };
+            return errors;
+        }
+
+        private static void NoErrors(List<string> errors)
+        {
+            Assert.True(errors.Count == 0, string.Join("\n", errors.Take(3)));
+        }
+
+        /// <summary>A new run as the difficulty screen creates it, stepped until the battle runs.</summary>
+        private static Player StartRun(Difficulty difficulty)
+        {
+            UISelectDifficulty.CreateNewGame(1, difficulty, false, false, false, null);
+            Assert.True(GameBoot.RunUntil(() => InBattle && ObjOf(Player.GetPlayer()) != null, 300), "the battle did not start");
+            return Player.GetPlayer();
+        }
+
+        private static bool InBattle => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze;
+
+        /// <summary>The actor's object once born on the current map.</summary>
+        private static ActorObj ObjOf(Actor actor)
+        {
+            MapScene scene = MapSceneManager.CurMapScene;
+            return scene != null && scene.ActorDic.TryGetValue(actor, out ActorObj ao) ? ao : null;
+        }
+
+        private static List<Actor> Enemies()
+        {
+            return MapSceneManager.CurMapScene.ActorDic.Keys.Where(a => a.Csv.team == 2).ToList();
+        }
+
+        // Job 8: CreateNewGame -> EnterMapScene -> map built from MapData bytes -> level picked ->
+        // transition -> battle start.
+        [Fact]
+        public void EnteringAMapBuildsTheSceneAndStartsTheLevelAfterTheTransition()
+        {
+            List<string> errors = Boot();
+            var started = new List<MapRoomData>();
+            EventHub.I.OnBattleStart += started.Add;
+            UISelectDifficulty.CreateNewGame(1, Difficulty.One, false, false, false, null);
+
+            MapScene scene = MapSceneManager.CurMapScene;
+            Assert.Equal("map1", scene.ID);
+            Assert.Equal(60, scene.MapData.Width);
+            Assert.NotNull(scene.BattleActorTrans);
+            Assert.Equal(1, Player.GetPlayer().CurLevelID);
+            Assert.Empty(started); // waits for the level transition
+
+            Assert.True(GameBoot.RunUntil(() => started.Count > 0, 120), "no battle start");
+            Assert.Same(scene.MapRoomData, started.Single());
+            Assert.Same(scene.MapRoomData, LevelManager.I.MapRoomData);
+            Assert.True(GameBoot.RunUntil(() => ObjOf(Player.GetPlayer()) != null, 60), "the player was not born on the map");
+            Assert.Equal(new Vector2(30, 18), Player.GetPlayer().Pos.ToV2()); // map centre
+            NoErrors(errors);
+        }
+
+        // Job 9: the level's timeline spawns its formation every interval, and the level ends won
+        // when its duration has passed.
+        [Fact]
+        public void TimedLevelSpawnsItsWavesAndEndsWonAtItsDuration()
+        {
+            List<string> errors = Boot();
+            var ended = new List<bool>();
+            EventHub.I.OnBattleEndWithLevel += ended.Add;
+            StartRun(Difficulty.Two);
+            Assert.Equal(3, Player.GetPlayer().CurLevelID);
+
+            // Level 3: wave1 (one actor 2) at 0 and 500 ms, duration 1000 ms. The first wave came
+            // with the battle start.
+            var spawned = new List<int>();
+            EventHub.I.OnAddActor += a => spawned.Add(a.TID);
+            Assert.True(GameBoot.RunUntil(() => LevelManager.I.Elapsed >= 0.55f, 60));
+            Assert.Equal(new[] { 2 }, spawned);
+            Assert.True(GameBoot.RunUntil(() => Enemies().Count == 2, 60), "the waves' actors are not on the map");
+            Assert.Empty(ended);
+
+            Assert.True(GameBoot.RunUntil(() => ended.Count > 0, 60), "the level did not end");
+            Assert.Equal(new[] { true }, ended);
+            Assert.InRange(LevelManager.I.Elapsed, 1f, 1.05f);
+            Assert.True(LevelManager.I.CurrentLevelFinished);
+            NoErrors(errors);
+        }
+
+        // Job 10: the HUD is shown on battle start; the first battle's tutorial sits on top and
+        // freezes time until it is closed.
+        [Fact]
+        public void CombatHudShowsOnBattleStartAndCountsDownOnceTheTutorialCloses()
+        {
+            List<string> errors = Boot(tutorialsSeen: false);
+            UISelectDifficulty.CreateNewGame(1, Difficulty.One, false, false, false, null);
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 120), "no HUD");
+            Assert.NotNull(GameBoot.Active<UITutorial>());
+            Assert.True(GameDriver.I.TimeFreeze);
+
+            InputDriver.Press("<Keyboard>/escape");
+            Engine.Step();
+            InputDriver.Release("<Keyboard>/escape");
+            Assert.Null(GameBoot.Active<UITutorial>());
+            GameBoot.RunUntil(() => false, 60);
+            Assert.False(GameDriver.I.TimeFreeze);
+            Assert.InRange(LevelManager.I.Elapsed, 0.9f, 1.1f);
+            var timeText = GameBoot.Field<UnityEngine.UI.Text>(GameBoot.Active<UICombatStage>(), "TimeText");
+            Assert.Equal("00:59", timeText.text);
+            NoErrors(errors);
+        }
+
+        // Job 11: keyboard movement reaches the player actor through OpManager and PlayerController.
+        [Fact]
+        public void HoldingAMoveKeyMovesThePlayerAndReleasingItStops()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.One);
+            float x0 = p.Pos.x;
+            float y0 = p.Pos.y;
+
+            InputDriver.Press("<Keyboard>/d");
+            GameBoot.RunUntil(() => false, 30);
+            float moved = p.Pos.x - x0;
+            Assert.True(moved > 0.5f, $"moved {moved}");
+            Assert.Equal(y0, p.Pos.y, 2);
+
+            InputDriver.Release("<Keyboard>/d");
+            GameBoot.RunUntil(() => false, 5);
+            float stoppedAt = p.Pos.x;
+            GameBoot.RunUntil(() => false, 20);
+            Assert.Equal(stoppedAt, p.Pos.x, 2);
+            NoErrors(errors);
+        }
+
+        // Job 12: a won level with a next level: HP refilled, a pass-level pick granted, the map
+        // cleared and the wait-for-next-level step reached after the transition.
+        [Fact]
+        public void WinningALevelWithANextLevelClearsTheMapAndWaitsForTheNextLevel()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.Two);
+            p.HP = 1;
+            int picks = p.PassLevelSkillNodeSelectChance;
+            bool waiting = false;
+            EventHub.I.OnWaitForNextLevel += () => waiting = true;
+
+            Assert.True(GameBoot.RunUntil(() => waiting, 240), "no wait-for-next-level");
+            Assert.Equal(p.MaxHP, p.HP);
+            Assert.Equal(picks + 1, p.PassLevelSkillNodeSelectChance);
+            Assert.Equal(1, p.CurFinishedLevelCount);
+            Assert.Null(MapSceneManager.CurMapScene);
+            Assert.False(p.Cleared);
+            NoErrors(errors);
+        }
+
+        // Job 13: the last level won -> run cleared -> result screen (win); a key after the hint
+        // opens the summary.
+        [Fact]
+        public void WinningTheLastLevelShowsTheWinResult()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.Two);
+            bool waiting = false;
+            EventHub.I.OnWaitForNextLevel += () => waiting = true;
+            Assert.True(GameBoot.RunUntil(() => waiting, 240));
+
+            // What the lobby's NextLevel does.
+            MapSceneManager.Instance.EnterMapScene((int)Difficulty.Two, true);
+            Assert.Equal(2, p.CurLevelID);
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UIGameResult>() != null, 300), "no result screen");
+            UIGameResult result = GameBoot.Active<UIGameResult>();
+            Assert.True(p.Cleared);
+            Assert.True(GameBoot.Field<GameObject>(result, "WinObj").activeSelf);
+            Assert.False(GameBoot.Field<GameObject>(result, "LoseObj").activeSelf);
+
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Field<GameObject>(result, "HintObj").activeSelf, 240), "no hint");
+            InputDriver.Press("<Keyboard>/enter");
+            Engine.Step();
+            InputDriver.Release("<Keyboard>/enter");
+            Assert.NotNull(GameBoot.Active<UISummary>());
+            NoErrors(errors);
+        }
+
+        // The loss screen is raised by the player's death clip, whose animation event calls
+        // EvokeFailUI on the actor's broadcaster (the stand-in animator plays no clip events, so the
+        // test calls it as Unity would); the hint follows once the map is cleared.
+        [Fact]
+        public void ThePlayersDeathLosesTheBattleAndShowsTheLoseResult()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.One);
+            var clip = ObjOf(p).GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>();
+            var ended = new List<bool>();
+            EventHub.I.OnBattleEndWithLevel += ended.Add;
+
+            DamageCalc.Excute(null, p, p.HP + p.Shell + p.TempShell + 1000);
+            Assert.Equal(ActorState.Dead, p.State);
+            Assert.Equal(new[] { false }, ended);
+            clip.EvokeFailUI();
+            UIGameResult result = GameBoot.Active<UIGameResult>();
+            Assert.True(GameBoot.Field<GameObject>(result, "LoseObj").activeSelf);
+            Assert.False(GameBoot.Field<GameObject>(result, "WinObj").activeSelf);
+            Assert.False(GameBoot.Field<GameObject>(result, "HintObj").activeSelf);
+
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Field<GameObject>(result, "HintObj").activeSelf, 300), "no hint");
+            Assert.Null(MapSceneManager.CurMapScene);
+            Assert.False(p.Cleared);
+            NoErrors(errors);
+        }
+
+        // Job 28: an actor made by ActorFactory joins the map; damage lowers its HP; its death raises
+        // the death events and gives the player its experience.
+        [Fact]
+        public void DamageLowersAnEnemysHpAndItsDeathIsAnnounced()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.One);
+            Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 5, p.Pos.y);
+            Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60), "the enemy was not born");
+            Assert.Equal(20, enemy.HP);
+
+            DamageCalc.Excute(p, enemy, 5);
+            Assert.InRange(enemy.HP, 1, 19);
+
+            var died = new List<(Actor, Actor)>();
+            EventHub.I.OnActorDied += (a, by, node) => died.Add((a, by));
+            int exp = p.Exp;
+            DamageCalc.Excute(p, enemy, 1000);
+            Assert.Equal(0, enemy.HP);
+            Assert.Equal(ActorState.Dead, enemy.State);
+            Assert.Equal(new[] { (enemy, (Actor)p) }, died);
+            Assert.Equal(exp + 10, p.Exp);
+            NoErrors(errors);
+        }
+
+        // Job 36: a killed enemy drops a cell chest that the player picks up for cells.
+        [Fact]
+        public void AKilledEnemyDropsACellChestThePlayerPicksUp()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.One);
+            Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 1, p.Pos.y);
+            Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60));
+            var created = new List<Actor>();
+            EventHub.I.OnAddActor += created.Add;
+            int cells = p.Cell;
+
+            DamageCalc.Excute(p, enemy, 1000);
+            Actor chest = created.Single(a => a.TID == 1040);
+            Assert.Contains(chest.MapFuncs, f => f is CellRewward);
+            Assert.Equal(1, p.RemainedCell);
+
+            // The chest is pulled to the player; then the physics contact does the pickup (the
+            // stand-in has no physics world, so the test delivers the contact as Unity would).
+            Assert.True(GameBoot.RunUntil(() => ObjOf(chest) != null && Vector2.Distance(ObjOf(chest).transform.position, ObjOf(p).transform.position) <= 0.5f, 120), "the chest was not pulled to the player");
+            ObjOf(chest).OnTriggerEnter2D(ObjOf(p).GetActorCollider);
+            Engine.Step();
+            Assert.Equal(cells + 1, p.Cell);
+            Assert.Equal(0, p.RemainedCell);
+            NoErrors(errors);
+        }
+
+        // LevelManager.OnActorDied: a boss-finish level ends won when its last boss dies and no boss
+        // wave is still due (the boss wave's next time has passed its end).
+        [Fact]
+        public void BossFinishLevelEndsWhenTheLastBossDiesAndNoBossWaveIsDue()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.Three);
+            Assert.Equal(4, p.CurLevelID);
+            var ended = new List<bool>();
+            EventHub.I.OnBattleEndWithLevel += ended.Add;
+            Actor boss = null;
+            Assert.True(GameBoot.RunUntil(() => (boss = MapSceneManager.CurMapScene.ActorDic.Keys.FirstOrDefault(a => a.TID == 3)) != null, 60), "no boss");
+
+            // boss1 runs 100..600 ms every 1000 ms: it fired once, its next time (1100 ms) is past its end.
+            Assert.True(GameBoot.RunUntil(() => LevelManager.I.Elapsed > 2f, 180));
+            DamageCalc.Excute(p, boss, 100000);
+            Assert.Equal(new[] { true }, ended);
+            NoErrors(errors);
+        }
+
+        // BattleManager.OnExcuteDamageResult: the player's shell takes damage before HP; a hit the
+        // shell covers leaves HP alone.
+        [Fact]
+        public void ThePlayersShellAbsorbsDamageBeforeHp()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.One);
+            Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 5, p.Pos.y);
+            var dealt = new List<int>();
+            EventHub.I.OnBeforeExecuteDamageResult += r => dealt.Add(r.Damage);
+            int hp = p.HP;
+
+            p.Shell = 1000;
+            DamageCalc.Excute(enemy, p, 10);
+            Assert.True(dealt[0] > 0);
+            Assert.Equal(hp, p.HP);
+            Assert.Equal(1000 - dealt[0], p.Shell);
+
+            p.Shell = 2;
+            DamageCalc.Excute(enemy, p, 10);
+            Assert.Equal(0, p.Shell);
+            Assert.Equal(hp - (dealt[1] - 2), p.HP);
+            NoErrors(errors);
+        }
+
+        // BattleManager.RemoveEnemiesFarAway: normal enemies beyond GameConfig.RemoveDistance (40)
+        // are removed; bosses and near ones stay.
+        [Fact]
+        public void OnlyNormalEnemiesFarFromThePlayerAreCulled()
+        {
+            List<string> errors = Boot();
+            Player p = StartRun(Difficulty.One);
+            Actor far = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 45, p.Pos.y);
+            Actor near = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 10, p.Pos.y);
+            Actor farBoss = ActorFactory.I.CreateActorAndAdd(3, p.Pos.x - 45, p.Pos.y);
+            var removed = new List<Actor>();
+            EventHub.I.OnRemoveActor += (a, reason) => removed.Add(a);
+
+            GameBoot.RunUntil(() => false, 10);
+            Assert.Equal(new[] { far }, removed);
+            Assert.NotNull(ObjOf(near));
+            Assert.NotNull(ObjOf(farBoss));
+            NoErrors(errors);
+        }
+    }
+}
