@@ -23,15 +23,7 @@ namespace Game.Tests
             GameBoot.Start();
             PlayerPrefs.SetInt("tutorial1", tutorialsSeen ? 1 : 0);
             PlayerPrefs.SetInt("tutorial" + TutorialKey.DropedCells, tutorialsSeen ? 1 : 0);
-            var errors = new List<string>();
-            Application.logMessageReceived += (msg, stack, type) =>
-            {
-                if (type == LogType.Error || type == LogType.Exception)
-                {
-                    errors.Add(msg + "\n" + stack);
-                }
-            };
-            return errors;
+            return GameBoot.Errors;
         }
 
         private static void NoErrors(List<string> errors)

@@ -44,30 +44,12 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>A new process's start over what is on disk (statics a new process would not carry are cleared).</summary>
-        private static UIStartGame NextStart()
-        {
-            GameSaveData.SetData(null);
-            Player.SetPlayer(null);
-            return GameBoot.Start();
-        }
-
         /// <summary>A new run, created the way the difficulty screen's Enter does, stepped until the battle shows.</summary>
         private static Player NewRun(bool endless = false, bool fun = false)
         {
-            string errors = "";
-            Application.LogCallback cb = (m, s, t) => { if (t == LogType.Exception || t == LogType.Error) errors += m + "\n" + s + "\n"; };
-            Application.logMessageReceived += cb;
-            try
-            {
-                UIManager.Instance.HideUIContent<UIStartGame>();
-                UISelectDifficulty.CreateNewGame(1, Difficulty.One, endless, fun, false, null);
-                Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start: " + errors);
-            }
-            finally
-            {
-                Application.logMessageReceived -= cb;
-            }
+            UIManager.Instance.HideUIContent<UIStartGame>();
+            UISelectDifficulty.CreateNewGame(1, Difficulty.One, endless, fun, false, null);
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start: " + string.Join("\n", GameBoot.Errors));
             return Player.GetPlayer();
         }
 
@@ -93,12 +75,12 @@ namespace Game.Tests
         [Fact]
         public void RunSavedAtQuitIsOfferedAsContinueByTheNextStart()
         {
-            Assert.False(Shown(NextStart(), "ContinueObj"));
+            Assert.False(Shown(GameBoot.Start(), "ContinueObj"));
             Player p = NewRun();
             int seed = p.SRandom.Seed;
             GameBoot.Quit();
 
-            UIStartGame menu = NextStart();
+            UIStartGame menu = GameBoot.Start();
 
             Assert.True(Shown(menu, "ContinueObj"));
             Assert.True(Shown(menu, "StartNewObj"));
@@ -112,7 +94,7 @@ namespace Game.Tests
         [Fact]
         public void BrokenSaveFilesAreReplacedWithoutStoppingTheStart()
         {
-            NextStart();
+            GameBoot.Start();
             Player p = NewRun();
             p.Cleared = true;
             EventHub.I.NotifyGameEnd(p);
@@ -122,7 +104,7 @@ namespace Game.Tests
                 File.WriteAllBytes(Path.Combine(AccountFolder, name), new byte[] { 1, 2, 3 });
             }
 
-            UIStartGame menu = NextStart();
+            UIStartGame menu = GameBoot.Start();
 
             Assert.False(Shown(menu, "ContinueObj"));
             Assert.Null(GameSaveData.GetData());
@@ -135,15 +117,15 @@ namespace Game.Tests
         [Fact]
         public void AShorterGameDataWrittenOverALongerOneReadsBack()
         {
-            NextStart();
+            GameBoot.Start();
             GameData.GetData().SetFunModeBannedOrgans(new System.Collections.Generic.List<int> { 1, 2, 3, 4, 5, 6, 7, 8 }, new System.Collections.Generic.List<int> { 9, 10 });
             GameBoot.Quit();
-            NextStart();
+            GameBoot.Start();
             GameData.GetData().SetFunModeBannedOrgans(new System.Collections.Generic.List<int>(), new System.Collections.Generic.List<int>());
             GameData.GetData().MusicVolume = 0.3f;
             GameBoot.Quit();
 
-            NextStart();
+            GameBoot.Start();
 
             Assert.Empty(GameData.GetData().GetFunModeAllBannedOrgans());
             Assert.Equal(0.3f, GameData.GetData().MusicVolume);
@@ -153,11 +135,11 @@ namespace Game.Tests
         [Fact]
         public void ContinueResumesTheSavedFirstLevelBattle()
         {
-            NextStart();
+            GameBoot.Start();
             Player p = NewRun();
             int nodes = p.AllSkillNodes.Count;
             GameBoot.Quit();
-            UIStartGame menu = NextStart();
+            UIStartGame menu = GameBoot.Start();
 
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
 
@@ -174,20 +156,20 @@ namespace Game.Tests
         public void ContinueOpensTheScreenOfTheSavedPhase()
         {
             // after a won level with nothing to pick: the lobby
-            NextStart();
+            GameBoot.Start();
             Player p = NewRun();
             p.CurLevelFinished = true;
             p.PassLevelSkillNodeSelectChance = 0;
             p.LevelUpSkillNodeSelectChance = 0;
             GameSaveManager.Instance.RecordPlayer();
             GameBoot.Quit();
-            GameBoot.Click(GameBoot.Field<DradavioButton>(NextStart(), "StartOrContinueBtn"));
+            GameBoot.Click(GameBoot.Field<DradavioButton>(GameBoot.Start(), "StartOrContinueBtn"));
             Assert.NotNull(GameBoot.Active<UILobby>());
 
             // at the summary: the summary again
             ShowSummary();
             GameBoot.Quit();
-            GameBoot.Click(GameBoot.Field<DradavioButton>(NextStart(), "StartOrContinueBtn"));
+            GameBoot.Click(GameBoot.Field<DradavioButton>(GameBoot.Start(), "StartOrContinueBtn"));
             Assert.NotNull(GameBoot.Active<UISummary>());
             Assert.True(Player.GetPlayer().SummaryPhase);
         }
@@ -196,7 +178,7 @@ namespace Game.Tests
         [Fact]
         public void LostRunLeavesTheSummaryForANewStart()
         {
-            NextStart();
+            GameBoot.Start();
             Player p = NewRun();
             UISummary summary = ShowSummary();
             Assert.True(Shown(summary, "DifficultyObj"));
@@ -219,7 +201,7 @@ namespace Game.Tests
         [Fact]
         public void ClearedRunRevealsItsRewardThenRetriesTheSameRun()
         {
-            NextStart();
+            GameBoot.Start();
             Player p = NewRun();
             p.Cleared = true;
             UISummary summary = ShowSummary();
@@ -251,7 +233,7 @@ namespace Game.Tests
         [Fact]
         public void AchievementIsKeptInStatAndItsRewardReappliedAfterGameDataIsLost()
         {
-            NextStart();
+            GameBoot.Start();
             Player p = NewRun();
             AchievementManager.Instance.AddDataStatValue(DataStatType.MonsterKilled, 7);
             p.Cleared = true;
@@ -262,7 +244,7 @@ namespace Game.Tests
             GameBoot.Quit();
             File.Delete(Path.Combine(AccountFolder, "gamedata"));
 
-            NextStart();
+            GameBoot.Start();
 
             Assert.True(AchievementManager.Instance.GetAchievement(1).Finished);
             Assert.Equal(7, AchievementManager.Instance.GetDataStatValue(DataStatType.MonsterKilled));
@@ -272,7 +254,7 @@ namespace Game.Tests
         [Fact]
         public void FunModeRunsNeverAdvanceAchievements()
         {
-            NextStart();
+            GameBoot.Start();
             GameData.GetData().UnlockFunMode();
             Player p = NewRun(fun: true);
             Assert.True(p.FunMode);
@@ -290,7 +272,7 @@ namespace Game.Tests
         [Fact]
         public void OrganReservedAtTheSummaryIsCarriedIntoTheNextEndlessRun()
         {
-            NextStart();
+            GameBoot.Start();
             GameData.GetData().UnlockEndlessDifficulty(1);
             GameData.GetData().AddEndlessReservePointByAchivement(1);
             NewRun(endless: true);
@@ -318,12 +300,12 @@ namespace Game.Tests
         [Fact]
         public void EndlessRunNeedsItsDifficultyUnlockedAndPlaysEndlessLevels()
         {
-            NextStart();
+            GameBoot.Start();
             Player locked = NewRun(endless: true);
             Assert.False(locked.EndlessMode);
             Assert.False(locked.CurCsvLevel.endlessLevel);
 
-            NextStart();
+            GameBoot.Start();
             GameData.GetData().UnlockEndlessDifficulty(1);
             Player p = NewRun(endless: true);
 
@@ -337,7 +319,7 @@ namespace Game.Tests
         [Fact]
         public void EndlessLevelsHardenPast15AndBringABossEveryFifthLevel()
         {
-            NextStart();
+            GameBoot.Start();
             GameData.GetData().UnlockEndlessDifficulty(1);
             Player p = NewRun(endless: true);
             CsvEndlessLevel normal = CsvManager.Instance.GetCsvEndlessLevel(2);
@@ -377,14 +359,14 @@ namespace Game.Tests
         [Fact]
         public void FunModeBansAreSavedAndCarriedIntoAFunRun()
         {
-            NextStart();
+            GameBoot.Start();
             UIFunMode ui = OpenFunMode();
             GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "TriggerPool", 2), "OrganBtn"));
             GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
             Assert.Null(GameBoot.Active<UIFunMode>());
             GameBoot.Quit();
 
-            NextStart();
+            GameBoot.Start();
             Assert.Equal(new[] { 2 }, GameData.GetData().GetFunModeAllBannedOrgans());
             Player p = NewRun(fun: true);
             Assert.True(p.FunMode);
@@ -394,7 +376,7 @@ namespace Game.Tests
         [Fact]
         public void FunModeKeepsAtLeastOneTriggerAndOneEffector()
         {
-            NextStart();
+            GameBoot.Start();
             UIFunMode ui = OpenFunMode();
             GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "EffectorPool", 3), "OrganBtn"));
             GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
@@ -412,23 +394,13 @@ namespace Game.Tests
         [Fact]
         public void WithoutSteamNothingThrowsAndSavesGoToAccountZero()
         {
-            var errors = new System.Collections.Generic.List<string>();
-            Application.LogCallback cb = (m, s, t) => { if (t == LogType.Exception || t == LogType.Error) errors.Add(m); };
-            Application.logMessageReceived += cb;
-            try
-            {
-                NextStart();
-                Player p = NewRun();
-                p.Cleared = true;
-                EventHub.I.NotifyGameEnd(p);
-                GameBoot.Quit();
-            }
-            finally
-            {
-                Application.logMessageReceived -= cb;
-            }
+            GameBoot.Start();
+            Player p = NewRun();
+            p.Cleared = true;
+            EventHub.I.NotifyGameEnd(p);
+            GameBoot.Quit();
 
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
             Assert.Equal(AccountFolder, Path.GetFullPath(ClientCfg.PERSISTENT_PATH));
             Assert.True(File.Exists(Path.Combine(AccountFolder, "gamedata")));
             Assert.True(File.Exists(Path.Combine(AccountFolder, "stat")));
@@ -444,7 +416,7 @@ namespace Game.Tests
             // later test sees Steam as running.
             _ = SteamManager.Initialized;
             SteamTestHooks.SetInitialized(true);
-            NextStart();
+            GameBoot.Start();
             Player p = NewRun();
             p.Cleared = true;
             EventHub.I.NotifyGameEnd(p);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -32,6 +33,9 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Errors, exceptions and asserts logged since the last Start (message and stack).</summary>
+        public static readonly List<string> Errors = new List<string>();
+
         /// <summary>A fresh process's start: the boot scene is loaded and runs until the start menu shows.</summary>
         public static UIStartGame Start()
         {
@@ -50,7 +54,16 @@ namespace Game.Tests
             typeof(AnimationDradavio.AnimationStatesManager).GetField("_ins", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UIManager.Instance = new UIManager();
             GameSaveData.SetData(null);
+            Player.SetPlayer(null);
             typeof(Application).GetField("logMessageReceived", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Errors.Clear();
+            Application.logMessageReceived += (message, stack, type) =>
+            {
+                if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
+                {
+                    Errors.Add(message + "\n" + stack);
+                }
+            };
             Host.BootScene.Load();
             Assert.True(RunUntil(() => Active<UIStartGame>() != null, 600), "the start menu did not show");
             return Active<UIStartGame>();

@@ -7,7 +7,6 @@ using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
@@ -15,17 +14,8 @@ namespace Game.Tests
     [Collection("Engine")]
     public class MenuJobTests : IDisposable
     {
-        private readonly List<string> errors = new List<string>();
-        private readonly ITestOutputHelper output;
-
-        public MenuJobTests(ITestOutputHelper output)
-        {
-            this.output = output;
-        }
-
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
             InputDriver.ReleaseAll();
             // A run created here is not left for the next test to continue.
             if (File.Exists(GameSaveManager.SavePath))
@@ -42,19 +32,7 @@ namespace Game.Tests
             {
                 File.Delete(GameSaveManager.SavePath);
             }
-            GameSaveData.SetData(null);
-            UIStartGame menu = GameBoot.Start();
-            Application.logMessageReceived += OnLog;
-            return menu;
-        }
-
-        private void OnLog(string message, string stack, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
-            {
-                errors.Add(message);
-                output.WriteLine(type + ": " + message + "\n" + stack);
-            }
+            return GameBoot.Start();
         }
 
         private static void ClickBottom(UIMain screen, string button)
@@ -130,7 +108,7 @@ namespace Game.Tests
             menu = Boot();
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "ExitBtn"));
             Assert.True(Engine.QuitRequested);
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         [Fact]
@@ -143,7 +121,7 @@ namespace Game.Tests
             PressKey("<Keyboard>/enter");
 
             Assert.NotNull(GameBoot.Active<UIGallery>());
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         // ------------------------------------------------------------------ job 4: character select
@@ -170,7 +148,7 @@ namespace Game.Tests
             Assert.NotNull(difficulty);
             Assert.Equal(1, GameBoot.Field<int>(difficulty, "chararcterID"));
             Assert.Null(GameBoot.Active<UISelectCharacter>());
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         [Fact]
@@ -193,7 +171,7 @@ namespace Game.Tests
             Assert.NotNull(GameBoot.Active<UIGeneralTip>());
             Assert.NotNull(GameBoot.Active<UISelectCharacter>());
             Assert.Null(GameBoot.Active<UISelectDifficulty>());
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         // ------------------------------------------------------------------ job 6: difficulty / mode select
@@ -271,11 +249,12 @@ namespace Game.Tests
             Assert.False(Player.GetPlayer().EndlessMode);
             Assert.False(Player.GetPlayer().FunMode);
 
-            // Endless unlocked with organs reserved from the last endless run: they start in the inventory.
+            // Endless unlocked with organs reserved from the last endless run (built while it ran): they
+            // start in the inventory.
+            SkillNode reserved = SkillNodeFactory.I.CreateNode(2, 7, 1);
             Boot();
             GameData data = GameData.GetData();
             data.UnlockEndlessDifficulty(1);
-            SkillNode reserved = SkillNodeFactory.I.CreateNode(2, 7, 1);
             data.GetCharacterData(1).ReserveDic[1] = new List<SkillNodeSaveData> { SkillNodeSaveData.CreateReserveByNode(reserved) };
             UntilTheMap(() => UISelectDifficulty.CreateNewGame(1, Difficulty.One, true, false, false, null));
 
@@ -321,7 +300,7 @@ namespace Game.Tests
 
                 Assert.Equal(expected, GameData.GetData().MusicVolume);
                 Assert.Equal(changed, GameData.GetData().GameLanguage);
-                Assert.Empty(errors);
+                Assert.Empty(GameBoot.Errors);
             }
             finally
             {
@@ -349,7 +328,7 @@ namespace Game.Tests
             // A key with no row shows itself instead of failing.
             Assert.Equal("no such key missing localize", "no such key".Localize());
             GameDataManager.Instance.SetLanguage(GameLanguage.English);
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         // ------------------------------------------------------------------ job 32: tutorials
@@ -365,7 +344,7 @@ namespace Game.Tests
             Assert.NotNull(tutorial);
             Assert.Equal("1/" + CsvManager.Instance.GetCsvTutorial(1).pages.Length, GameBoot.Field<Text>(tutorial, "PageText").text);
             Assert.Equal(1, PlayerPrefs.GetInt("tutorial1", 0));
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         [Fact]
@@ -383,7 +362,7 @@ namespace Game.Tests
 
             UITutorial.AutoShowUI(4);
             Assert.Null(GameBoot.Active<UITutorial>());
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         // ------------------------------------------------------------------ job 33: gallery
@@ -411,7 +390,7 @@ namespace Game.Tests
             GameBoot.Click(GameBoot.Field<Button>(gallery, "AchievementPageBtn"));
             Assert.True(GameBoot.Field<GameObject>(gallery, "AchievementListObj").activeSelf);
             Assert.False(GameBoot.Field<GameObject>(gallery, "OrganListObj").activeSelf);
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         // ------------------------------------------------------------------ job 37: contact us
@@ -433,7 +412,7 @@ namespace Game.Tests
 
             Assert.Contains("[Application.OpenURL] https://chat-invite.example/join", english);
             Assert.Contains("[Application.OpenURL] https://chat-group.example/join", chinese);
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         // ------------------------------------------------------------------ job 41: glossary terms
@@ -450,7 +429,7 @@ namespace Game.Tests
             Assert.Equal("Grow an <b>" + term.name + "</b> today", marked);
             Assert.Equal(new HashSet<int> { 1 }, found);
             Assert.Equal("<b>" + term.name + "</b>:" + term.desc, ("<term>" + term.name.ToUpperInvariant() + "</term>").CombineTermDesc());
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         // ------------------------------------------------------------------ job 42: debug panel

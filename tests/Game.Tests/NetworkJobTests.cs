@@ -11,7 +11,6 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
@@ -23,32 +22,14 @@ namespace Game.Tests
     {
         private static readonly byte[] PngSignature = { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A };
 
-        private readonly List<string> errors = new List<string>();
-        private readonly ITestOutputHelper output;
         private readonly string ntpPort = Environment.GetEnvironmentVariable("DRADAVIO_NTP_PORT");
-
-        public NetworkJobTests(ITestOutputHelper output)
-        {
-            this.output = output;
-            Application.logMessageReceived += OnLog;
-        }
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
             Environment.SetEnvironmentVariable("DRADAVIO_NTP_PORT", ntpPort);
             BugReportServer.Stop();
             BugReportServer.Clear();
             NtpServer.Stop();
-        }
-
-        private void OnLog(string message, string stack, LogType type)
-        {
-            output.WriteLine(type + ": " + message);
-            if (type == LogType.Error || type == LogType.Exception || type == LogType.Assert)
-            {
-                errors.Add(message + "\n" + stack);
-            }
         }
 
         // ---- helpers ----
@@ -223,7 +204,7 @@ namespace Game.Tests
             Assert.True(GameBoot.Field<GameObject>(rows[1], "SelfRankSignObj").activeSelf);
             Assert.False(GameBoot.Field<GameObject>(rows[2], "ContentObj").activeSelf);
             Assert.Null(GameBoot.Active<UIGeneralConfirmWindow>());
-            Assert.Empty(errors);
+            Assert.Empty(GameBoot.Errors);
         }
 
         [Fact]
