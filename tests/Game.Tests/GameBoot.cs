@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Dradavio;
 using StandIn;
 using UnityEngine;
@@ -21,7 +22,12 @@ namespace Game.Tests
         /// <summary>One save folder for the test run: the game fixes its save paths on first use.</summary>
         public static readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "dradavio-tests-" + Guid.NewGuid().ToString("N"));
 
-        static GameBoot()
+        /// <summary>
+        /// Runs when the test assembly loads, before any test: every test (also those that never boot, such as the
+        /// save tests) must see this folder and the local servers, since the game fixes its save paths on first use.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void Settings()
         {
             Directory.CreateDirectory(SaveFolder);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
