@@ -7,8 +7,8 @@
 // WHAT AN ADDRESS LOADS AS (by extension), and whether it exists:
 //   .csv .bytes .json .txt ... -> TextAsset: the file's bytes and text.            File must exist.
 //   .asset                     -> ScriptableObject: a new instance (field defaults), then the file's JSON
-//                                 applied (keys = field names; "$type" may name the class when the caller
-//                                 asks for a base type; else a class named like the file is used).
+//                                 applied (keys = field names; the class asked for, else the class named
+//                                 like the file).
 //                                                                                    File must exist.
 //   .prefab .tmx               -> GameObject: a blank prefab (see below).           File must exist.
 //   .png .spriteatlas .wav .mp3 .ogg .mat .anim .controller .overrideController
@@ -48,15 +48,14 @@
 // ANIMATOR SPEC (for an Animator, or the JSON of a .controller/.overrideController file):
 //   { "states": [ { "name": "StartLogo", "length": 1.0, "next": "Idle", "behaviours": ["SomeBehaviour"] },
 //                 { "name": "Idle", "length": 0.5, "loop": true, "triggers": { "Die": "Death" } },
-//                 { "name": "Death", "length": 0.3, "next": null, "clip": "death_clip" } ],
+//                 { "name": "Death", "length": 0.3, "next": null } ],
 //     "behaviours": ["AnimatorStateBehaviour"],
-//     "anyStateTriggers": { "Hit": "Hurt" },
 //     "base": "Assets/AnimationControllers/x.controller" }
 //   name (required); length = seconds one play takes (default 1); next = state entered when it ends (null/absent:
-//   none); loop = plays on forever; clip = clip name (default: the state's name); triggers = trigger -> state
-//   from this state; behaviours = StateMachineBehaviour class names (looked up across loaded assemblies): on the
-//   state, or at the top on the whole state machine; anyStateTriggers = trigger -> state from any state;
-//   base = (override controllers) the controller whose states are played when this one lists none.
+//   none); loop = plays on forever; the state's clip bears its name; triggers = trigger -> state from this state;
+//   behaviours = StateMachineBehaviour class names (looked up across loaded assemblies): on the state, or at the
+//   top on the whole state machine; base = (override controllers) the controller whose states are played when
+//   this one lists none.
 //   The first state is the default state.
 //
 // Example UIStartAni.prefab:
@@ -258,7 +257,7 @@ namespace UnityEngine.AddressableAssets
         }
 
         /// <summary>The concrete type to make for a request, or null when the address can't give that type.</summary>
-        private static Type LoadType(string main, string sub, Type requested, string file)
+        private static Type LoadType(string main, string sub, Type requested)
         {
             Type natural, family;
             Kind(main, sub, out natural, out family);
@@ -276,7 +275,7 @@ namespace UnityEngine.AddressableAssets
                 {
                     return null;
                 }
-                Type named = ScriptableObjectTypeFor(main, file);
+                Type named = FindType(AssetName(main), typeof(ScriptableObject), true);
                 return named != null && (AnyType(requested) || requested.IsAssignableFrom(named)) ? named : null;
             }
             if (family == typeof(GameObject) && requested != null && typeof(Component).IsAssignableFrom(requested))
@@ -398,24 +397,6 @@ namespace UnityEngine.AddressableAssets
             return best;
         }
 
-        private static Type ScriptableObjectTypeFor(string main, string file)
-        {
-            if (file != null)
-            {
-                JsonElement? json = ReadJson(file, false);
-                JsonElement typeName;
-                if (json != null && json.Value.ValueKind == JsonValueKind.Object && json.Value.TryGetProperty("$type", out typeName) && typeName.ValueKind == JsonValueKind.String)
-                {
-                    Type t = FindType(typeName.GetString(), typeof(ScriptableObject));
-                    if (t != null)
-                    {
-                        return t;
-                    }
-                }
-            }
-            return FindType(AssetName(main), typeof(ScriptableObject), true);
-        }
-
         // ---- locations ----
 
         internal static IList<IResourceLocation> Locations(string address, Type type)
@@ -481,7 +462,7 @@ namespace UnityEngine.AddressableAssets
             string main, sub;
             Split(address, out main, out sub);
             string file = FindFile(main);
-            Type type = LoadType(main, sub, requested, file);
+            Type type = LoadType(main, sub, requested);
             if (type == null)
             {
                 Debug.LogError("Addressables: can't load " + address + " as " + (requested == null ? "null" : requested.FullName));
@@ -972,10 +953,6 @@ namespace UnityEngine.AddressableAssets
         {
             foreach (JsonProperty p in fields.EnumerateObject())
             {
-                if (p.Name == "$type")
-                {
-                    continue;
-                }
                 FieldInfo f = FindField(target.GetType(), p.Name);
                 if (f == null)
                 {
@@ -1211,10 +1188,6 @@ namespace UnityEngine.AddressableAssets
                     float length = e.TryGetProperty("length", out v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : 1f;
                     string next = e.TryGetProperty("next", out v) && v.ValueKind == JsonValueKind.String ? v.GetString() : null;
                     RuntimeAnimatorController.State state = controller.AddState(name, length, next);
-                    if (e.TryGetProperty("clip", out v) && v.ValueKind == JsonValueKind.String)
-                    {
-                        state.ClipName = v.GetString();
-                    }
                     if (e.TryGetProperty("loop", out v) && (v.ValueKind == JsonValueKind.True || v.ValueKind == JsonValueKind.False))
                     {
                         state.Loop = v.GetBoolean();
@@ -1239,17 +1212,6 @@ namespace UnityEngine.AddressableAssets
             {
                 controller.Behaviours.Clear();
                 AddBehaviours(controller.Behaviours, value, controller.name);
-            }
-            if (spec.TryGetProperty("anyStateTriggers", out value) && value.ValueKind == JsonValueKind.Object)
-            {
-                controller.AnyStateTriggerTransitions.Clear();
-                foreach (JsonProperty t in value.EnumerateObject())
-                {
-                    if (t.Value.ValueKind == JsonValueKind.String)
-                    {
-                        controller.AnyStateTriggerTransitions[t.Name] = t.Value.GetString();
-                    }
-                }
             }
         }
 

@@ -308,13 +308,6 @@ namespace UnityEngine
                     return t.Value;
                 }
             }
-            foreach (KeyValuePair<string, string> t in m_Controller.EffectiveAnyStateTriggers)
-            {
-                if (m_Triggers.Remove(t.Key))
-                {
-                    return t.Value;
-                }
-            }
             return null;
         }
 

@@ -16,11 +16,8 @@ namespace UnityEngine
         /// <summary>One state of the placeholder controller (stand-in only).</summary>
         internal sealed class State
         {
-            /// <summary>State name (Play / IsName); also the name of its clip unless ClipName is set.</summary>
+            /// <summary>State name (Play / IsName); also the name of its clip.</summary>
             internal string Name;
-
-            /// <summary>Name of the state's clip (null: the state's name).</summary>
-            internal string ClipName;
 
             /// <summary>Seconds one play of the state takes (0: it ends on the frame it starts).</summary>
             internal float Length = 1f;
@@ -48,7 +45,7 @@ namespace UnityEngine
                 {
                     if ((object)m_Clip == null)
                     {
-                        m_Clip = new AnimationClip(ClipName ?? Name, Length);
+                        m_Clip = new AnimationClip(Name, Length);
                     }
                     m_Clip.m_Length = Length;
                     return m_Clip;
@@ -61,9 +58,6 @@ namespace UnityEngine
 
         /// <summary>StateMachineBehaviour types on the whole state machine: they hear every state.</summary>
         internal readonly List<Type> Behaviours = new List<Type>();
-
-        /// <summary>Trigger name -> state entered from any state when that trigger is set.</summary>
-        internal readonly Dictionary<string, string> AnyStateTriggerTransitions = new Dictionary<string, string>();
 
         /// <summary>Stand-in: adds a state (convenience for the Addressables stand-in and tests).</summary>
         internal State AddState(string name, float length, string next)
@@ -85,11 +79,6 @@ namespace UnityEngine
         internal virtual List<Type> EffectiveBehaviours
         {
             get { return Behaviours; }
-        }
-
-        internal virtual Dictionary<string, string> EffectiveAnyStateTriggers
-        {
-            get { return AnyStateTriggerTransitions; }
         }
 
         internal State FindState(string name)
@@ -176,18 +165,6 @@ namespace UnityEngine
                     return runtimeAnimatorController.EffectiveBehaviours;
                 }
                 return Behaviours;
-            }
-        }
-
-        internal override Dictionary<string, string> EffectiveAnyStateTriggers
-        {
-            get
-            {
-                if (AnyStateTriggerTransitions.Count == 0 && (object)runtimeAnimatorController != null && !ReferenceEquals(runtimeAnimatorController, this))
-                {
-                    return runtimeAnimatorController.EffectiveAnyStateTriggers;
-                }
-                return AnyStateTriggerTransitions;
             }
         }
 
