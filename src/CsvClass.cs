@@ -424,7 +424,7 @@ namespace Dradavio
         public int id;
         public int basicid;
         /// <summary>
-        /// The {value} placeholder in the talent description is filled from this row's value.
+        /// The [value] or [value:fmt] placeholder in the talent description is filled from this row's value.
         /// </summary>
         public string desc => StringFormat.Format(CsvManager.Instance.GetCsvLocalizeCharacterTalent(basicid).GetContent("desc"), "value", value);
         public EnumCharacterType skill_type;
