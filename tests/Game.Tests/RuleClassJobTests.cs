@@ -107,7 +107,7 @@ namespace Game.Tests
             CsvCharacterSkill debuff = CsvManager.Instance.GetCsvCharacterSkill(content.Debuff);
             Assert.Equal(buff.desc, GameBoot.Field<Text>(daily, "ChallengeBuffText").text);
             Assert.Equal(debuff.desc, GameBoot.Field<Text>(daily, "ChallengeDebuffText").text);
-            Assert.DoesNotContain("[value", buff.desc + debuff.desc);
+            Assert.DoesNotContain("value", buff.desc + debuff.desc);
 
             GameBoot.Click(GameBoot.Field<Button>(daily, "StartGameBtn"));
             Assert.True(GameBoot.RunUntil(() => InBattle, 600), "the daily run's battle did not start");
@@ -138,7 +138,8 @@ namespace Game.Tests
 
             var daily = CsvManager.Instance.GetCsvCharacterSkillDic.Values.Where(s => s.is_daily).ToList();
             Assert.Equal(daily.Select(s => s.id).OrderBy(i => i), drawn.OrderBy(i => i));
-            Assert.All(daily, s => Assert.Contains(s.skill_type, new[] { EnumCharacterType.Buff, EnumCharacterType.Debuff }));
+            // A row whose class reads its value shows the number.
+            Assert.All(daily.Where(s => s.value != 0), s => Assert.Matches(@"\d", s.desc));
             Assert.True(pairs.Count > 300, "days repeat the same draw");
             // The same day always draws the same challenge.
             Assert.Equal(dm.RandomChallengeContent(day).Debuff, dm.RandomChallengeContent(day.AddHours(6)).Debuff);
