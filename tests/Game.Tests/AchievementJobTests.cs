@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Dradavio;
+using Dradavio.Achievement;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Achievements earned by play and their rewards (jobs 34, 35): runs started from the start menu earn them, the
+    /// reward screen shows each kind, and the next start shows what they unlock.
+    /// </summary>
+    public class AchievementJobTests : IDisposable
+    {
+        public AchievementJobTests()
+        {
+            DeleteSaves();
+        }
+
+        public void Dispose()
+        {
+            InputDriver.ReleaseAll();
+            DeleteSaves();
+        }
+
+        private static void DeleteSaves()
+        {
+            string account = Path.Combine(GameBoot.SaveFolder, "0");
+            if (Directory.Exists(account))
+            {
+                foreach (string f in Directory.GetFiles(account))
+                {
+                    File.Delete(f);
+                }
+            }
+        }
+
+        private static Button BottomBtn(UIMain screen, string name)
+        {
+            return GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), name);
+        }
+
+        private static void PressKey(string control)
+        {
+            InputDriver.Press(control);
+            Engine.Step();
+            InputDriver.Release(control);
+            Engine.Step();
+        }
+
+        private static readonly string[] RewardObjs = { "CharacterRewardObj", "OrganRewardObj", "DifficultyRewardObj",
+            "EndlessDifficultyRewardObj", "EndlessReservePointObj", "FunModeObj", "DailyChallengObj" };
+
+        /// <summary>
+        /// Plays a run as a player does, from a fresh start menu: Start (New run, confirmed, over a run to
+        /// continue), the character at <paramref name="character"/> in the list, Enter on the first difficulty
+        /// (Difficulty One: one 60 s level with no enemies), the result, the summary's return to the menu, then
+        /// Confirm on each reward the reward screen reveals, and quit (the game saves). Returns the shown rewards'
+        /// objects, one per reward.
+        /// </summary>
+        internal static List<string> PlayClearedRun(int character = 0)
+        {
+            UISelectDifficulty difficulty = OpenDifficultySelect(GameBoot.Start(), character);
+            GameBoot.Click(GameBoot.Field<Button>(difficulty, "EnterGameBtn"));
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start: " + string.Join("\n", GameBoot.Errors));
+            if (GameBoot.Active<UITutorial>() != null)
+            {
+                PressKey("<Keyboard>/escape");
+            }
+            UIGameResult result = null;
+            Assert.True(GameBoot.RunUntil(() => (result = GameBoot.Active<UIGameResult>()) != null, 60 * 70), "the level did not end");
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Field<GameObject>(result, "HintObj").activeSelf, 300), "no hint");
+            PressKey("<Keyboard>/enter");
+            GameBoot.Click(BottomBtn(GameBoot.Active<UISummary>(), "ReturnToMainMenuBtn"));
+
+            var shown = new List<string>();
+            for (UIAchievementReward reward; (reward = GameBoot.Active<UIAchievementReward>()) != null;)
+            {
+                shown.AddRange(RewardObjs.Where(o => GameBoot.Field<GameObject>(reward, o).activeSelf));
+                var bottom = GameBoot.Field<GeneralBottomBtns>(reward, "GeneralBottomBtns");
+                Assert.True(GameBoot.RunUntil(() => bottom.gameObject.activeSelf, 300), "the reveal never ended");
+                GameBoot.Click(BottomBtn(reward, "ConfirmBtn"));
+            }
+            Assert.NotNull(GameBoot.Active<UIStartGame>());
+            GameBoot.Quit();
+            return shown;
+        }
+
+        /// <summary>The start menu's Start (or New run), the character at that index in the list, Confirm.</summary>
+        private static UISelectDifficulty OpenDifficultySelect(UIStartGame menu, int character)
+        {
+            if (GameBoot.Field<GameObject>(menu, "StartNewObj").activeSelf)
+            {
+                GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartNewBtn"));
+                GameBoot.Click(BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ConfirmBtn"));
+            }
+            else
+            {
+                GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
+            }
+            UISelectCharacter select = GameBoot.Active<UISelectCharacter>();
+            SelCharacterUnit unit = GameBoot.Field<SelCharacterUnit[]>(select, "selCharacterUnits")[character];
+            GameBoot.Click(GameBoot.Field<Button>(unit, "UnitBtn"));
+            Assert.Equal(GameData.GetData().IsCharacterUnlocked(unit.CID), GameBoot.Field<GameObject>(unit, "UnlockedObj").activeSelf);
+            GameBoot.Click(BottomBtn(select, "ConfirmBtn"));
+            return GameBoot.Active<UISelectDifficulty>();
+        }
+
+        /// <summary>The organs in a pool of the fun-mode screen opened by the difficulty screen's Edit.</summary>
+        private static List<int> FunModePool(UISelectDifficulty difficulty, string pool)
+        {
+            GameBoot.Click(GameBoot.Field<Button>(difficulty, "EditFunBtn"));
+            UIFunMode fun = GameBoot.Active<UIFunMode>();
+            var marks = GameBoot.Field<List<FunModeOrganMark>>(GameBoot.Field<FunModeOrganPool>(fun, pool), "funModeOrganMarks");
+            List<int> organs = marks.Where(m => m.gameObject.activeSelf).Select(m => m.OID).ToList();
+            GameBoot.Click(BottomBtn(fun, "ReturnBtn"));
+            return organs;
+        }
+
+        // ---- daily challenge, endless mode, fun mode, reserve point, difficulty, character ----
+        [Fact]
+        public void TheFirstClearedRunUnlocksTheModesADifficultyAndTheSecondCharacter()
+        {
+            Assert.False(GameBoot.Field<GameObject>(GameBoot.Start(), "DailyChallengeObj").activeSelf);
+            Assert.False(GameData.GetData().IsCharacterUnlocked(2));
+            Assert.False(GameData.GetData().IsDifficultyUnlocked(4));
+
+            List<string> shown = PlayClearedRun();
+
+            Assert.Equal(new[] { "FunModeObj", "DailyChallengObj", "EndlessDifficultyRewardObj", "DifficultyRewardObj",
+                "EndlessReservePointObj", "CharacterRewardObj" }, shown);
+            Assert.Empty(GameBoot.Errors);
+
+            UIStartGame menu = GameBoot.Start();
+            Assert.True(GameBoot.Field<GameObject>(menu, "DailyChallengeObj").activeSelf);
+            Assert.Equal(1, GameData.GetData().GetEndlessReservePoints());
+            // The second character, the unlocked difficulty, endless and fun mode: all usable.
+            UISelectDifficulty difficulty = OpenDifficultySelect(menu, 1);
+            GameBoot.Click(GameBoot.Field<Button>(difficulty, "EndlessSwitchBtn"));
+            GameBoot.Click(GameBoot.Field<Button>(difficulty, "FunSwitchBtn"));
+            Assert.True(GameBoot.Field<bool>(difficulty, "endlessMode"));
+            Assert.True(GameBoot.Field<bool>(difficulty, "funMode"));
+            SelDifficultyUnit four = GameBoot.Field<SelDifficultyUnit[]>(difficulty, "selDifficultyUnits").Single(u => u.DID == 4);
+            Assert.False(GameBoot.Field<GameObject>(four, "LockedObj").activeSelf);
+            GameBoot.Click(GameBoot.Field<Button>(four, "IconBtn"));
+            GameBoot.Click(GameBoot.Field<Button>(difficulty, "EnterGameBtn"));
+
+            Player p = Player.GetPlayer();
+            Assert.Equal(2, p.CharacterID);
+            Assert.Equal(100, p.TID);
+            Assert.Equal(Difficulty.Four, p.PlayerGameData.Difficulty);
+            Assert.True(p.FunMode);
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start");
+            Assert.Empty(GameBoot.Errors);
+        }
+
+        // ---- organ ----
+        [Fact]
+        public void ARunClearedWithTheSecondCharacterUnlocksTheLockedOrgans()
+        {
+            PlayClearedRun();
+            UISelectDifficulty difficulty = OpenDifficultySelect(GameBoot.Start(), 0);
+            Assert.DoesNotContain(2, FunModePool(difficulty, "TriggerPool"));
+            Assert.DoesNotContain(3, FunModePool(difficulty, "EffectorPool"));
+
+            List<string> shown = PlayClearedRun(1);
+
+            Assert.Equal(new[] { "OrganRewardObj", "OrganRewardObj" }, shown);
+            difficulty = OpenDifficultySelect(GameBoot.Start(), 0);
+            Assert.Contains(2, FunModePool(difficulty, "TriggerPool"));
+            Assert.Contains(3, FunModePool(difficulty, "EffectorPool"));
+            Assert.Empty(GameBoot.Errors);
+        }
+    }
+}
