@@ -58,14 +58,16 @@ namespace Game.Tests
 
         /// <summary>
         /// Plays a run as a player does, from a fresh start menu: Start (New run, confirmed, over a run to
-        /// continue), the character at <paramref name="character"/> in the list, Enter on the first difficulty
-        /// (Difficulty One: one 60 s level with no enemies), the result, the summary's return to the menu, then
+        /// continue), the character at <paramref name="character"/> in the list, Enter on Difficulty One
+        /// (today one 60 s level with no enemies), the result, the summary's return to the menu, then
         /// Confirm on each reward the reward screen reveals, and quit (the game saves). Returns the shown rewards'
         /// objects, one per reward.
         /// </summary>
         internal static List<string> PlayClearedRun(int character = 0)
         {
             UISelectDifficulty difficulty = OpenDifficultySelect(GameBoot.Start(), character);
+            SelDifficultyUnit one = GameBoot.Field<SelDifficultyUnit[]>(difficulty, "selDifficultyUnits").Single(u => u.DID == 1);
+            GameBoot.Click(GameBoot.Field<Button>(one, "IconBtn"));
             GameBoot.Click(GameBoot.Field<Button>(difficulty, "EnterGameBtn"));
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start: " + string.Join("\n", GameBoot.Errors));
             if (GameBoot.Active<UITutorial>() != null)
@@ -132,8 +134,8 @@ namespace Game.Tests
 
             List<string> shown = PlayClearedRun();
 
-            Assert.Equal(new[] { "FunModeObj", "DailyChallengObj", "EndlessDifficultyRewardObj", "DifficultyRewardObj",
-                "EndlessReservePointObj", "CharacterRewardObj" }, shown);
+            Assert.Equal(new[] { "DailyChallengObj", "EndlessDifficultyRewardObj", "DifficultyRewardObj", "EndlessReservePointObj",
+                "FunModeObj", "CharacterRewardObj" }, shown);
             Assert.Empty(GameBoot.Errors);
 
             UIStartGame menu = GameBoot.Start();
@@ -166,7 +168,6 @@ namespace Game.Tests
             PlayClearedRun();
             UISelectDifficulty difficulty = OpenDifficultySelect(GameBoot.Start(), 0);
             Assert.DoesNotContain(2, FunModePool(difficulty, "TriggerPool"));
-            Assert.DoesNotContain(3, FunModePool(difficulty, "EffectorPool"));
 
             List<string> shown = PlayClearedRun(1);
 

@@ -218,7 +218,11 @@ namespace Game.Tests
             Assert.False(bottom.gameObject.activeSelf);
             Assert.True(GameBoot.RunUntil(() => bottom.gameObject.activeSelf, 300), "the reveal never ended");
 
-            GameBoot.Click(BottomBtn(reward, "ConfirmBtn"));
+            // Confirm on each reward the run earned, revealed in turn.
+            while (GameBoot.Active<UIAchievementReward>() != null && GameBoot.RunUntil(() => bottom.gameObject.activeSelf, 300))
+            {
+                GameBoot.Click(BottomBtn(reward, "ConfirmBtn"));
+            }
 
             Assert.Null(GameBoot.Active<UIAchievementReward>());
             Player next = Player.GetPlayer();
@@ -255,6 +259,7 @@ namespace Game.Tests
         public void FunModeRunsNeverAdvanceAchievements()
         {
             GameBoot.Start();
+            // By hand: the run that earns fun mode also earns the achievement and daily challenge this test needs unearned.
             GameData.GetData().UnlockFunMode();
             Player p = NewRun(fun: true);
             Assert.True(p.FunMode);
@@ -272,9 +277,8 @@ namespace Game.Tests
         [Fact]
         public void OrganReservedAtTheSummaryIsCarriedIntoTheNextEndlessRun()
         {
+            AchievementJobTests.PlayClearedRun();
             GameBoot.Start();
-            GameData.GetData().UnlockEndlessDifficulty(1);
-            GameData.GetData().AddEndlessReservePointByAchivement(1);
             NewRun(endless: true);
             UISummary summary = ShowSummary();
             Assert.True(Shown(summary, "EndlessRelatedObj"));
@@ -305,8 +309,8 @@ namespace Game.Tests
             Assert.False(locked.EndlessMode);
             Assert.False(locked.CurCsvLevel.endlessLevel);
 
+            AchievementJobTests.PlayClearedRun();
             GameBoot.Start();
-            GameData.GetData().UnlockEndlessDifficulty(1);
             Player p = NewRun(endless: true);
 
             Assert.True(p.EndlessMode);
@@ -319,8 +323,8 @@ namespace Game.Tests
         [Fact]
         public void EndlessLevelsHardenPast15AndBringABossEveryFifthLevel()
         {
+            AchievementJobTests.PlayClearedRun();
             GameBoot.Start();
-            GameData.GetData().UnlockEndlessDifficulty(1);
             Player p = NewRun(endless: true);
             CsvEndlessLevel normal = CsvManager.Instance.GetCsvEndlessLevel(2);
 
@@ -342,9 +346,9 @@ namespace Game.Tests
         /// <summary>The fun mode screen opened from the difficulty screen's Edit button.</summary>
         private static UIFunMode OpenFunMode()
         {
-            GameData.GetData().UnlockFunMode();
-            GameData.GetData().UnlockOrgan(2);
-            GameData.GetData().UnlockOrgan(3);
+            AchievementJobTests.PlayClearedRun();
+            AchievementJobTests.PlayClearedRun(1);
+            GameBoot.Start();
             UIManager.Instance.ShowUIContent<UISelectDifficulty>("UISelectDifficulty", UILayerType.General, null).ShowUI(1);
             GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UISelectDifficulty>(), "EditFunBtn"));
             return GameBoot.Active<UIFunMode>();
@@ -359,7 +363,6 @@ namespace Game.Tests
         [Fact]
         public void FunModeBansAreSavedAndCarriedIntoAFunRun()
         {
-            GameBoot.Start();
             UIFunMode ui = OpenFunMode();
             GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "TriggerPool", 2), "OrganBtn"));
             GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
@@ -376,7 +379,6 @@ namespace Game.Tests
         [Fact]
         public void FunModeKeepsAtLeastOneTriggerAndOneEffector()
         {
-            GameBoot.Start();
             UIFunMode ui = OpenFunMode();
             GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "EffectorPool", 3), "OrganBtn"));
             GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
