@@ -167,11 +167,14 @@ namespace Game.Tests
         {
             PlayClearedRun();
             UISelectDifficulty difficulty = OpenDifficultySelect(GameBoot.Start(), 0);
+            // WeightOrgan row 2 (indirect trigger) needs an unlock.
             Assert.DoesNotContain(2, FunModePool(difficulty, "TriggerPool"));
 
             List<string> shown = PlayClearedRun(1);
 
             Assert.Equal(new[] { "OrganRewardObj", "OrganRewardObj" }, shown);
+            Assert.Empty(GameBoot.Errors);
+            // The fun-mode pools list the unlocked organs, as the organ picks draw from them.
             difficulty = OpenDifficultySelect(GameBoot.Start(), 0);
             Assert.Contains(2, FunModePool(difficulty, "TriggerPool"));
             Assert.Contains(3, FunModePool(difficulty, "EffectorPool"));
