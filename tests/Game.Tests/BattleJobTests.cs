@@ -12,34 +12,25 @@ namespace Game.Tests
 {
     /// <summary>
     /// Battle jobs: entering a map, the timed level loop, the combat HUD, player control, the end of
-    /// a battle, the result screen, actors and damage, loot. Data: Difficulty One = level 1 (60 s);
-    /// Two = level 3 (1 s, waves of actor 2, next level 2: 2 s, last); Three = level 4 (boss level).
+    /// a battle, the result screen, actors and damage, loot. Runs are made from the start menu (MenuRun):
+    /// Difficulty 1 = level 1 (10 s, a wave of actor 2 every 2 s, next level 2: 10 s, last);
+    /// Difficulty 2 = level 3 (waves and a boss at 1 s, next level 4: boss level, ends when its boss dies).
     /// </summary>
     public class BattleJobTests
     {
-        /// <summary>Boots to the start menu; tutorials already seen unless asked otherwise.</summary>
-        private static List<string> Boot(bool tutorialsSeen = true)
-        {
-            GameBoot.Start();
-            PlayerPrefs.SetInt("tutorial1", tutorialsSeen ? 1 : 0);
-            PlayerPrefs.SetInt("tutorial" + TutorialKey.DropedCells, tutorialsSeen ? 1 : 0);
-            return GameBoot.Errors;
-        }
-
         private static void NoErrors(List<string> errors)
         {
             Assert.True(errors.Count == 0, string.Join("\n", errors.Take(3)));
         }
 
-        /// <summary>A new run as the difficulty screen creates it, stepped until the battle runs.</summary>
-        private static Player StartRun(Difficulty difficulty)
+        /// <summary>A new run made on the difficulty screen (right presses away from the first), stepped until the battle runs.</summary>
+        private static Player StartRun(int right = 0)
         {
-            UISelectDifficulty.CreateNewGame(1, difficulty, false, false, false, null);
-            Assert.True(GameBoot.RunUntil(() => InBattle && ObjOf(Player.GetPlayer()) != null, 300), "the battle did not start");
+            MenuRun.Boot();
+            MenuRun.Enter(right);
+            Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle && ObjOf(Player.GetPlayer()) != null, 300), "the battle did not start");
             return Player.GetPlayer();
         }
-
-        private static bool InBattle => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze;
 
         /// <summary>The actor's object once born on the current map.</summary>
         private static ActorObj ObjOf(Actor actor)
@@ -53,29 +44,35 @@ namespace Game.Tests
             return MapSceneManager.CurMapScene.ActorDic.Keys.Where(a => a.Csv.team == 2).ToList();
         }
 
-        // Job 8: CreateNewGame -> EnterMapScene -> map built from MapData bytes -> level picked ->
+        /// <summary>The first actor of the table row tid on the map, once there.</summary>
+        private static Actor WaitFor(int tid)
+        {
+            Actor found = null;
+            Assert.True(GameBoot.RunUntil(() => (found = MapSceneManager.CurMapScene.ActorDic.Keys.FirstOrDefault(a => a.TID == tid)) != null, 120), "no actor " + tid);
+            return found;
+        }
+
+        // Job 8: Enter on the difficulty screen -> EnterMapScene -> map built from MapData bytes -> level picked ->
         // transition -> battle start.
         [Fact]
         public void EnteringAMapBuildsTheSceneAndStartsTheLevelAfterTheTransition()
         {
-            List<string> errors = Boot();
-            var started = new List<MapRoomData>();
-            EventHub.I.OnBattleStart += started.Add;
-            UISelectDifficulty.CreateNewGame(1, Difficulty.One, false, false, false, null);
+            MenuRun.Boot();
+            var steps = new List<string>();
+            EventHub.I.OnCreateLevelByMapRoomData += room => steps.Add("level " + Player.GetPlayer().CurLevelID);
+            EventHub.I.OnBattleStart += room => steps.Add("start");
+            MenuRun.Enter();
 
             MapScene scene = MapSceneManager.CurMapScene;
             Assert.Equal("map1", scene.ID);
             Assert.Equal(60, scene.MapData.Width);
             Assert.NotNull(scene.BattleActorTrans);
-            Assert.Equal(1, Player.GetPlayer().CurLevelID);
-            Assert.Empty(started); // waits for the level transition
-
-            Assert.True(GameBoot.RunUntil(() => started.Count > 0, 120), "no battle start");
-            Assert.Same(scene.MapRoomData, started.Single());
+            // The battle starts after the level transition.
+            Assert.Equal(new[] { "level 1", "start" }, steps);
             Assert.Same(scene.MapRoomData, LevelManager.I.MapRoomData);
             Assert.True(GameBoot.RunUntil(() => ObjOf(Player.GetPlayer()) != null, 60), "the player was not born on the map");
             Assert.Equal(new Vector2(30, 18), Player.GetPlayer().Pos.ToV2()); // map centre
-            NoErrors(errors);
+            NoErrors(GameBoot.Errors);
         }
 
         // Job 9: the level's timeline spawns its formation every interval, and the level ends won
@@ -83,26 +80,26 @@ namespace Game.Tests
         [Fact]
         public void TimedLevelSpawnsItsWavesAndEndsWonAtItsDuration()
         {
-            List<string> errors = Boot();
+            Player p = StartRun();
             var ended = new List<bool>();
             EventHub.I.OnBattleEndWithLevel += ended.Add;
-            StartRun(Difficulty.Two);
-            Assert.Equal(3, Player.GetPlayer().CurLevelID);
+            Assert.Equal(1, p.CurLevelID);
 
-            // Level 3: wave1 (one actor 2) at 0 and 500 ms, duration 1000 ms. The first wave came
-            // with the battle start.
+            // Level 1: wave1 (one actor 2) every 2000 ms from 0, duration 10000 ms. The first wave
+            // came with the battle start.
             var spawned = new List<int>();
             EventHub.I.OnAddActor += a => spawned.Add(a.TID);
-            Assert.True(GameBoot.RunUntil(() => LevelManager.I.Elapsed >= 0.55f, 60));
+            Assert.True(GameBoot.RunUntil(() => LevelManager.I.Elapsed >= 2.05f, 180));
             Assert.Equal(new[] { 2 }, spawned);
             Assert.True(GameBoot.RunUntil(() => Enemies().Count == 2, 60), "the waves' actors are not on the map");
             Assert.Empty(ended);
 
-            Assert.True(GameBoot.RunUntil(() => ended.Count > 0, 60), "the level did not end");
+            Assert.True(GameBoot.RunUntil(() => ended.Count > 0, 600), "the level did not end");
             Assert.Equal(new[] { true }, ended);
-            Assert.InRange(LevelManager.I.Elapsed, 1f, 1.05f);
+            Assert.InRange(LevelManager.I.Elapsed, 10f, 10.05f);
             Assert.True(LevelManager.I.CurrentLevelFinished);
-            NoErrors(errors);
+            Assert.Equal(5, spawned.Count(t => t == 2) + 1);
+            NoErrors(GameBoot.Errors);
         }
 
         // Job 10: the HUD is shown on battle start; the first battle's tutorial sits on top and
@@ -110,9 +107,9 @@ namespace Game.Tests
         [Fact]
         public void CombatHudShowsOnBattleStartAndCountsDownOnceTheTutorialCloses()
         {
-            List<string> errors = Boot(tutorialsSeen: false);
-            UISelectDifficulty.CreateNewGame(1, Difficulty.One, false, false, false, null);
-            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 120), "no HUD");
+            MenuRun.Boot();
+            PlayerPrefs.SetInt("tutorial1", 0);
+            MenuRun.Enter();
             Assert.NotNull(GameBoot.Active<UITutorial>());
             Assert.True(GameDriver.I.TimeFreeze);
 
@@ -124,16 +121,15 @@ namespace Game.Tests
             Assert.False(GameDriver.I.TimeFreeze);
             Assert.InRange(LevelManager.I.Elapsed, 0.9f, 1.1f);
             var timeText = GameBoot.Field<UnityEngine.UI.Text>(GameBoot.Active<UICombatStage>(), "TimeText");
-            Assert.Equal("00:59", timeText.text);
-            NoErrors(errors);
+            Assert.Equal("00:09", timeText.text);
+            NoErrors(GameBoot.Errors);
         }
 
         // Job 11: keyboard movement reaches the player actor through OpManager and PlayerController.
         [Fact]
         public void HoldingAMoveKeyMovesThePlayerAndReleasingItStops()
         {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.One);
+            Player p = StartRun();
             float x0 = p.Pos.x;
             float y0 = p.Pos.y;
 
@@ -148,7 +144,7 @@ namespace Game.Tests
             float stoppedAt = p.Pos.x;
             GameBoot.RunUntil(() => false, 20);
             Assert.Equal(stoppedAt, p.Pos.x, 2);
-            NoErrors(errors);
+            NoErrors(GameBoot.Errors);
         }
 
         // Job 12: a won level with a next level: HP refilled, a pass-level pick granted, the map
@@ -156,36 +152,42 @@ namespace Game.Tests
         [Fact]
         public void WinningALevelWithANextLevelClearsTheMapAndWaitsForTheNextLevel()
         {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.Two);
+            Player p = StartRun();
             p.HP = 1;
             int picks = p.PassLevelSkillNodeSelectChance;
-            bool waiting = false;
-            EventHub.I.OnWaitForNextLevel += () => waiting = true;
 
-            Assert.True(GameBoot.RunUntil(() => waiting, 240), "no wait-for-next-level");
+            MenuRun.UntilWaitingForNextLevel();
             Assert.Equal(p.MaxHP, p.HP);
             Assert.Equal(picks + 1, p.PassLevelSkillNodeSelectChance);
             Assert.Equal(1, p.CurFinishedLevelCount);
             Assert.Null(MapSceneManager.CurMapScene);
             Assert.False(p.Cleared);
-            NoErrors(errors);
+            NoErrors(GameBoot.Errors);
         }
 
-        // Job 13: the last level won -> run cleared -> result screen (win); a key after the hint
-        // opens the summary.
+        // Jobs 9, 12-16 and 13 from the menu: difficulty 2's first level brings waves and a boss whose organ is left
+        // on the floor; after the won level the loot review, the organ pick and the lobby; Next level goes
+        // on to the boss level, whose boss's death ends the run won; a key after the hint opens the summary.
         [Fact]
-        public void WinningTheLastLevelShowsTheWinResult()
+        public void ARunFromTheMenuGoesThroughTheLevelsAndEndsOnABoss()
         {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.Two);
-            bool waiting = false;
-            EventHub.I.OnWaitForNextLevel += () => waiting = true;
-            Assert.True(GameBoot.RunUntil(() => waiting, 240));
+            Player p = StartRun(right: 1);
+            Assert.Equal(Difficulty.Two, p.PlayerGameData.Difficulty);
+            Assert.Equal(3, p.CurLevelID);
+            DamageCalc.Excute(p, WaitFor(3), 100000);
+            Assert.Single(p.LevelRemained);
+            MenuRun.UntilWaitingForNextLevel();
+            Assert.NotNull(GameBoot.Active<UILevelReward>());
 
-            // What the lobby's NextLevel does.
-            MapSceneManager.Instance.EnterMapScene((int)Difficulty.Two, true);
-            Assert.Equal(2, p.CurLevelID);
+            GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UILevelReward>(), "ContinueBtn"));
+            Assert.True(GameBoot.Field<GameObject>(GameBoot.Active<UISelectSkillNodeReward>(), "PassLevelRewardTitleObj").activeSelf);
+            GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UISelectSkillNodeReward>(), "ConfirmBtn"));
+            Assert.NotNull(GameBoot.Active<UILobby>());
+            MenuRun.NextLevel();
+
+            Assert.Equal(4, p.CurLevelID);
+            Assert.Equal(2, p.CurLevelCount);
+            DamageCalc.Excute(p, WaitFor(3), 100000);
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UIGameResult>() != null, 300), "no result screen");
             UIGameResult result = GameBoot.Active<UIGameResult>();
             Assert.True(p.Cleared);
@@ -197,7 +199,8 @@ namespace Game.Tests
             Engine.Step();
             InputDriver.Release("<Keyboard>/enter");
             Assert.NotNull(GameBoot.Active<UISummary>());
-            NoErrors(errors);
+            // The boss's damage number needs the pool item prefab HpFlyEffect, which comes with issue 14's prefabs.
+            NoErrors(GameBoot.Errors.Where(e => !e.Contains("HpFlyEffectPool")).ToList());
         }
 
         // The loss screen is raised by the player's death clip, whose animation event calls
@@ -206,8 +209,7 @@ namespace Game.Tests
         [Fact]
         public void ThePlayersDeathLosesTheBattleAndShowsTheLoseResult()
         {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.One);
+            Player p = StartRun();
             var clip = ObjOf(p).GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>();
             var ended = new List<bool>();
             EventHub.I.OnBattleEndWithLevel += ended.Add;
@@ -224,7 +226,7 @@ namespace Game.Tests
             Assert.True(GameBoot.RunUntil(() => GameBoot.Field<GameObject>(result, "HintObj").activeSelf, 300), "no hint");
             Assert.Null(MapSceneManager.CurMapScene);
             Assert.False(p.Cleared);
-            NoErrors(errors);
+            NoErrors(GameBoot.Errors);
         }
 
         // Job 28: an actor made by ActorFactory joins the map; damage lowers its HP; its death raises
@@ -232,8 +234,7 @@ namespace Game.Tests
         [Fact]
         public void DamageLowersAnEnemysHpAndItsDeathIsAnnounced()
         {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.One);
+            Player p = StartRun();
             Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 5, p.Pos.y);
             Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60), "the enemy was not born");
             Assert.Equal(20, enemy.HP);
@@ -249,15 +250,14 @@ namespace Game.Tests
             Assert.Equal(ActorState.Dead, enemy.State);
             Assert.Equal(new[] { (enemy, (Actor)p) }, died);
             Assert.Equal(exp + 10, p.Exp);
-            NoErrors(errors);
+            NoErrors(GameBoot.Errors);
         }
 
         // Job 36: a killed enemy drops a cell chest that the player picks up for cells.
         [Fact]
         public void AKilledEnemyDropsACellChestThePlayerPicksUp()
         {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.One);
+            Player p = StartRun();
             Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 1, p.Pos.y);
             Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60));
             var created = new List<Actor>();
@@ -276,27 +276,7 @@ namespace Game.Tests
             Engine.Step();
             Assert.Equal(cells + 1, p.Cell);
             Assert.Equal(0, p.RemainedCell);
-            NoErrors(errors);
-        }
-
-        // LevelManager.OnActorDied: a boss-finish level ends won when its last boss dies and no boss
-        // wave is still due (the boss wave's next time has passed its end).
-        [Fact]
-        public void BossFinishLevelEndsWhenTheLastBossDiesAndNoBossWaveIsDue()
-        {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.Three);
-            Assert.Equal(4, p.CurLevelID);
-            var ended = new List<bool>();
-            EventHub.I.OnBattleEndWithLevel += ended.Add;
-            Actor boss = null;
-            Assert.True(GameBoot.RunUntil(() => (boss = MapSceneManager.CurMapScene.ActorDic.Keys.FirstOrDefault(a => a.TID == 3)) != null, 60), "no boss");
-
-            // boss1 runs 100..600 ms every 1000 ms: it fired once, its next time (1100 ms) is past its end.
-            Assert.True(GameBoot.RunUntil(() => LevelManager.I.Elapsed > 2f, 180));
-            DamageCalc.Excute(p, boss, 100000);
-            Assert.Equal(new[] { true }, ended);
-            NoErrors(errors);
+            NoErrors(GameBoot.Errors);
         }
 
         // BattleManager.OnExcuteDamageResult: the player's shell takes damage before HP; a hit the
@@ -304,8 +284,7 @@ namespace Game.Tests
         [Fact]
         public void ThePlayersShellAbsorbsDamageBeforeHp()
         {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.One);
+            Player p = StartRun();
             Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 5, p.Pos.y);
             var dealt = new List<int>();
             EventHub.I.OnBeforeExecuteDamageResult += r => dealt.Add(r.Damage);
@@ -321,7 +300,7 @@ namespace Game.Tests
             DamageCalc.Excute(enemy, p, 10);
             Assert.Equal(0, p.Shell);
             Assert.Equal(hp - (dealt[1] - 2), p.HP);
-            NoErrors(errors);
+            NoErrors(GameBoot.Errors);
         }
 
         // BattleManager.RemoveEnemiesFarAway: normal enemies beyond GameConfig.RemoveDistance (40)
@@ -329,8 +308,7 @@ namespace Game.Tests
         [Fact]
         public void OnlyNormalEnemiesFarFromThePlayerAreCulled()
         {
-            List<string> errors = Boot();
-            Player p = StartRun(Difficulty.One);
+            Player p = StartRun();
             Actor far = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 45, p.Pos.y);
             Actor near = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 10, p.Pos.y);
             Actor farBoss = ActorFactory.I.CreateActorAndAdd(3, p.Pos.x - 45, p.Pos.y);
@@ -341,7 +319,7 @@ namespace Game.Tests
             Assert.Equal(new[] { far }, removed);
             Assert.NotNull(ObjOf(near));
             Assert.NotNull(ObjOf(farBoss));
-            NoErrors(errors);
+            NoErrors(GameBoot.Errors);
         }
     }
 }

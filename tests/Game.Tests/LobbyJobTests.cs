@@ -23,23 +23,15 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A fresh start with the tutorials seen, then a run made by UISelectDifficulty.CreateNewGame
-        /// on difficulty Two, whose first level (1 s) is played until the game waits for the next level. Whatever that opened is hidden and
-        /// nothing is left pending, so each test sets up its own between-levels state.
+        /// A run made from the start menu on difficulty 1, whose first level (10 s) is played until the game waits
+        /// for the next level. Whatever that opened is hidden and nothing is left pending, so each test sets up its
+        /// own between-levels state.
         /// </summary>
         private static Player NewRun()
         {
-            GameBoot.Start();
-            foreach (string key in new[] { "tutorial1", "tutorial3", "tutorial5", "tutorial" + TutorialKey.DropedCells })
-            {
-                PlayerPrefs.SetInt(key, 1);
-            }
-            bool waiting = false;
-            EventHub.I.OnWaitForNextLevel += () => waiting = true;
-
-            UISelectDifficulty.CreateNewGame(1, Difficulty.Two, false, false, false, null);
-
-            Assert.True(GameBoot.RunUntil(() => waiting, 600), "the first level did not end");
+            MenuRun.Boot();
+            MenuRun.Enter();
+            MenuRun.UntilWaitingForNextLevel();
             UIManager.Instance.HideAllUIContent();
             Player p = Player.GetPlayer();
             p.LevelLooted.Clear();
@@ -57,19 +49,6 @@ namespace Game.Tests
             return GameBoot.Active<UILobby>();
         }
 
-        private static Button BottomBtn(UIMain screen, string name)
-        {
-            return GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), name);
-        }
-
-        /// <summary>The pointer enters a lobby button (which selects its mode), then clicks it.</summary>
-        private static void ClickLobbyBtn(UILobby lobby, string name)
-        {
-            var btn = GameBoot.Field<LobbyBtn>(lobby, name);
-            btn.OnPointerEnter(new PointerEventData(EventSystem.current));
-            GameBoot.Click(GameBoot.Field<Button>(btn, "Button"));
-        }
-
         private static string TipText()
         {
             var tip = GameBoot.Active<UIGeneralTip>();
@@ -78,7 +57,7 @@ namespace Game.Tests
 
         private static void ConfirmWindow()
         {
-            GameBoot.Click(BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ConfirmBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ConfirmBtn"));
         }
 
         /// <summary>A character talent from CharacterSkill.csv, attached as SetTalent attaches one.</summary>
@@ -120,7 +99,7 @@ namespace Game.Tests
             Assert.Equal("100", GameBoot.Field<Text>(review, "TransCellText").text);
             Assert.Same(looted, GameBoot.Field<SkillNodeInfoUnit>(review, "SkillNodeInfoUnit").SkillNode);
 
-            GameBoot.Click(BottomBtn(review, "ContinueBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(review, "ContinueBtn"));
 
             Assert.Null(GameBoot.Active<UILevelReward>());
             Assert.NotNull(GameBoot.Active<UISelectSkillNodeReward>());
@@ -143,7 +122,7 @@ namespace Game.Tests
             Assert.Equal(RandomManager.Instance.GetLevelUpSkillNodeNum, ShownNodes(pick).Length);
             var chosen = ShownNodes(pick)[0];
 
-            GameBoot.Click(BottomBtn(pick, "ConfirmBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(pick, "ConfirmBtn"));
 
             Assert.Equal(0, p.PassLevelSkillNodeSelectChance);
             Assert.Contains(chosen, p.SkillNodeInventory);
@@ -152,7 +131,7 @@ namespace Game.Tests
             Assert.NotNull(pick);
             Assert.True(GameBoot.Field<GameObject>(pick, "LevelUpRewardTitleObj").activeSelf);
 
-            GameBoot.Click(BottomBtn(pick, "ConfirmBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(pick, "ConfirmBtn"));
 
             Assert.Equal(0, p.LevelUpSkillNodeSelectChance);
             Assert.Equal(owned + 2, p.AllSkillNodes.Count);
@@ -215,18 +194,18 @@ namespace Game.Tests
             Assert.Equal((p.CurLevelCount + 1).ToString(), GameBoot.Field<Text>(lobby, "LevelCountText").text);
             Assert.True(File.Exists(save), "showing the lobby saves the run");
 
-            ClickLobbyBtn(lobby, "ShopBtn");
+            MenuRun.ClickLobbyBtn(lobby, "ShopBtn");
             var shop = GameBoot.Active<UIShop>();
             Assert.NotNull(shop);
             Assert.Null(GameBoot.Active<UILobby>());
 
-            GameBoot.Click(BottomBtn(shop, "ReturnBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(shop, "ReturnBtn"));
             Assert.Null(GameBoot.Active<UIShop>());
             lobby = GameBoot.Active<UILobby>();
             Assert.NotNull(lobby);
 
             // The workshop opens on top of the lobby.
-            ClickLobbyBtn(lobby, "WorkshopBtn");
+            MenuRun.ClickLobbyBtn(lobby, "WorkshopBtn");
             Assert.NotNull(GameBoot.Active<UISkillWorkshop>());
             Assert.NotNull(GameBoot.Active<UILobby>());
         }
@@ -240,7 +219,7 @@ namespace Game.Tests
             // A talent costing exactly MaxHP at battle start blocks entry (equal is refused).
             AddTalent(p, 4);
             Assert.Equal(p.MaxHP, ((IBattleStartLoseHP)p.CharacterTalentSkills.Last()).LoseValue);
-            ClickLobbyBtn(lobby, "NextLevelBtn");
+            MenuRun.ClickLobbyBtn(lobby, "NextLevelBtn");
             Assert.Equal("血量不足以抵扣的入场提示".Localize(), TipText());
             Assert.NotNull(GameBoot.Active<UILobby>());
             Assert.Null(GameBoot.Active<UIGeneralConfirmWindow>());
@@ -249,7 +228,7 @@ namespace Game.Tests
             p.CharacterTalentSkills.RemoveAt(p.CharacterTalentSkills.Count - 1);
             AddTalent(p, 5);
             Assert.Equal(BrainUnEffectReason.BrainNodeCapacityLimit, p.Brains[0].UnEffectReason);
-            ClickLobbyBtn(lobby, "NextLevelBtn");
+            MenuRun.ClickLobbyBtn(lobby, "NextLevelBtn");
             var confirm = GameBoot.Active<UIGeneralConfirmWindow>();
             Assert.NotNull(confirm);
             Assert.Equal("存在大脑瘫痪提示".Localize(), GameBoot.Field<Text>(confirm, "ContentText").text);
@@ -265,7 +244,7 @@ namespace Game.Tests
             var lobby = OpenLobby();
             var organ = SkillNodeFactory.I.CreateNode(3, p.SRandom, 1);
             SkillNodeManager.I.GetNewSkillNode(p, organ);
-            ClickLobbyBtn(lobby, "WorkshopBtn");
+            MenuRun.ClickLobbyBtn(lobby, "WorkshopBtn");
             var workshop = GameBoot.Active<UISkillWorkshop>();
             Assert.NotNull(workshop);
             var brain = p.Brains[0];
@@ -317,7 +296,7 @@ namespace Game.Tests
             float speed = p.ExtraSpeedAddScale;
             p.Cell = 25;
 
-            GameBoot.Click(BottomBtn(shop, "PurchaseBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(shop, "PurchaseBtn"));
 
             Assert.Equal(speed + 0.05f, p.ExtraSpeedAddScale, 4);
             Assert.Equal(15, p.Cell);
@@ -325,12 +304,12 @@ namespace Game.Tests
             Assert.Equal(1, p.GetPurchasedCount(3));
             Assert.Equal(15, PlayerManager.I.GetPurchaseCost(p, 3));
 
-            GameBoot.Click(BottomBtn(shop, "PurchaseBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(shop, "PurchaseBtn"));
 
             Assert.Equal(speed + 0.1f, p.ExtraSpeedAddScale, 4);
             Assert.Equal(0, p.Cell);
 
-            GameBoot.Click(BottomBtn(shop, "PurchaseBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(shop, "PurchaseBtn"));
 
             Assert.Equal(2, p.GetPurchasedCount(3));
             Assert.Equal(speed + 0.1f, p.ExtraSpeedAddScale, 4);
@@ -345,14 +324,14 @@ namespace Game.Tests
             int owned = p.AllSkillNodes.Count;
             p.Cell = 100;
 
-            GameBoot.Click(BottomBtn(shop, "PurchaseBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(shop, "PurchaseBtn"));
 
             Assert.Equal(80, p.Cell);
             var pick = GameBoot.Active<UISelectSkillNodeReward>();
             Assert.NotNull(pick);
             Assert.False(GameBoot.Field<GameObject>(pick, "LevelUpRewardTimesObj").activeSelf);
             var chosen = ShownNodes(pick)[0];
-            GameBoot.Click(BottomBtn(pick, "ConfirmBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(pick, "ConfirmBtn"));
             Assert.Contains(chosen, p.SkillNodeInventory);
             Assert.Equal(owned + 1, p.AllSkillNodes.Count);
             Assert.Null(GameBoot.Active<UISelectSkillNodeReward>());
@@ -366,7 +345,7 @@ namespace Game.Tests
 
         private static UIShop OpenShopOn(Player p, int tid)
         {
-            ClickLobbyBtn(OpenLobby(), "ShopBtn");
+            MenuRun.ClickLobbyBtn(OpenLobby(), "ShopBtn");
             var shop = GameBoot.Active<UIShop>();
             var units = GameBoot.Field<System.Collections.Generic.List<PurchaseContentUnit>>(shop, "purchaseContentUnits");
             var unit = units.First(u => u.TID == tid);
@@ -378,26 +357,44 @@ namespace Game.Tests
 
         // ---- job 19: training room ----
 
+        /// <summary>The lobby's Train button, stepped until the training room shows with its dummy.</summary>
+        private static Actor EnterTraining()
+        {
+            MenuRun.ClickLobbyBtn(OpenLobby(), "TrainLevelBtn");
+            Actor dummy = null;
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null && (dummy = Dummy()) != null, 600), "no training room with its dummy");
+            return dummy;
+        }
+
+        private static Actor Dummy()
+        {
+            return MapSceneManager.CurMapScene.ActorDic.Keys.FirstOrDefault(a => a.TID == 20025 && a.State == ActorState.Alive);
+        }
+
         [Fact]
-        public void TrainEntersTheTrainingDifficulty()
+        public void TrainEntersTheTrainingRoomWhereTheDummyStands()
         {
             Player p = NewRun();
-            var lobby = OpenLobby();
             int entered = 0;
             EventHub.I.OnCreateLevelByMapRoomData += room =>
             {
                 entered = room.CsvDifficulty.tid;
             };
 
-            ClickLobbyBtn(lobby, "TrainLevelBtn");
+            Actor dummy = EnterTraining();
 
             Assert.Null(GameBoot.Active<UILobby>());
             Assert.Equal(10000, entered);
             Assert.True(MapSceneManager.CurMapScene.IsTrainMode);
-            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the training battle did not start");
+            // Placed by the training map's data, with the HP the training settings choose (VHight at first).
+            Assert.Equal(new Vector2(36, 18), dummy.Pos.ToV2());
+            Assert.Equal(Team.TrainDummy, dummy.Team);
+            Assert.Equal(9999999, dummy.HP);
 
-            // Ending the training clears the room and goes back to the lobby.
-            EventHub.I.NotifyBattleEndWithOutLevel();
+            // Escape ends the training, clears the room and goes back to the lobby.
+            InputDriver.Press("<Keyboard>/escape");
+            Engine.Step();
+            InputDriver.Release("<Keyboard>/escape");
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UILobby>() != null, 600), "training did not return to the lobby");
             Assert.Same(p, Player.GetPlayer());
         }
@@ -405,34 +402,42 @@ namespace Game.Tests
         // ---- job 20: training dummy settings ----
 
         [Fact]
-        public void TrainingSettingsCycleAndRefreshTheDummyOnlyOnARealChange()
+        public void TrainingSettingsRebuildTheDummyOnARealChangeAndRespawnItAfterADeath()
         {
-            NewRun();
-            var gd = GameData.GetData();
-            gd.TrainHPOption = TrainHPOption.Low;
-            gd.TrainFrequencyOption = TrainFrequencyOption.Never;
+            Player p = NewRun();
+            Actor dummy = EnterTraining();
             int refreshes = 0;
             EventHub.I.OnRefreshPuppeg += () => refreshes++;
-            var ui = UIManager.Instance.ShowUIContent<UITrainingSetting>("UITrainingSetting");
-            ui.ShowUI();
 
-            // Left from the first HP option wraps to the last; right wraps back.
-            GameBoot.Click(GameBoot.Field<Button>(ui, "HPLeftBtn"));
-            Assert.Equal(TrainHPOption.VHight, gd.TrainHPOption);
-            Assert.Equal("9999999", GameBoot.Field<Text>(ui, "HPValueText").text);
+            // O opens the settings in the training room; HP right wraps from VHight to Low, left back again.
+            MenuRun.Press("<Keyboard>/o");
+            var ui = GameBoot.Active<UITrainingSetting>();
             GameBoot.Click(GameBoot.Field<Button>(ui, "HPRightBtn"));
-            Assert.Equal(TrainHPOption.Low, gd.TrainHPOption);
+            Assert.Equal("20", GameBoot.Field<Text>(ui, "HPValueText").text);
+            GameBoot.Click(GameBoot.Field<Button>(ui, "HPLeftBtn"));
             GameBoot.Click(GameBoot.Field<Button>(ui, "ReturnBtn"));
             Assert.Equal(0, refreshes);
+            Assert.Same(dummy, Dummy());
 
-            ui = UIManager.Instance.ShowUIContent<UITrainingSetting>("UITrainingSetting");
-            ui.ShowUI();
+            MenuRun.Press("<Keyboard>/o");
+            ui = GameBoot.Active<UITrainingSetting>();
+            GameBoot.Click(GameBoot.Field<Button>(ui, "HPRightBtn"));
             GameBoot.Click(GameBoot.Field<Button>(ui, "FrequencyRightBtn"));
-            Assert.Equal(TrainFrequencyOption.Low, gd.TrainFrequencyOption);
             Assert.Equal("5", GameBoot.Field<Text>(ui, "FrequencyText").text);
             GameBoot.Click(GameBoot.Field<Button>(ui, "ReturnBtn"));
             Assert.Equal(1, refreshes);
             Assert.Null(GameBoot.Active<UITrainingSetting>());
+            Actor low = null;
+            Assert.True(GameBoot.RunUntil(() => (low = Dummy()) != null, 120), "the dummy was not rebuilt");
+            Assert.NotSame(dummy, low);
+            Assert.Equal(20, low.HP);
+
+            // Killed, it stands again after the chosen 5 s.
+            DamageCalc.Excute(p, low, 1000);
+            Assert.Null(Dummy());
+            Assert.False(GameBoot.RunUntil(() => Dummy() != null, 240));
+            Assert.True(GameBoot.RunUntil(() => Dummy() != null, 120), "the dummy did not come back");
+            Assert.Equal(new Vector2(36, 18), Dummy().Pos.ToV2());
         }
 
         // ---- job 21: pause menu ----
