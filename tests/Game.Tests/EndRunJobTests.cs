@@ -44,18 +44,10 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>A new run, created the way the difficulty screen's Enter does, stepped until the battle shows.</summary>
+        /// <summary>A new run made from the start menu on difficulty 1 (MenuRun.Enter), stepped until the battle shows.</summary>
         private static Player NewRun(bool endless = false, bool fun = false)
         {
-            UIManager.Instance.HideUIContent<UIStartGame>();
-            UISelectDifficulty.CreateNewGame(1, Difficulty.One, endless, fun, false, null);
-            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start: " + string.Join("\n", GameBoot.Errors));
-            return Player.GetPlayer();
-        }
-
-        private static Button BottomBtn(UIMain screen, string name)
-        {
-            return GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), name);
+            return MenuRun.Enter(0, endless, fun);
         }
 
         /// <summary>The summary screen, opened as UIGameResult opens it on any key.</summary>
@@ -184,7 +176,7 @@ namespace Game.Tests
             Assert.True(Shown(summary, "DifficultyObj"));
             Assert.False(Shown(summary, "EndlessRelatedObj"));
 
-            GameBoot.Click(BottomBtn(summary, "ReturnToMainMenuBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(summary, "ReturnToMainMenuBtn"));
 
             UIStartGame menu = GameBoot.Active<UIStartGame>();
             Assert.NotNull(menu);
@@ -206,7 +198,7 @@ namespace Game.Tests
             p.Cleared = true;
             UISummary summary = ShowSummary();
 
-            GameBoot.Click(BottomBtn(summary, "RetryBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(summary, "RetryBtn"));
 
             UIAchievementReward reward = GameBoot.Active<UIAchievementReward>();
             Assert.NotNull(reward);
@@ -218,7 +210,7 @@ namespace Game.Tests
             Assert.False(bottom.gameObject.activeSelf);
             Assert.True(GameBoot.RunUntil(() => bottom.gameObject.activeSelf, 300), "the reveal never ended");
 
-            GameBoot.Click(BottomBtn(reward, "ConfirmBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(reward, "ConfirmBtn"));
 
             Assert.Null(GameBoot.Active<UIAchievementReward>());
             Player next = Player.GetPlayer();
@@ -284,11 +276,11 @@ namespace Game.Tests
             SkillNodeIcon icon = GameBoot.Field<System.Collections.Generic.List<SkillNodeIcon>>(reserve, "skillNodeIcons")[0];
             SkillNode kept = icon.SkillNode;
             GameBoot.Click(GameBoot.Field<Button>(icon, "IconBtn"));
-            GameBoot.Click(BottomBtn(reserve, "ReserveBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(reserve, "ReserveBtn"));
             Assert.Equal("1/1", GameBoot.Field<Text>(reserve, "ReserveCount").text);
-            GameBoot.Click(BottomBtn(reserve, "ReturnBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(reserve, "ReturnBtn"));
             Assert.Null(GameBoot.Active<UIReserveOrgan>());
-            GameBoot.Click(BottomBtn(summary, "RetryBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(summary, "RetryBtn"));
 
             Player next = Player.GetPlayer();
             Assert.True(next.EndlessMode);
@@ -316,26 +308,29 @@ namespace Game.Tests
             Assert.Equal(2, p.CurCsvLevel.EndlessLevelTimeLines.Count);
         }
 
+        // From the menu, level after level through the screens between them: the Basic row leads on to the Normal row,
+        // every fifth level is the Boss row, level 15 brings its random elite, and past 15 the levels harden.
         [Fact]
-        public void EndlessLevelsHardenPast15AndBringABossEveryFifthLevel()
+        public void EndlessRunPlaysTheNormalAndBossRowsAndMeetsAnEliteAtLevel15()
         {
-            GameBoot.Start();
+            MenuRun.Boot();
             GameData.GetData().UnlockEndlessDifficulty(1);
-            Player p = NewRun(endless: true);
-            CsvEndlessLevel normal = CsvManager.Instance.GetCsvEndlessLevel(2);
+            Player p = MenuRun.Enter(endless: true);
+            var rows = new System.Collections.Generic.List<int>();
+            var elitesAt = new System.Collections.Generic.List<int>();
+            EventHub.I.OnAddActor += a => { if (a.Csv.monstertype == MonsterType.Elite) elitesAt.Add(p.CurLevelCount); };
 
-            p.CurLevelCount = 10;
-            Assert.Equal(200, new CsvLevel().TransFromEndless(normal, p).hp_scale);
-            Assert.Equal(0f, ActorFactory.I.CreateActor(2, 0, 0).ExtraSpeedAddScale);
-            p.CurLevelCount = 27;
-            Assert.Equal(200 + 12 * GameConfig.Instance.EndlessHpScale, new CsvLevel().TransFromEndless(normal, p).hp_scale);
-            Assert.Equal(0.2f, ActorFactory.I.CreateActor(2, 0, 0).ExtraSpeedAddScale, 3);
+            while (p.CurLevelCount <= 16)
+            {
+                rows.Add(p.CurEndlessLevelID);
+                MenuRun.UntilWaitingForNextLevel(900);
+                MenuRun.NextLevel();
+            }
 
-            Assert.Equal(1, CsvManager.Instance.GetCsvEndlessLevel(1).NextID(p));
-            p.CurLevelCount = 18;
-            Assert.Equal(2, normal.NextID(p));
-            p.CurLevelCount = 19;
-            Assert.Equal(3, normal.NextID(p));
+            Assert.Equal(new[] { 1, 2, 2, 2, 3, 2, 2, 2, 2, 3, 2, 2, 2, 2, 3, 2 }, rows);
+            Assert.Equal(new[] { 15 }, elitesAt);
+            Assert.Equal(200 + GameConfig.Instance.EndlessHpScale, p.CurCsvLevel.hp_scale);
+            Assert.Empty(GameBoot.Errors);
         }
 
         // ---- job 26 ----
@@ -362,7 +357,7 @@ namespace Game.Tests
             GameBoot.Start();
             UIFunMode ui = OpenFunMode();
             GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "TriggerPool", 2), "OrganBtn"));
-            GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(ui, "ReturnBtn"));
             Assert.Null(GameBoot.Active<UIFunMode>());
             GameBoot.Quit();
 
@@ -379,13 +374,13 @@ namespace Game.Tests
             GameBoot.Start();
             UIFunMode ui = OpenFunMode();
             GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "EffectorPool", 3), "OrganBtn"));
-            GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(ui, "ReturnBtn"));
 
             Assert.NotNull(GameBoot.Active<UIFunMode>());
             Assert.Empty(GameData.GetData().GetFunModeAllBannedOrgans());
 
-            GameBoot.Click(BottomBtn(ui, "ResetReserveBtn"));
-            GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(ui, "ResetReserveBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(ui, "ReturnBtn"));
             Assert.Null(GameBoot.Active<UIFunMode>());
             Assert.Empty(GameData.GetData().GetFunModeAllBannedOrgans());
         }

@@ -204,6 +204,16 @@ namespace Game.Tests
             Assert.True(GameBoot.Field<GameObject>(rows[1], "SelfRankSignObj").activeSelf);
             Assert.False(GameBoot.Field<GameObject>(rows[2], "ContentObj").activeSelf);
             Assert.Null(GameBoot.Active<UIGeneralConfirmWindow>());
+
+            // The detail shows the text of the difficulty the daily run is played on; Start plays it.
+            GameBoot.Click(GameBoot.Field<Button>(daily, "DetailKbBtn"));
+            var detail = GameBoot.Active<UIDailyChallengeDetail>();
+            Assert.Equal(CsvManager.Instance.GetCsvDifficulty((int)Difficulty.Daily).desc, GameBoot.Field<Text>(detail, "DifficultyFeatureText").text);
+            Assert.NotEmpty(GameBoot.Field<Text>(detail, "DifficultyFeatureText").text);
+            GameBoot.Click(MenuRun.BottomBtn(detail, "ReturnBtn"));
+            GameBoot.Click(GameBoot.Field<Button>(daily, "StartGameBtn"));
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the daily run did not start");
+            Assert.Equal(Difficulty.Daily, MapSceneManager.CurMapScene.MapRoomData.CsvDifficulty.difficulty);
             Assert.Empty(GameBoot.Errors);
         }
 
