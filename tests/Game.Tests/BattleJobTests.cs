@@ -98,7 +98,7 @@ namespace Game.Tests
             Assert.Equal(new[] { true }, ended);
             Assert.InRange(LevelManager.I.Elapsed, 10f, 10.05f);
             Assert.True(LevelManager.I.CurrentLevelFinished);
-            Assert.Equal(5, spawned.Count(t => t == 2) + 1);
+            Assert.Equal(new[] { 2, 2, 2, 2 }, spawned); // waves at 2, 4, 6 and 8 s
             NoErrors(GameBoot.Errors);
         }
 
@@ -147,25 +147,7 @@ namespace Game.Tests
             NoErrors(GameBoot.Errors);
         }
 
-        // Job 12: a won level with a next level: HP refilled, a pass-level pick granted, the map
-        // cleared and the wait-for-next-level step reached after the transition.
-        [Fact]
-        public void WinningALevelWithANextLevelClearsTheMapAndWaitsForTheNextLevel()
-        {
-            Player p = StartRun();
-            p.HP = 1;
-            int picks = p.PassLevelSkillNodeSelectChance;
-
-            MenuRun.UntilWaitingForNextLevel();
-            Assert.Equal(p.MaxHP, p.HP);
-            Assert.Equal(picks + 1, p.PassLevelSkillNodeSelectChance);
-            Assert.Equal(1, p.CurFinishedLevelCount);
-            Assert.Null(MapSceneManager.CurMapScene);
-            Assert.False(p.Cleared);
-            NoErrors(GameBoot.Errors);
-        }
-
-        // Jobs 9, 12-16 and 13 from the menu: difficulty 2's first level brings waves and a boss whose organ is left
+        // Jobs 12 to 16 from the menu: difficulty 2's first level brings waves and a boss whose organ is left
         // on the floor; after the won level the loot review, the organ pick and the lobby; Next level goes
         // on to the boss level, whose boss's death ends the run won; a key after the hint opens the summary.
         [Fact]
@@ -176,7 +158,15 @@ namespace Game.Tests
             Assert.Equal(3, p.CurLevelID);
             DamageCalc.Excute(p, WaitFor(3), 100000);
             Assert.Single(p.LevelRemained);
+            p.HP = 1;
+
+            // Won at its duration: HP refilled, a pass-level pick granted, the map cleared, the loot review shown.
             MenuRun.UntilWaitingForNextLevel();
+            Assert.Equal(p.MaxHP, p.HP);
+            Assert.Equal(1, p.PassLevelSkillNodeSelectChance);
+            Assert.Equal(1, p.CurFinishedLevelCount);
+            Assert.Null(MapSceneManager.CurMapScene);
+            Assert.False(p.Cleared);
             Assert.NotNull(GameBoot.Active<UILevelReward>());
 
             GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UILevelReward>(), "ContinueBtn"));
