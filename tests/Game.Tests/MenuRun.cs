@@ -31,19 +31,10 @@ namespace Game.Tests
             return menu;
         }
 
-        /// <summary>From the start menu shown now: a new run on the difficulty `right` presses away, stepped until the combat HUD shows.</summary>
+        /// <summary>From the start menu shown now (no run to continue): a new run on the difficulty `right` presses away, stepped until the combat HUD shows.</summary>
         public static Player Enter(int right = 0, bool endless = false, bool fun = false)
         {
-            UIStartGame menu = GameBoot.Active<UIStartGame>();
-            if (GameBoot.Field<GameObject>(menu, "StartNewObj").activeSelf)
-            {
-                GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartNewBtn"));
-                GameBoot.Click(BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ConfirmBtn"));
-            }
-            else
-            {
-                GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
-            }
+            GameBoot.Click(GameBoot.Field<DradavioButton>(GameBoot.Active<UIStartGame>(), "StartOrContinueBtn"));
             GameBoot.Click(BottomBtn(GameBoot.Active<UISelectCharacter>(), "ConfirmBtn"));
             var screen = GameBoot.Active<UISelectDifficulty>();
             for (int i = 0; i < right; i++)
