@@ -59,7 +59,7 @@ namespace Game.Tests
         /// <summary>
         /// Plays a run as a player does, from a fresh start menu: Start (New run, confirmed, over a run to
         /// continue), the character at <paramref name="character"/> in the list, Enter on Difficulty One
-        /// (today one 60 s level with no enemies), the result, the summary's return to the menu, then
+        /// (two short levels of waves, the screens between them), the result, the summary's return to the menu, then
         /// Confirm on each reward the reward screen reveals, and quit (the game saves). Returns the shown rewards'
         /// objects, one per reward.
         /// </summary>
@@ -74,8 +74,10 @@ namespace Game.Tests
             {
                 PressKey("<Keyboard>/escape");
             }
+            MenuRun.UntilWaitingForNextLevel();
+            MenuRun.NextLevel();
             UIGameResult result = null;
-            Assert.True(GameBoot.RunUntil(() => (result = GameBoot.Active<UIGameResult>()) != null, 60 * 70), "the level did not end");
+            Assert.True(GameBoot.RunUntil(() => (result = GameBoot.Active<UIGameResult>()) != null, 60 * 12), "the last level did not end");
             Assert.True(GameBoot.RunUntil(() => GameBoot.Field<GameObject>(result, "HintObj").activeSelf, 300), "no hint");
             PressKey("<Keyboard>/enter");
             GameBoot.Click(BottomBtn(GameBoot.Active<UISummary>(), "ReturnToMainMenuBtn"));
