@@ -128,8 +128,10 @@ namespace Dradavio
             }
         }
 
-        public void ActorAddMaxHP(Actor actor, int max, bool syncHP = true)
+        public void ActorAddMaxHP(Actor actor, int max, bool syncHP = false)
         {
+            // The two-argument callers (shop, recovered purchases) run with no map: max HP only,
+            // no heal, so no regen effect, which needs the map's effect root.
             // Actors locked to one max HP ignore increases once MaxHP is at least 1.
             if (actor.MaxHPIsOne && actor.MaxHP >= 1)
                 return;

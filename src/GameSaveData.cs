@@ -149,6 +149,7 @@ namespace Dradavio
         public bool DailyChanllenge;
         public DailyChallengeContent DailyChallengeContent;
         public bool NewComponentTip = false;
+        public bool Cleared;
 
         public GameSaveData()
         {
@@ -235,6 +236,7 @@ namespace Dradavio
             }
 
             NewComponentTip = p.NewComponentTip;
+            Cleared = p.Cleared;
             return this;
         }
 
@@ -307,6 +309,7 @@ namespace Dradavio
             }
 
             p.NewComponentTip = NewComponentTip;
+            p.Cleared = Cleared;
             return p;
         }
 
@@ -395,18 +398,19 @@ namespace Dradavio
             SyncBool(ref DailyChanllenge);
             this.SyncObj(ref DailyChallengeContent);
             SyncBool(ref NewComponentTip);
+            SyncBool(ref Cleared);
             EndSync();
         }
 
         /// <summary>
         /// A save counts as continuable unless the current level is finished and the level table
-        /// gives next_level 0; endless runs skip that check.
+        /// gives next_level 0; endless runs and a run saved at its summary skip that check.
         /// </summary>
         public static bool ContinueValid()
         {
             var p = GetData();
             bool v = p != null;
-            if (v && !p.EndlessMode)
+            if (v && !p.EndlessMode && !p.SummaryPhase)
             {
                 var finished = p.CurLevelFinished;
                 var lvID = p.LevelID;

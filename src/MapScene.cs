@@ -661,8 +661,10 @@ namespace Dradavio
                 range = (range.Item1, v2_ranges[index].Item2);
                 a_range = (a_range.Item1,angle_ranges[index].Item2);
             }
-            // A standing player gets a random point anywhere on the in-map arc.
-            var p_dir = new Vector2(playerObj.MoveDir.x, playerObj.MoveDir.y);
+            // A standing player gets a random point anywhere on the in-map arc. A wave due on the
+            // battle's first frame comes before the player's born state ends (it only runs once
+            // time unfreezes), so a player not yet born counts as standing, as the caller allows.
+            var p_dir = playerObj == null ? Vector2.zero : new Vector2(playerObj.MoveDir.x, playerObj.MoveDir.y);
             if (p_dir == Vector2.zero)
             {
                 while (!MapEx.CheckPointInMap(this.MapRoomData, pos))

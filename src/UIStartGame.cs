@@ -210,9 +210,10 @@ namespace Dradavio{
                     }
                     SingletonObj<EventHub>.I.NotifyStartGame(player);
                 }
+                // A continued run closes the menu, which also stops the start music; character
+                // selection opens over it, so its Return comes back here.
+                CloseUI();
             }
-            // Every branch ends by closing the menu, which also stops the start music.
-            CloseUI();
         }
 
         private void OnClickMenuBtn() {

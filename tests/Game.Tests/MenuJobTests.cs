@@ -103,7 +103,6 @@ namespace Game.Tests
             // Enter presses the selected button, Start.
             PressKey("<Keyboard>/enter");
             Assert.NotNull(GameBoot.Active<UISelectCharacter>());
-            Assert.Null(GameBoot.Active<UIStartGame>());
 
             menu = Boot();
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "ExitBtn"));
