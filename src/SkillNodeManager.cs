@@ -57,7 +57,7 @@ namespace Dradavio
                     root.ForeachNodeFromParent(s =>
                     {
                         NodeEffect(s);
-                    });
+                    }, true);
                 }
                 else
                 {
@@ -100,7 +100,7 @@ namespace Dradavio
                 root.ForeachNodeFromParent(s =>
                 {
                     NodeEndEffect(s);
-                });
+                }, true);
             }
         }
         /// <summary>

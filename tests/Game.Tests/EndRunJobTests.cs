@@ -378,7 +378,10 @@ namespace Game.Tests
         {
             GameBoot.Start();
             UIFunMode ui = OpenFunMode();
-            GameBoot.Click(GameBoot.Field<Button>(Mark(ui, "EffectorPool", 3), "OrganBtn"));
+            foreach (var mark in GameBoot.Field<System.Collections.Generic.List<FunModeOrganMark>>(GameBoot.Field<FunModeOrganPool>(ui, "EffectorPool"), "funModeOrganMarks"))
+            {
+                GameBoot.Click(GameBoot.Field<Button>(mark, "OrganBtn"));
+            }
             GameBoot.Click(BottomBtn(ui, "ReturnBtn"));
 
             Assert.NotNull(GameBoot.Active<UIFunMode>());

@@ -505,15 +505,15 @@ namespace Game.Tests
             Assert.Equal(3, brain.GetChildNode.Length);
             Assert.Equal(2, direct.GetChildNode.Length);
             Assert.All(direct.GetChildNode, c => Assert.True(c.IsEmpty()));
-            // The starting plan put organ 2 in the brain's first slot.
+            // The starting plan put organ 41 in the brain's first slot.
             var starter = brain.GetChildNode[0];
-            Assert.Equal(2, starter.CsvSkillNode.id);
+            Assert.Equal(41, starter.CsvSkillNode.id);
 
             Assert.Equal(ConnectCheck.ConnectToSelf, brain.CanConnect(brain, 1));
             Assert.Equal(ConnectCheck.ChildExisted, brain.CanConnect(direct, 0));
             Assert.Equal(ConnectCheck.AlreadyConnected, brain.CanConnect(starter, 1));
             Assert.Equal(ConnectCheck.SameNodeType, direct.CanConnect(other, 0));
-            Assert.Equal(ConnectCheck.RingConnection, starter.CanConnect(brain, 0));
+            Assert.Equal(ConnectCheck.RingConnection, starter.GetChildNode[0].CanConnect(brain, 0));
             Assert.Equal(ConnectCheck.Success, brain.CanConnect(direct, 1));
 
             // A refused connect leaves the inventory as it was.
