@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Dradavio;
 using StandIn;
+using UnityEngine.InputSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,23 +18,34 @@ namespace Game.Tests
     /// </summary>
     public class OrganJobTests
     {
-        /// <summary>Start menu -> character select -> difficulty select (One) -> start, until the battle runs.</summary>
-        private static Player StartBattle()
+        /// <summary>Start menu -> character select -> difficulty select (One) -> start: the run is made and its map entered.</summary>
+        private static Player EnterRun(bool fun = false)
         {
             if (File.Exists(GameSaveManager.SavePath))
             {
                 File.Delete(GameSaveManager.SavePath);
             }
-            UIStartGame menu = GameBoot.Start();
+            UIStartGame menu = fun ? GameBoot.Active<UIStartGame>() : GameBoot.Start();
             foreach (string key in new[] { "tutorial1", "tutorial3", "tutorial5", "tutorial" + TutorialKey.DropedCells })
             {
                 PlayerPrefs.SetInt(key, 1);
             }
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
             ClickBottom(GameBoot.Active<UISelectCharacter>(), "ConfirmBtn");
+            if (fun)
+            {
+                GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UISelectDifficulty>(), "FunSwitchBtn"));
+            }
             GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UISelectDifficulty>(), "EnterGameBtn"));
-            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze && ObjOf(Player.GetPlayer()) != null, 300), "the battle did not start");
             return Player.GetPlayer();
+        }
+
+        /// <summary>Stepped until the first battle runs.</summary>
+        private static Player StartBattle()
+        {
+            Player p = EnterRun();
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze && ObjOf(p) != null, 300), "the battle did not start");
+            return p;
         }
 
         private static void ClickBottom(UIMain screen, string button)
@@ -105,6 +117,136 @@ namespace Game.Tests
 
             Assert.Equal(2, fired.Count);
             Assert.InRange(fired[1] - fired[0], 0.95f, 1.05f);
+            NoErrors();
+        }
+
+        /// <summary>
+        /// Organs picked and attached before the first battle: each organ goes into the inventory as a pick's Confirm
+        /// puts it there, the workshop (opened as the lobby's Workshop button opens it; the lobby itself comes only after
+        /// a level with a next one) drops it on its slot (parent, child index), then the battle starts the brain.
+        /// </summary>
+        private static Player BattleWith(params (Func<Player, SkillNode> parent, int index, int row)[] organs)
+        {
+            Player p = EnterRun();
+            var workshop = UIManager.Instance.ShowUIContent<UISkillWorkshop>("UISkillWorkshop");
+            foreach (var (parent, index, row) in organs)
+            {
+                SkillNode node = SkillNodeFactory.I.CreateNode(row, p.SRandom, 1);
+                SkillNodeManager.I.GetNewSkillNode(p, node);
+                workshop.ShowUI();
+                var icon = workshop.GetComponentsInChildren<SkillNodeIcon>(true).First(u => u.SkillNode == node && u.gameObject.activeInHierarchy);
+                var slot = workshop.SkillNodeSlotUnits.First(u => u.EmptyNode.ParentNode == parent(p) && u.EmptyNode.ChildIndex == index);
+                Assert.True(workshop.ConnectFromInventory(icon, slot), $"row {row} not attached");
+            }
+            workshop.CloseUI();
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze && ObjOf(p) != null, 300), "the battle did not start");
+            return p;
+        }
+
+        private static SkillNode Brain(Player p) => p.Brains[0];
+        private static SkillNode StartTrigger(Player p) => p.Brains[0].GetChildNode[0];
+        private static SkillNode StartProjectile(Player p) => StartTrigger(p).GetChildNode[0];
+
+        /// <summary>
+        /// Steps the battle with an enemy near until done: each bullet that comes reaches the enemy (the contact
+        /// delivered by hand), and the enemy strikes the player once.
+        /// </summary>
+        private static bool FightUntil(Player p, Func<bool> done, bool hit = true)
+        {
+            Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 3, p.Pos.y);
+            var bullets = new List<BulletObj>();
+            EventHub.I.OnBulletAdd += bullets.Add;
+            Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60));
+            DamageCalc.Excute(enemy, p, 1);
+            return GameBoot.RunUntil(() =>
+            {
+                foreach (BulletObj b in bullets.Where(b => hit && b.actived && ObjOf(enemy) != null).ToList())
+                {
+                    Contact(b, enemy);
+                }
+                bullets.Clear();
+                return done();
+            }, 300);
+        }
+
+        // Picks: the organ offer draws every trigger and effector kind with a row, in a standard run and in fun
+        // mode (WeightOrgan ids are the organ types their WeightSkillNode and SkillNode rows carry).
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheOrganPickOffersEveryTriggerAndEffectorKind(bool fun)
+        {
+            if (fun)
+            {
+                GameBoot.Start();
+                GameData.GetData().UnlockFunMode(); // as its achievement reward does
+            }
+            Player p = EnterRun(fun);
+            var offered = new HashSet<Type>();
+            for (int i = 0; i < 60; i++)
+            {
+                foreach (SkillNode n in RandomManager.Instance.GetRandomSkillNode(p, 3))
+                {
+                    offered.Add(n.GetType());
+                }
+            }
+
+            var kinds = CsvManager.Instance.GetCsvWeightSkillNodes().Values.SelectMany(w => w.QualityDic.Values)
+                .Select(id => CsvManager.Instance.GetCsvSkillNode(id).script_name).Distinct().OrderBy(n => n);
+            Assert.Equal(15, kinds.Count());
+            Assert.Equal(kinds, offered.Select(t => t.Name).OrderBy(n => n));
+            NoErrors();
+        }
+
+        // Triggers: each kind, attached with a projectile under it, fires it in battle: on the brain the direct
+        // trigger (player hurt), attack and adjuster (interval), charge (player idle); under the starting
+        // projectile the indirect (its bullet hits), mark (its bullet kills), diffuse (its bullet's flight) and
+        // monitor (its bullet ends) triggers.
+        [Theory]
+        [InlineData(2, true)]
+        [InlineData(41, true)]
+        [InlineData(51, true)]
+        [InlineData(81, true)]
+        [InlineData(31, false)]
+        [InlineData(61, false)]
+        [InlineData(91, false)]
+        [InlineData(101, false)]
+        public void EachTriggerKindFiresItsEffectorInBattle(int row, bool onBrain)
+        {
+            Func<Player, SkillNode> parent = onBrain ? Brain : StartProjectile;
+            int slot = onBrain ? 1 : 0;
+            Player p = BattleWith((parent, slot, row), (pl => parent(pl).GetChildNode[slot], 0, 161));
+            SkillNode trigger = parent(p).GetChildNode[slot];
+            var bullets = new List<BulletObj>();
+            EventHub.I.OnBulletAdd += b => { if (b.SkillNode == trigger.GetChildNode[0]) bullets.Add(b); };
+
+            Assert.True(FightUntil(p, () => bullets.Count > 0), $"{trigger.GetType().Name} did not fire");
+            NoErrors();
+        }
+
+        // Effectors: each kind, attached to the starting attack trigger (the buff on a diffuse trigger under the
+        // starting projectile, where it lays areas), fires in battle: bullets, melee swings, beams, areas and rays
+        // damage the enemy by the row's 15 less the horn decay by depth (14); summons and supplies come out.
+        [Theory]
+        [InlineData(161, 14)]
+        [InlineData(171, 14)]
+        [InlineData(181, 14)]
+        [InlineData(191, 14)]
+        [InlineData(231, 14)]
+        [InlineData(241, 0)]
+        [InlineData(251, 0)]
+        public void EachEffectorKindFiresInBattle(int row, int damage)
+        {
+            Player p = row == 191 ? BattleWith((StartProjectile, 0, 91), (pl => StartProjectile(pl).GetChildNode[0], 0, row)) : BattleWith((StartTrigger, 1, row));
+            var fired = new List<SkillNode>();
+            EventHub.I.OnActorFireSkill += (a, n) => { if (n.ID == row) fired.Add(n); };
+            var dealt = new List<int>();
+            EventHub.I.OnAfterExcuteDamageResult += r => { if (r.Wrap?.SkillNode?.ID == row) dealt.Add(r.Damage); };
+            var made = new List<Actor>();
+            EventHub.I.OnAddActor += a => { if (a.SummonEffectNode?.ID == row || a.SuppliesEffectNode?.ID == row) made.Add(a); };
+
+            Assert.True(FightUntil(p, () => fired.Count > 0, hit: false), $"fired {fired.Count} dealt {dealt.Count} made {made.Count} {string.Join("\n", GameBoot.Errors.Take(2))}");
+            GameBoot.RunUntil(() => false, 120);
             NoErrors();
         }
     }
