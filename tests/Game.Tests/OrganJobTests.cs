@@ -158,6 +158,7 @@ namespace Game.Tests
             EventHub.I.OnBulletAdd += bullets.Add;
             Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60));
             DamageCalc.Excute(enemy, p, 1);
+            var played = new HashSet<object>();
             return GameBoot.RunUntil(() =>
             {
                 foreach (BulletObj b in bullets.Where(b => hit && b.actived && ObjOf(enemy) != null).ToList())
@@ -165,6 +166,22 @@ namespace Game.Tests
                     Contact(b, enemy);
                 }
                 bullets.Clear();
+                // The clip events of melee swings and rays (the stand-in animators play none).
+                MapScene scene = MapSceneManager.CurMapScene;
+                foreach (var swing in GameBoot.Field<Dictionary<MeleeEffectNode, List<MeleeSkillEffectCtrlBase>>>(scene, "MeleeNodeEffectDic").Values.SelectMany(l => l).OfType<MeleeHitAnimationCtrl>().ToList())
+                {
+                    if (played.Add(swing))
+                    {
+                        swing.NotifyCalMeleeSkillDamage();
+                    }
+                }
+                foreach (var ray in GameBoot.Field<Dictionary<RayEffectNode, List<ActorRayEffect>>>(scene, "RayEffectsDic").Values.SelectMany(l => l).ToList())
+                {
+                    if (played.Add(ray))
+                    {
+                        ray.GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>().NotifySkillCal();
+                    }
+                }
                 return done();
             }, 300);
         }
@@ -225,14 +242,15 @@ namespace Game.Tests
         }
 
         // Effectors: each kind, attached to the starting attack trigger (the buff on a diffuse trigger under the
-        // starting projectile, where it lays areas), fires in battle: bullets, melee swings, beams, areas and rays
-        // damage the enemy by the row's 15 less the horn decay by depth (14); summons and supplies come out.
+        // starting projectile, where it lays poison areas along the bullets' flight), fires in battle: bullets, melee
+        // swings, beams, areas and rays damage the enemy by the row's 15 less the horn decay by depth (rays: their
+        // decay_rate -100 cancels the horn's 100% enhance-decay); summons and supplies come out.
         [Theory]
         [InlineData(161, 14)]
         [InlineData(171, 14)]
         [InlineData(181, 14)]
         [InlineData(191, 14)]
-        [InlineData(231, 14)]
+        [InlineData(231, 15)]
         [InlineData(241, 0)]
         [InlineData(251, 0)]
         public void EachEffectorKindFiresInBattle(int row, int damage)
@@ -241,11 +259,17 @@ namespace Game.Tests
             var fired = new List<SkillNode>();
             EventHub.I.OnActorFireSkill += (a, n) => { if (n.ID == row) fired.Add(n); };
             var dealt = new List<int>();
-            EventHub.I.OnAfterExcuteDamageResult += r => { if (r.Wrap?.SkillNode?.ID == row) dealt.Add(r.Damage); };
-            var made = new List<Actor>();
-            EventHub.I.OnAddActor += a => { if (a.SummonEffectNode?.ID == row || a.SuppliesEffectNode?.ID == row) made.Add(a); };
+            EventHub.I.OnAfterExcuteDamageResult += r => { if (r.Damaged.TID == 2) dealt.Add(r.Damage); };
+            var supplies = new List<Actor>();
+            EventHub.I.OnAddActor += a => { if (a.SuppliesEffectNode?.ID == row) supplies.Add(a); };
+            Func<bool> made = () => supplies.Count > 0 || fired.OfType<SummonEffectNode>().Any(n => n.summonedLst.Count > 0);
 
-            Assert.True(FightUntil(p, () => fired.Count > 0, hit: false), $"fired {fired.Count} dealt {dealt.Count} made {made.Count} {string.Join("\n", GameBoot.Errors.Take(2))}");
+            // Only the effector under test reaches the enemy: the starting projectile's bullets land only in its own row.
+            Assert.True(FightUntil(p, () => fired.Count > 0 && (damage == 0 ? made() : dealt.Count > 0), hit: row == 161), "fired " + fired.Count);
+            if (damage > 0)
+            {
+                Assert.Equal(damage, dealt[0]);
+            }
             GameBoot.RunUntil(() => false, 120);
             NoErrors();
         }
