@@ -199,19 +199,30 @@ namespace Game.Tests
                 GameData.GetData().UnlockFunMode(); // as its achievement reward does
             }
             Player p = EnterRun(fun);
-            var offered = new HashSet<Type>();
+            var offered = new Dictionary<Type, SkillNode>();
             for (int i = 0; i < 60; i++)
             {
                 foreach (SkillNode n in RandomManager.Instance.GetRandomSkillNode(p, 3))
                 {
-                    offered.Add(n.GetType());
+                    offered[n.GetType()] = n;
                 }
             }
 
             var kinds = CsvManager.Instance.GetCsvWeightSkillNodes().Values.SelectMany(w => w.QualityDic.Values)
                 .Select(id => CsvManager.Instance.GetCsvSkillNode(id).script_name).Distinct().OrderBy(n => n);
             Assert.Equal(15, kinds.Count());
-            Assert.Equal(kinds, offered.Select(t => t.Name).OrderBy(n => n));
+            Assert.Equal(kinds, offered.Keys.Select(t => t.Name).OrderBy(n => n));
+
+            // The pick screen (as the shop's organ purchase opens it) shows each kind with its name and stats.
+            foreach (var three in offered.Values.Select((n, i) => (n, i)).GroupBy(x => x.i / 3, x => x.n))
+            {
+                EventHub.I.NotifyPurchaseSkillNodeSelection(three.ToArray());
+                var units = GameBoot.Field<SkillNodeInfoUnit[]>(GameBoot.Active<UISelectSkillNodeReward>(), "SkillNodeInfoUnits");
+                foreach (var (node, unit) in three.Zip(units))
+                {
+                    Assert.Equal(CsvManager.Instance.GetCsvSkillNodeInfo(node.CsvSkillNode.basic_id).GetContent("name"), GameBoot.Field<Text[]>(unit, "TextNames")[0].text);
+                }
+            }
             NoErrors();
         }
 
