@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using Dradavio;
 using StandIn;
-using UnityEngine.InputSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -25,7 +24,11 @@ namespace Game.Tests
             {
                 File.Delete(GameSaveManager.SavePath);
             }
-            UIStartGame menu = fun ? GameBoot.Active<UIStartGame>() : GameBoot.Start();
+            UIStartGame menu = GameBoot.Start();
+            if (fun)
+            {
+                GameData.GetData().UnlockFunMode(); // as its achievement reward does
+            }
             foreach (string key in new[] { "tutorial1", "tutorial3", "tutorial5", "tutorial" + TutorialKey.DropedCells })
             {
                 PlayerPrefs.SetInt(key, 1);
@@ -72,7 +75,8 @@ namespace Game.Tests
 
         // The starting plan (brain -> attack trigger 41 -> projectile 161): with an enemy near, the brain's timer
         // fires the trigger, the projectile shoots bullets at the enemy, each hit takes the row's damage (15, less
-        // the 0.3% horn decay one level below the brain: 14 of actor 2's 20 HP), the second kills it and it drops its cell chest; damage numbers show.
+        // the 0.3% horn decay one level below the brain: 14 of actor 2's 20 HP), the second kills it and it drops
+        // its cell chest; the damage numbers show without error.
         [Fact]
         public void StartingOrgansShootTheNearEnemyAndKillItForLoot()
         {
@@ -193,12 +197,8 @@ namespace Game.Tests
         [InlineData(true)]
         public void TheOrganPickOffersEveryTriggerAndEffectorKind(bool fun)
         {
-            if (fun)
-            {
-                GameBoot.Start();
-                GameData.GetData().UnlockFunMode(); // as its achievement reward does
-            }
             Player p = EnterRun(fun);
+            Assert.Equal(fun, p.FunMode);
             var offered = new Dictionary<Type, SkillNode>();
             for (int i = 0; i < 60; i++)
             {
@@ -208,9 +208,11 @@ namespace Game.Tests
                 }
             }
 
-            var kinds = CsvManager.Instance.GetCsvWeightSkillNodes().Values.SelectMany(w => w.QualityDic.Values)
+            var weights = CsvManager.Instance.GetCsvWeightSkillNodes().Values;
+            Assert.Equal(15, weights.SelectMany(w => w.QualityDic.Values).Select(id => CsvManager.Instance.GetCsvSkillNode(id).script_name).Distinct().Count());
+            // Organs still locked (WeightOrgan need_unlock, unlocked by achievement rewards) are not offered.
+            var kinds = weights.Where(w => GameData.GetData().IsOrganUnlocked(w.node_type)).SelectMany(w => w.QualityDic.Values)
                 .Select(id => CsvManager.Instance.GetCsvSkillNode(id).script_name).Distinct().OrderBy(n => n);
-            Assert.Equal(15, kinds.Count());
             Assert.Equal(kinds, offered.Keys.Select(t => t.Name).OrderBy(n => n));
 
             // The pick screen (as the shop's organ purchase opens it) shows each kind with its name and stats.
