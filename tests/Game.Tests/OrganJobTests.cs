@@ -75,8 +75,8 @@ namespace Game.Tests
 
         // The starting plan (brain -> attack trigger 41 -> projectile 161): with an enemy near, the brain's timer
         // fires the trigger, the projectile shoots bullets at the enemy, each hit takes the row's damage (15, less
-        // the 0.3% horn decay one level below the brain: 14 of actor 2's 20 HP), the second kills it and it drops
-        // its cell chest; the damage numbers show without error.
+        // the 0.3% horn decay one level below the brain: 14 a hit, so actor 2's 20 HP take two), the last hit kills
+        // it and it drops its cell chest; the damage numbers show without error.
         [Fact]
         public void StartingOrgansShootTheNearEnemyAndKillItForLoot()
         {
@@ -95,17 +95,21 @@ namespace Game.Tests
             Assert.True(GameBoot.RunUntil(() => Vector2.Distance(first.transform.position, ObjOf(enemy).transform.position) < 1.5f, 30), "the bullet did not fly at the enemy");
             Contact(first, enemy);
             Assert.Equal(enemy.MaxHP - 14, enemy.HP);
-            Assert.True(GameBoot.RunUntil(() => bullets.Count > 1, 90), "no second bullet");
-            Contact(bullets[1], enemy);
+            int hits = 1;
+            while (enemy.State != ActorState.Dead)
+            {
+                Assert.True(GameBoot.RunUntil(() => bullets.Count > hits, 90), "no next bullet");
+                Contact(bullets[hits++], enemy);
+            }
 
-            Assert.Equal(ActorState.Dead, enemy.State);
+            Assert.Equal((enemy.MaxHP + 13) / 14, hits);
             Assert.Contains(drops, a => a.TID == 1040);
             GameBoot.RunUntil(() => false, 30); // the damage numbers show 0.1 s after the hits
             NoErrors();
         }
 
         // The brain effects at battle start and its timer fires an INoActorTrigger child once per interval
-        // (atk_speed 1000: 1 s).
+        // (atk_speed 1000: 1 s); the battle's end ends it.
         [Fact]
         public void TheBrainEffectsAndFiresItsIntervalTriggerEachSecond()
         {
@@ -121,6 +125,11 @@ namespace Game.Tests
 
             Assert.Equal(2, fired.Count);
             Assert.InRange(fired[1] - fired[0], 0.95f, 1.05f);
+
+            // The battle's end (here the player's death) ends the brain's effect with its tree's.
+            DamageCalc.Excute(null, p, p.HP + p.Shell + p.TempShell + 1000);
+            Assert.False(brain.Effecting);
+            Assert.False(trigger.Effecting);
             NoErrors();
         }
 
