@@ -169,7 +169,7 @@ namespace Game.Tests
         {
             PlayClearedRun();
             UISelectDifficulty difficulty = OpenDifficultySelect(GameBoot.Start(), 0);
-            // WeightOrgan row 2 (indirect trigger) needs an unlock.
+            // WeightOrgan rows 2 (indirect trigger) and 18 (beam) need an unlock.
             Assert.DoesNotContain(2, FunModePool(difficulty, "TriggerPool"));
 
             List<string> shown = PlayClearedRun(1);
@@ -179,7 +179,7 @@ namespace Game.Tests
             // The fun-mode pools list the unlocked organs, as the organ picks draw from them.
             difficulty = OpenDifficultySelect(GameBoot.Start(), 0);
             Assert.Contains(2, FunModePool(difficulty, "TriggerPool"));
-            Assert.Contains(3, FunModePool(difficulty, "EffectorPool"));
+            Assert.Contains(18, FunModePool(difficulty, "EffectorPool"));
             Assert.Empty(GameBoot.Errors);
         }
     }
