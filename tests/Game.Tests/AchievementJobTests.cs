@@ -19,26 +19,15 @@ namespace Game.Tests
     {
         public AchievementJobTests()
         {
-            DeleteSaves();
+            GameBoot.DeleteSaves();
         }
 
         public void Dispose()
         {
             InputDriver.ReleaseAll();
-            DeleteSaves();
+            GameBoot.DeleteSaves();
         }
 
-        private static void DeleteSaves()
-        {
-            string account = Path.Combine(GameBoot.SaveFolder, "0");
-            if (Directory.Exists(account))
-            {
-                foreach (string f in Directory.GetFiles(account))
-                {
-                    File.Delete(f);
-                }
-            }
-        }
 
         private static Button BottomBtn(UIMain screen, string name)
         {

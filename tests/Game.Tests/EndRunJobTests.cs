@@ -23,26 +23,16 @@ namespace Game.Tests
 
         public EndRunJobTests()
         {
-            DeleteSaves();
+            GameBoot.DeleteSaves();
         }
 
         /// <summary>Leaves no saves behind for the next test.</summary>
         public void Dispose()
         {
             SteamTestHooks.Reset();
-            DeleteSaves();
+            GameBoot.DeleteSaves();
         }
 
-        private static void DeleteSaves()
-        {
-            if (Directory.Exists(AccountFolder))
-            {
-                foreach (string f in Directory.GetFiles(AccountFolder))
-                {
-                    File.Delete(f);
-                }
-            }
-        }
 
         /// <summary>A new run made from the start menu on difficulty 1 (MenuRun.Enter), stepped until the battle shows.</summary>
         private static Player NewRun(bool endless = false, bool fun = false)

@@ -75,6 +75,19 @@ namespace Game.Tests
             return Active<UIStartGame>();
         }
 
+        /// <summary>A fresh install's saves: none (Steam account 0's folder emptied).</summary>
+        public static void DeleteSaves()
+        {
+            string account = Path.Combine(SaveFolder, "0");
+            if (Directory.Exists(account))
+            {
+                foreach (string f in Directory.GetFiles(account))
+                {
+                    File.Delete(f);
+                }
+            }
+        }
+
         /// <summary>Quits the way Unity does at exit (OnApplicationQuit saves).</summary>
         public static void Quit()
         {

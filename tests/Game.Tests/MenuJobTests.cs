@@ -14,6 +14,11 @@ namespace Game.Tests
     [Collection("Engine")]
     public class MenuJobTests : IDisposable
     {
+        public MenuJobTests()
+        {
+            GameBoot.DeleteSaves();
+        }
+
         public void Dispose()
         {
             InputDriver.ReleaseAll();
@@ -190,11 +195,9 @@ namespace Game.Tests
             Assert.True(GameBoot.Field<GameObject>(screen, "EndlessLockedObj").activeSelf);
             Assert.True(GameBoot.Field<GameObject>(screen, "FunLockedObj").activeSelf);
 
-            // Unlocked (as achievement rewards do), then back to character select and in again.
-            GameData.GetData().UnlockEndlessDifficulty(1);
-            GameData.GetData().UnlockFunMode();
-            ClickBottom(screen, "ReturnBtn");
-            ClickBottom(GameBoot.Active<UISelectCharacter>(), "ConfirmBtn");
+            // Unlocked by the first cleared run's rewards, then at the next start.
+            AchievementJobTests.PlayClearedRun();
+            screen = OpenDifficultySelect(Boot());
             Assert.True(GameBoot.Field<GameObject>(screen, "EndlessSwitchObj").activeSelf);
             GameBoot.Click(GameBoot.Field<Button>(screen, "EndlessSwitchBtn"));
             GameBoot.Click(GameBoot.Field<Button>(screen, "FunSwitchBtn"));

@@ -20,6 +20,11 @@ namespace Game.Tests
     /// </summary>
     public class NetworkJobTests : IDisposable
     {
+        public NetworkJobTests()
+        {
+            GameBoot.DeleteSaves();
+        }
+
         private static readonly byte[] PngSignature = { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A };
 
         private readonly string ntpPort = Environment.GetEnvironmentVariable("DRADAVIO_NTP_PORT");
@@ -94,10 +99,8 @@ namespace Game.Tests
         /// <summary>The start menu with the daily challenge unlocked, as the menu shows itself after the reward.</summary>
         private static UIStartGame MenuWithDailyUnlocked()
         {
-            UIStartGame menu = GameBoot.Start();
-            GameData.GetData().UnlockDailyChallenge();
-            menu.ShowUI();
-            return menu;
+            AchievementJobTests.PlayClearedRun(); // Rookie's reward
+            return MenuRun.Boot();
         }
 
         // ---- job 38: bug reporter ----
@@ -230,8 +233,8 @@ namespace Game.Tests
             Assert.Null(GameBoot.Active<UIGeneralConfirmWindow>());
 
             // Unlocked, but no time server answers: the connection-failed tip, no challenge.
-            GameData.GetData().UnlockDailyChallenge();
-            menu.ShowUI();
+            AchievementJobTests.PlayClearedRun(); // Rookie's reward
+            button = GameBoot.Field<DradavioButton>(GameBoot.Start(), "DailyChallengeBtn");
             GameBoot.Click(button);
             GameBoot.RunUntil(() => false, 180);
             UIGeneralConfirmWindow tip = GameBoot.Active<UIGeneralConfirmWindow>();

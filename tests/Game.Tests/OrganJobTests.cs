@@ -24,11 +24,11 @@ namespace Game.Tests
             {
                 File.Delete(GameSaveManager.SavePath);
             }
-            UIStartGame menu = GameBoot.Start();
             if (fun)
             {
-                GameData.GetData().UnlockFunMode(); // as its achievement reward does
+                AchievementJobTests.PlayClearedRun(); // fun mode is a reward of the first clear
             }
+            UIStartGame menu = GameBoot.Start();
             foreach (string key in new[] { "tutorial1", "tutorial3", "tutorial5", "tutorial" + TutorialKey.DropedCells })
             {
                 PlayerPrefs.SetInt(key, 1);

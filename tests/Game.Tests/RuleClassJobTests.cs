@@ -18,6 +18,11 @@ namespace Game.Tests
     /// </summary>
     public class RuleClassJobTests : IDisposable
     {
+        public RuleClassJobTests()
+        {
+            GameBoot.DeleteSaves();
+        }
+
         private readonly string ntpPort = Environment.GetEnvironmentVariable("DRADAVIO_NTP_PORT");
 
         public void Dispose()
@@ -96,9 +101,8 @@ namespace Game.Tests
             int port = NtpServer.Start(0);
             Environment.SetEnvironmentVariable("DRADAVIO_NTP_PORT", port.ToString());
             SteamTestHooks.Reset();
+            AchievementJobTests.PlayClearedRun(); // Rookie's reward
             UIStartGame menu = Boot();
-            GameData.GetData().UnlockDailyChallenge();
-            menu.ShowUI();
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "DailyChallengeBtn"));
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UIDailyChallenge>() != null, 600), "the daily challenge did not show");
             UIDailyChallenge daily = GameBoot.Active<UIDailyChallenge>();
