@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Linq;
+using Dradavio;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Screens reached from the start menu that rest on their placeholder prefabs' parts: the settings bars, the
+    /// gallery's organ detail, the summary's inventory view, the workshop's component detail, the character preview.
+    /// </summary>
+    public class ScreenJobTests : IDisposable
+    {
+        public void Dispose()
+        {
+            InputDriver.ReleaseAll();
+            // A run created here is not left for the next test to continue.
+            if (File.Exists(GameSaveManager.SavePath))
+            {
+                File.Delete(GameSaveManager.SavePath);
+            }
+            GameSaveData.SetData(null);
+        }
+
+        /// <summary>A fresh start with no run to continue and the first battle's tutorials seen.</summary>
+        private static UIStartGame Boot()
+        {
+            if (File.Exists(GameSaveManager.SavePath))
+            {
+                File.Delete(GameSaveManager.SavePath);
+            }
+            UIStartGame menu = GameBoot.Start();
+            PlayerPrefs.SetInt("tutorial1", 1);
+            PlayerPrefs.SetInt("tutorial" + TutorialKey.DropedCells, 1);
+            return menu;
+        }
+
+        private static void ClickBottom(UIMain screen, string button)
+        {
+            GameBoot.Click(GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), button));
+        }
+
+        private static void NoErrors()
+        {
+            Assert.True(GameBoot.Errors.Count == 0, string.Join("\n", GameBoot.Errors.Take(3)));
+        }
+
+        /// <summary>Start, confirm the character, enter the selected difficulty; stepped until the battle runs.</summary>
+        private static Player EnterRun(UIStartGame menu)
+        {
+            GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
+            ClickBottom(GameBoot.Active<UISelectCharacter>(), "ConfirmBtn");
+            GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UISelectDifficulty>(), "EnterGameBtn"));
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze
+                && MapSceneManager.CurMapScene.ActorDic.ContainsKey(Player.GetPlayer()), 600), "the battle did not start");
+            return Player.GetPlayer();
+        }
+
+        // ---- settings: each volume bar ----
+
+        [Fact]
+        public void EachSettingsBarStepsOnlyItsOwnValueWithinItsRangeAndTheNextStartFindsIt()
+        {
+            UIStartGame menu = Boot();
+            GameData data = GameData.GetData();
+            float music = data.MusicVolume, se = data.SEVolume, alpha = data.EffectAlpha;
+            try
+            {
+                GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "MenuBtn"));
+                var setting = GameBoot.Active<UISetting>();
+                foreach (string name in new[] { "SoundEffectBar", "EffectAlphaBar" })
+                {
+                    var bar = GameBoot.Field<VolumeBar>(setting, name);
+                    Func<float> own = () => name == "SoundEffectBar" ? data.SEVolume : data.EffectAlpha;
+                    float other = name == "SoundEffectBar" ? data.EffectAlpha : data.SEVolume;
+                    // Its fourth step icon sets 0.4; its arrows then stop at 1 and at 0, and raise it again from 0.
+                    GameBoot.Click(GameBoot.Field<Transform>(bar, "IconsTrans").GetChild(3).GetComponent<DradavioButton>());
+                    Assert.Equal(0.4f, own());
+                    for (int i = 0; i < 12; i++)
+                    {
+                        GameBoot.Click(GameBoot.Field<Button>(bar, "RightBtn"));
+                    }
+                    Assert.Equal(1f, own());
+                    for (int i = 0; i < 12; i++)
+                    {
+                        GameBoot.Click(GameBoot.Field<Button>(bar, "LeftBtn"));
+                    }
+                    Assert.Equal(0f, own());
+                    GameBoot.Click(GameBoot.Field<Button>(bar, "RightBtn"));
+                    Assert.Equal(0.1f, own());
+                    Assert.Equal(music, data.MusicVolume);
+                    Assert.Equal(other, name == "SoundEffectBar" ? data.EffectAlpha : data.SEVolume);
+                }
+
+                GameBoot.Quit();
+                Boot();
+
+                Assert.Equal(0.1f, GameData.GetData().SEVolume);
+                Assert.Equal(0.1f, GameData.GetData().EffectAlpha);
+                Assert.Equal(music, GameData.GetData().MusicVolume);
+                NoErrors();
+            }
+            finally
+            {
+                GameData.GetData().SEVolume = se;
+                GameData.GetData().EffectAlpha = alpha;
+                GameBoot.Quit();
+            }
+        }
+
+        // ---- gallery: a discovered organ's detail ----
+
+        [Fact]
+        public void SelectingAnOrganDiscoveredInARunShowsItsDetailInTheGallery()
+        {
+            // A run discovers its starting organs; the next start's gallery shows them.
+            Player p = EnterRun(Boot());
+            SkillNode organ = p.AllSkillNodes.First(n => !(n is BrainNode));
+            GameBoot.Quit();
+            UIStartGame menu = Boot();
+            GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "CollectionBtn"));
+            var gallery = GameBoot.Active<UIGallery>();
+            var icon = GameBoot.Field<System.Collections.Generic.List<OrganIcon>>(gallery, "OrganIcons")
+                .Single(i => i.CsvSkillNodeBasic.id == organ.CsvSkillNode.basic_id);
+
+            GameBoot.Click(GameBoot.Field<Button>(icon, "IconBtn"));
+
+            var info = GameBoot.Field<SkillNodeInfoUnit>(gallery, "SkillNodeInfoUnit");
+            Assert.True(info.gameObject.activeSelf);
+            Assert.Equal(organ.CsvSkillNode.basic_id, info.CsvSkillNode.basic_id);
+            Assert.Contains(GameBoot.Field<Text[]>(info, "TextNames"), t => t.gameObject.activeSelf && t.text == info.CsvSkillNode.name);
+            NoErrors();
+        }
+
+        // ---- summary: the run's organs ----
+
+        [Fact]
+        public void SummaryInventoryButtonShowsTheRunsOrgans()
+        {
+            Player p = EnterRun(Boot());
+            var clip = MapSceneManager.CurMapScene.ActorDic[p].GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>();
+            DamageCalc.Excute(null, p, p.HP + p.Shell + p.TempShell + 1000);
+            // The death clip's event (the stand-in animator plays no clip events).
+            clip.EvokeFailUI();
+            UIGameResult result = GameBoot.Active<UIGameResult>();
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Field<GameObject>(result, "HintObj").activeSelf, 300), "no hint");
+            InputDriver.Press("<Keyboard>/enter");
+            Engine.Step();
+            InputDriver.Release("<Keyboard>/enter");
+            var summary = GameBoot.Active<UISummary>();
+
+            ClickBottom(summary, "InventoryBtn");
+
+            var view = GameBoot.Active<UISkillViewOnly>();
+            Assert.NotNull(view);
+            Assert.Equal(p.AllSkillNodes.Where(n => !(n is BrainNode)).OrderBy(n => n.CsvSkillNode.id),
+                view.SkillNodeIcons.Select(i => i.SkillNode).OrderBy(n => n.CsvSkillNode.id));
+            NoErrors();
+        }
+
+        // ---- character select: the preview ----
+
+        [Fact]
+        public void CharacterSelectShowsTheCharactersPreview()
+        {
+            UIStartGame menu = Boot();
+
+            GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
+
+            var unit = GameBoot.Active<UISelectCharacter>().GetComponentsInChildren<SelCharacterUnit>().Single(u => u.CID == 1);
+            var preview = GameBoot.Field<GameObject>(unit, "OrganObj");
+            Assert.NotNull(preview);
+            Assert.Same(GameBoot.Field<Image>(unit, "UnLockActorImg").transform, preview.transform.parent);
+            NoErrors();
+        }
+    }
+}
