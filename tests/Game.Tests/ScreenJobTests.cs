@@ -177,5 +177,39 @@ namespace Game.Tests
             Assert.Same(GameBoot.Field<Image>(unit, "UnLockActorImg").transform, preview.transform.parent);
             NoErrors();
         }
+
+        // ---- workshop: a component's detail ----
+
+        [Fact(Skip = "needs issue 14's starting plan (a trigger with an effector under it); passes with branch i14 merged: drop this Skip then")]
+        public void AComponentsDetailOpensFromTheWorkshop()
+        {
+            Boot();
+            PlayerPrefs.SetInt("tutorial5", 1);
+            bool waiting = false;
+            EventHub.I.OnWaitForNextLevel += () => waiting = true;
+            // As the difficulty screen's Enter creates a run on difficulty Two (a first level of 1 s with a next level).
+            UIManager.Instance.HideUIContent<UIStartGame>();
+            UISelectDifficulty.CreateNewGame(1, Difficulty.Two, false, false, false, null);
+            Assert.True(GameBoot.RunUntil(() => waiting, 600), "the first level did not end");
+            for (UISelectSkillNodeReward pick; (pick = GameBoot.Active<UISelectSkillNodeReward>()) != null;)
+            {
+                ClickBottom(pick, "ConfirmBtn");
+            }
+            var btn = GameBoot.Field<LobbyBtn>(GameBoot.Active<UILobby>(), "WorkshopBtn");
+            btn.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            GameBoot.Click(GameBoot.Field<Button>(btn, "Button"));
+            var workshop = GameBoot.Active<UISkillWorkshop>();
+            // The starting trigger, dragged off the brain with its effector under it, becomes a component.
+            SkillNode trigger = Player.GetPlayer().Brains[0].GetChildNode[0];
+            workshop.DisconnectSkillNode(workshop.SkillNodeIcons.First(u => u.SkillNode == trigger), false);
+            NodeComponentUnit unit = workshop.InventoryComponentUnits.Single(u => u.SkillNode == trigger);
+
+            GameBoot.Click(GameBoot.Field<Button>(unit, "DescBtn"));
+
+            var detail = GameBoot.Active<UINodeComponentDetail>();
+            Assert.NotNull(detail);
+            Assert.Equal(new[] { trigger, trigger.GetChildNode.First(c => !c.IsEmpty()) }, detail.SkillNodeIcons.Select(i => i.SkillNode));
+            NoErrors();
+        }
     }
 }
