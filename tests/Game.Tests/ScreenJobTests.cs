@@ -26,7 +26,7 @@ namespace Game.Tests
             GameSaveData.SetData(null);
         }
 
-        /// <summary>A fresh start with no run to continue and the first battle's tutorials seen.</summary>
+        /// <summary>A fresh start with no run to continue and the tutorials of a first run seen.</summary>
         private static UIStartGame Boot()
         {
             if (File.Exists(GameSaveManager.SavePath))
@@ -34,8 +34,10 @@ namespace Game.Tests
                 File.Delete(GameSaveManager.SavePath);
             }
             UIStartGame menu = GameBoot.Start();
-            PlayerPrefs.SetInt("tutorial1", 1);
-            PlayerPrefs.SetInt("tutorial" + TutorialKey.DropedCells, 1);
+            foreach (string key in new[] { "tutorial1", "tutorial3", "tutorial5", "tutorial" + TutorialKey.DropedCells })
+            {
+                PlayerPrefs.SetInt(key, 1);
+            }
             return menu;
         }
 
@@ -180,27 +182,26 @@ namespace Game.Tests
 
         // ---- workshop: a component's detail ----
 
-        [Fact(Skip = "needs issue 14's starting plan (a trigger with an effector under it); passes with branch i14 merged: drop this Skip then")]
+        [Fact(Skip = "needs issue 13's first level with a next level and issue 14's starting plan (a trigger with an effector under it); passes with branches i13 and i14 merged: drop this Skip then")]
         public void AComponentsDetailOpensFromTheWorkshop()
         {
-            Boot();
-            PlayerPrefs.SetInt("tutorial5", 1);
+            UIStartGame menu = Boot();
             bool waiting = false;
             EventHub.I.OnWaitForNextLevel += () => waiting = true;
-            // As the difficulty screen's Enter creates a run on difficulty Two (a first level of 1 s with a next level).
-            UIManager.Instance.HideUIContent<UIStartGame>();
-            UISelectDifficulty.CreateNewGame(1, Difficulty.Two, false, false, false, null);
-            Assert.True(GameBoot.RunUntil(() => waiting, 600), "the first level did not end");
-            for (UISelectSkillNodeReward pick; (pick = GameBoot.Active<UISelectSkillNodeReward>()) != null;)
+            Player p = EnterRun(menu);
+            Assert.True(GameBoot.RunUntil(() => waiting, 3600), "the first level did not end");
+            // The loot review and organ picks, then the lobby.
+            for (int i = 0; GameBoot.Active<UILobby>() == null && i < 5; i++)
             {
-                ClickBottom(pick, "ConfirmBtn");
+                UIMain screen = (UIMain)GameBoot.Active<UILevelReward>() ?? GameBoot.Active<UISelectSkillNodeReward>();
+                ClickBottom(screen, screen is UILevelReward ? "ContinueBtn" : "ConfirmBtn");
             }
             var btn = GameBoot.Field<LobbyBtn>(GameBoot.Active<UILobby>(), "WorkshopBtn");
             btn.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
             GameBoot.Click(GameBoot.Field<Button>(btn, "Button"));
             var workshop = GameBoot.Active<UISkillWorkshop>();
             // The starting trigger, dragged off the brain with its effector under it, becomes a component.
-            SkillNode trigger = Player.GetPlayer().Brains[0].GetChildNode[0];
+            SkillNode trigger = p.Brains[0].GetChildNode[0];
             workshop.DisconnectSkillNode(workshop.SkillNodeIcons.First(u => u.SkillNode == trigger), false);
             NodeComponentUnit unit = workshop.InventoryComponentUnits.Single(u => u.SkillNode == trigger);
 
