@@ -34,6 +34,7 @@
 //                                              component when the node has none
 //   "children":   { "Rotation": { NODE SPEC } } child GameObjects (made when missing), each with its node spec
 //   "layer":      "ActorPlayer"                this node's GameObject layer, by name (LayerMask's table)
+//   "parent":     "BtnsTrans"                  moves this node's GameObject under its sibling of that name (last child)
 //   "arrays":     { "Units": 3 }               length of an array/list field of the node's component
 //                                              (UnityEngine.Object elements: blank children "Units0".."Units2")
 //   "fields":     { "Speed": 2.5,              plain values: numbers, strings, booleans, enum names,
@@ -812,6 +813,14 @@ namespace UnityEngine.AddressableAssets
             if (spec.TryGetProperty("layer", out value) && value.ValueKind == JsonValueKind.String)
             {
                 go.layer = LayerMask.NameToLayer(value.GetString());
+            }
+            if (spec.TryGetProperty("parent", out value) && value.ValueKind == JsonValueKind.String && (object)go.transform.parent != null)
+            {
+                GameObject parent = FindChild(go.transform.parent.gameObject, value.GetString());
+                if ((object)parent != null)
+                {
+                    go.transform.SetParent(parent.transform, false);
+                }
             }
             if (spec.TryGetProperty("components", out value) && value.ValueKind == JsonValueKind.Array)
             {

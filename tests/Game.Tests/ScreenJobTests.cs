@@ -117,14 +117,18 @@ namespace Game.Tests
         // ---- gallery: a discovered organ's detail ----
 
         [Fact]
-        public void SelectingAnOrganDiscoveredInARunShowsItsDetailInTheGallery()
+        public void SelectingAnOrganDiscoveredInTheRunShowsItsDetailInTheGalleryOpenedFromThePauseMenu()
         {
-            // A run discovers its starting organs; the next start's gallery shows them.
+            // A run discovers its starting organs; Escape pauses, Down and Enter pick the pause menu's Gallery.
             Player p = EnterRun(Boot());
             SkillNode organ = p.AllSkillNodes.First(n => !(n is BrainNode));
-            GameBoot.Quit();
-            UIStartGame menu = Boot();
-            GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "CollectionBtn"));
+            foreach (string key in new[] { "<Keyboard>/escape", "<Keyboard>/downArrow", "<Keyboard>/enter" })
+            {
+                InputDriver.Press(key);
+                Engine.Step();
+                InputDriver.Release(key);
+                Engine.Step();
+            }
             var gallery = GameBoot.Active<UIGallery>();
             var icon = GameBoot.Field<System.Collections.Generic.List<OrganIcon>>(gallery, "OrganIcons")
                 .Single(i => i.CsvSkillNodeBasic.id == organ.CsvSkillNode.basic_id);
