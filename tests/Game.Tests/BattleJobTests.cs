@@ -177,7 +177,11 @@ namespace Game.Tests
 
             Assert.Equal(4, p.CurLevelID);
             Assert.Equal(2, p.CurLevelCount);
-            DamageCalc.Excute(p, WaitFor(3), 100000);
+            // The combat HUD's enemy bars give the boss its HP bar.
+            Actor boss = WaitFor(3);
+            var bars = GameBoot.Field<List<EnemyHPBar>>(GameBoot.Active<UICombatStage>().GetComponentInChildren<EnemyActorBars>(), "HPS");
+            Assert.Contains(bars, b => !b.Hide && GameBoot.Field<Actor>(b, "Actor") == boss);
+            DamageCalc.Excute(p, boss, 100000);
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UIGameResult>() != null, 300), "no result screen");
             UIGameResult result = GameBoot.Active<UIGameResult>();
             Assert.True(p.Cleared);
@@ -189,8 +193,7 @@ namespace Game.Tests
             Engine.Step();
             InputDriver.Release("<Keyboard>/enter");
             Assert.NotNull(GameBoot.Active<UISummary>());
-            // The boss's damage number needs the pool item prefab HpFlyEffect, which comes with issue 14's prefabs.
-            NoErrors(GameBoot.Errors.Where(e => !e.Contains("HpFlyEffectPool")).ToList());
+            NoErrors(GameBoot.Errors);
         }
 
         // The loss screen is raised by the player's death clip, whose animation event calls
