@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Dradavio;
 using StandIn;
@@ -62,8 +63,8 @@ namespace Game.Tests
             Assert.True(GameBoot.RunUntil(() => waiting, maxFrames), "the level did not end won");
         }
 
-        /// <summary>Between levels: continues the loot review, takes the first organ offered, then the lobby's Next level.</summary>
-        public static void NextLevel()
+        /// <summary>Between levels: continues the loot review, takes the first organ offered, then (after `inLobby`, once) the lobby's Next level.</summary>
+        public static void NextLevel(Action<UILobby> inLobby = null)
         {
             Assert.True(GameBoot.RunUntil(() =>
             {
@@ -81,6 +82,8 @@ namespace Game.Tests
                 }
                 else if (GameBoot.Active<UILobby>() is UILobby lobby)
                 {
+                    inLobby?.Invoke(lobby);
+                    inLobby = null;
                     ClickLobbyBtn(lobby, "NextLevelBtn");
                 }
                 return InBattle;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Dradavio;
@@ -17,43 +16,13 @@ namespace Game.Tests
     /// </summary>
     public class OrganJobTests
     {
-        /// <summary>Start menu -> character select -> difficulty select (One) -> start: the run is made and its map entered.</summary>
-        private static Player EnterRun(bool fun = false)
-        {
-            if (File.Exists(GameSaveManager.SavePath))
-            {
-                File.Delete(GameSaveManager.SavePath);
-            }
-            if (fun)
-            {
-                AchievementJobTests.PlayClearedRun(); // fun mode is a reward of the first clear
-            }
-            UIStartGame menu = GameBoot.Start();
-            foreach (string key in new[] { "tutorial1", "tutorial3", "tutorial5", "tutorial" + TutorialKey.DropedCells })
-            {
-                PlayerPrefs.SetInt(key, 1);
-            }
-            GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
-            ClickBottom(GameBoot.Active<UISelectCharacter>(), "ConfirmBtn");
-            if (fun)
-            {
-                GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UISelectDifficulty>(), "FunSwitchBtn"));
-            }
-            GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UISelectDifficulty>(), "EnterGameBtn"));
-            return Player.GetPlayer();
-        }
-
-        /// <summary>Stepped until the first battle runs.</summary>
+        /// <summary>A new run from the start menu on difficulty 1, stepped until its first battle runs.</summary>
         private static Player StartBattle()
         {
-            Player p = EnterRun();
-            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze && ObjOf(p) != null, 300), "the battle did not start");
+            MenuRun.Boot();
+            Player p = MenuRun.Enter();
+            Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle && ObjOf(p) != null, 300), "the battle did not start");
             return p;
-        }
-
-        private static void ClickBottom(UIMain screen, string button)
-        {
-            GameBoot.Click(GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), button));
         }
 
         private static ActorObj ObjOf(Actor actor)
@@ -135,25 +104,31 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Organs picked and attached before the first battle: each organ goes into the inventory as a pick's Confirm
-        /// puts it there, the workshop (opened as the lobby's Workshop button opens it; the lobby itself comes only after
-        /// a level with a next one) drops it on its slot (parent, child index), then the battle starts the brain.
+        /// Organs attached in the workshop for the second battle, the player's way: level 1 played to its end, the loot
+        /// review and organ picks confirmed, the lobby's Workshop button. Each organ goes into the inventory as a pick's
+        /// Confirm puts it there (the picks offer random kinds) and is dropped on its slot (parent, child index); the
+        /// workshop's Close button, then the lobby's Next level starts the level-2 battle and the brain.
         /// </summary>
         private static Player BattleWith(params (Func<Player, SkillNode> parent, int index, int row)[] organs)
         {
-            Player p = EnterRun();
-            var workshop = UIManager.Instance.ShowUIContent<UISkillWorkshop>("UISkillWorkshop");
-            foreach (var (parent, index, row) in organs)
+            Player p = StartBattle();
+            MenuRun.UntilWaitingForNextLevel();
+            var nodes = organs.Select(o => SkillNodeFactory.I.CreateNode(o.row, p.SRandom, 1)).ToList();
+            MenuRun.NextLevel(lobby =>
             {
-                SkillNode node = SkillNodeFactory.I.CreateNode(row, p.SRandom, 1);
-                SkillNodeManager.I.GetNewSkillNode(p, node);
-                workshop.ShowUI();
-                var icon = workshop.GetComponentsInChildren<SkillNodeIcon>(true).First(u => u.SkillNode == node && u.gameObject.activeInHierarchy);
-                var slot = workshop.SkillNodeSlotUnits.First(u => u.EmptyNode.ParentNode == parent(p) && u.EmptyNode.ChildIndex == index);
-                Assert.True(workshop.ConnectFromInventory(icon, slot), $"row {row} not attached");
-            }
-            workshop.CloseUI();
-            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze && ObjOf(p) != null, 300), "the battle did not start");
+                nodes.ForEach(n => SkillNodeManager.I.GetNewSkillNode(p, n));
+                MenuRun.ClickLobbyBtn(lobby, "WorkshopBtn");
+                var workshop = GameBoot.Active<UISkillWorkshop>();
+                foreach (var ((parent, index, row), node) in organs.Zip(nodes))
+                {
+                    var icon = workshop.GetComponentsInChildren<SkillNodeIcon>(true).First(u => u.SkillNode == node && u.gameObject.activeInHierarchy);
+                    var slot = workshop.SkillNodeSlotUnits.First(u => u.EmptyNode.ParentNode == parent(p) && u.EmptyNode.ChildIndex == index);
+                    Assert.True(workshop.ConnectFromInventory(icon, slot), $"row {row} not attached");
+                }
+                GameBoot.Click(GameBoot.Field<Button>(workshop, "CloseBtn"));
+                Assert.Null(GameBoot.Active<UISkillWorkshop>());
+            });
+            Assert.True(GameBoot.RunUntil(() => ObjOf(p) != null, 300), "the player is not in the battle");
             return p;
         }
 
@@ -207,7 +182,12 @@ namespace Game.Tests
         [InlineData(true)]
         public void TheOrganPickOffersEveryTriggerAndEffectorKind(bool fun)
         {
-            Player p = EnterRun(fun);
+            if (fun)
+            {
+                AchievementJobTests.PlayClearedRun(); // fun mode is a reward of the first clear
+            }
+            MenuRun.Boot();
+            Player p = MenuRun.Enter(fun: fun);
             Assert.Equal(fun, p.FunMode);
             var offered = new Dictionary<Type, SkillNode>();
             for (int i = 0; i < 60; i++)
