@@ -46,6 +46,7 @@ namespace Game.Tests
         public static UIStartGame Start()
         {
             Engine.Reset();
+            Player.SetPlayer(null); // the last run's skills end while their systems still stand
             // What a new process would not carry over: the event hub's subscribers, the game's other singletons
             // (a second AnimationStateEventHub.Init would double every animation event), the screen cache.
             typeof(SingletonObj<EventHub>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -60,7 +61,6 @@ namespace Game.Tests
             typeof(AnimationDradavio.AnimationStatesManager).GetField("_ins", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UIManager.Instance = new UIManager();
             GameSaveData.SetData(null);
-            Player.SetPlayer(null);
             typeof(Application).GetField("logMessageReceived", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Errors.Clear();
             Application.logMessageReceived += (message, stack, type) =>
