@@ -26,21 +26,6 @@ namespace Game.Tests
             GameSaveData.SetData(null);
         }
 
-        /// <summary>A fresh start with no run to continue and the tutorials of a first run seen.</summary>
-        private static UIStartGame Boot()
-        {
-            if (File.Exists(GameSaveManager.SavePath))
-            {
-                File.Delete(GameSaveManager.SavePath);
-            }
-            UIStartGame menu = GameBoot.Start();
-            foreach (string key in new[] { "tutorial1", "tutorial3", "tutorial5", "tutorial" + TutorialKey.DropedCells })
-            {
-                PlayerPrefs.SetInt(key, 1);
-            }
-            return menu;
-        }
-
         private static void ClickBottom(UIMain screen, string button)
         {
             GameBoot.Click(GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), button));
@@ -67,7 +52,7 @@ namespace Game.Tests
         [Fact]
         public void EachSettingsBarStepsOnlyItsOwnValueWithinItsRangeAndTheNextStartFindsIt()
         {
-            UIStartGame menu = Boot();
+            UIStartGame menu = MenuRun.Boot();
             GameData data = GameData.GetData();
             float music = data.MusicVolume, se = data.SEVolume, alpha = data.EffectAlpha;
             try
@@ -99,7 +84,7 @@ namespace Game.Tests
                 }
 
                 GameBoot.Quit();
-                Boot();
+                MenuRun.Boot();
 
                 Assert.Equal(0.1f, GameData.GetData().SEVolume);
                 Assert.Equal(0.1f, GameData.GetData().EffectAlpha);
@@ -120,7 +105,7 @@ namespace Game.Tests
         public void SelectingAnOrganDiscoveredInTheRunShowsItsDetailInTheGalleryOpenedFromThePauseMenu()
         {
             // A run discovers its starting organs; Escape pauses, Down and Enter pick the pause menu's Gallery.
-            Player p = EnterRun(Boot());
+            Player p = EnterRun(MenuRun.Boot());
             SkillNode organ = p.AllSkillNodes.First(n => !(n is BrainNode));
             foreach (string key in new[] { "<Keyboard>/escape", "<Keyboard>/downArrow", "<Keyboard>/enter" })
             {
@@ -147,7 +132,7 @@ namespace Game.Tests
         [Fact]
         public void SummaryInventoryButtonShowsTheRunsOrgans()
         {
-            Player p = EnterRun(Boot());
+            Player p = EnterRun(MenuRun.Boot());
             var clip = MapSceneManager.CurMapScene.ActorDic[p].GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>();
             DamageCalc.Excute(null, p, p.HP + p.Shell + p.TempShell + 1000);
             // The death clip's event (the stand-in animator plays no clip events).
@@ -173,7 +158,7 @@ namespace Game.Tests
         [Fact]
         public void CharacterSelectShowsTheCharactersPreview()
         {
-            UIStartGame menu = Boot();
+            UIStartGame menu = MenuRun.Boot();
 
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
 
@@ -189,7 +174,7 @@ namespace Game.Tests
         [Fact]
         public void AComponentsDetailOpensFromTheWorkshop()
         {
-            UIStartGame menu = Boot();
+            UIStartGame menu = MenuRun.Boot();
             bool waiting = false;
             EventHub.I.OnWaitForNextLevel += () => waiting = true;
             Player p = EnterRun(menu);
