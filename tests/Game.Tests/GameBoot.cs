@@ -45,6 +45,7 @@ namespace Game.Tests
         /// <summary>A fresh process's start: the boot scene is loaded and runs until the start menu shows.</summary>
         public static UIStartGame Start()
         {
+            Player.SetPlayer(null); // the last run's player sheds its buffs while its game still runs
             Engine.Reset();
             // What a new process would not carry over: the event hub's subscribers, the game's other singletons
             // (a second AnimationStateEventHub.Init would double every animation event), the screen cache.
@@ -60,7 +61,6 @@ namespace Game.Tests
             typeof(AnimationDradavio.AnimationStatesManager).GetField("_ins", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UIManager.Instance = new UIManager();
             GameSaveData.SetData(null);
-            Player.SetPlayer(null);
             typeof(Application).GetField("logMessageReceived", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Errors.Clear();
             Application.logMessageReceived += (message, stack, type) =>

@@ -139,7 +139,7 @@ namespace Game.Tests
         /// puts it there, the workshop (opened as the lobby's Workshop button opens it; the lobby itself comes only after
         /// a level with a next one) drops it on its slot (parent, child index), then the battle starts the brain.
         /// </summary>
-        private static Player BattleWith(params (Func<Player, SkillNode> parent, int index, int row)[] organs)
+        internal static Player BattleWith(params (Func<Player, SkillNode> parent, int index, int row)[] organs)
         {
             Player p = EnterRun();
             var workshop = UIManager.Instance.ShowUIContent<UISkillWorkshop>("UISkillWorkshop");
@@ -158,14 +158,14 @@ namespace Game.Tests
         }
 
         private static SkillNode Brain(Player p) => p.Brains[0];
-        private static SkillNode StartTrigger(Player p) => p.Brains[0].GetChildNode[0];
-        private static SkillNode StartProjectile(Player p) => StartTrigger(p).GetChildNode[0];
+        internal static SkillNode StartTrigger(Player p) => p.Brains[0].GetChildNode[0];
+        internal static SkillNode StartProjectile(Player p) => StartTrigger(p).GetChildNode[0];
 
         /// <summary>
         /// Steps the battle with an enemy near until done: each bullet that comes reaches the enemy (the contact
         /// delivered by hand), and the enemy strikes the player once.
         /// </summary>
-        private static bool FightUntil(Player p, Func<bool> done, bool hit = true)
+        internal static bool FightUntil(Player p, Func<bool> done, bool hit = true)
         {
             Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 3, p.Pos.y);
             var bullets = new List<BulletObj>();

@@ -14,7 +14,7 @@ namespace Game.Tests
     /// <summary>
     /// The rule classes the tables name, reached from the start menu: character talents (Character.csv
     /// talent_skills), the daily challenge's buff and debuff (CharacterSkill.csv is_daily) and the enemies of each
-    /// AI type (level 1's ai_* formations).
+    /// AI type (level 1's ai_* formations), the buffs of the buff organs (ActorBuff.csv base_id).
     /// </summary>
     public class RuleClassJobTests : IDisposable
     {
@@ -183,6 +183,40 @@ namespace Game.Tests
             Assert.True(Vector2.Dot(keeper.Pos.ToV2() - stood, dir) > 1, "the keeper did not back away");
             Assert.True(keeper.Distance(p) >= keeper.EscapeRange - 1, "keeper at " + keeper.Distance(p) + " moved " + (keeper.Pos.ToV2() - stood));
             Assert.Empty(GameBoot.Errors);
+        }
+
+        // ---- buffs the organs put on ----
+
+        // Each ActorBuff class on the buff organ row that names it, fired in battle: an enemy debuff (effect_target
+        // 0) by the areas a diffuse trigger under the starting projectile lays along the bullets' flight, a gain
+        // (effect_target 1) on the player by the starting attack trigger; its timer ends (the blaze bursts).
+        [Theory]
+        [InlineData(191, typeof(DotBuff), false)]
+        [InlineData(192, typeof(MoveSpeedDown), false)]
+        [InlineData(193, typeof(SufferDamageAdd), false)]
+        [InlineData(201, typeof(BlazeBuff), false)]
+        [InlineData(202, typeof(ExecuteBuff), false)]
+        [InlineData(203, typeof(TraumaBuff), false)]
+        [InlineData(211, typeof(FreezeBuff), false)]
+        [InlineData(212, typeof(GainBuff), true)]
+        [InlineData(213, typeof(ImmuneDamage), true)]
+        [InlineData(221, typeof(DamageAdd), true)]
+        [InlineData(222, typeof(AtkSpeedUp), true)]
+        [InlineData(223, typeof(MoveSpeedUp), true)]
+        public void EachBuffOrganPutsItsBuffOnItsTarget(int row, Type buff, bool onPlayer)
+        {
+            Player p = onPlayer ? OrganJobTests.BattleWith((OrganJobTests.StartTrigger, 1, row))
+                : OrganJobTests.BattleWith((OrganJobTests.StartProjectile, 0, 91), (pl => OrganJobTests.StartProjectile(pl).GetChildNode[0], 0, row));
+            // The organ pick can offer the row: a quality of a WeightSkillNode row.
+            Assert.Contains(CsvManager.Instance.GetCsvWeightSkillNodes().Values, w => w.QualityDic.ContainsValue(row));
+            var added = new List<ActorBuff>();
+            EventHub.I.OnAddActorBuff += b => { if (b.ReleaseNode.ID == row) added.Add(b); };
+
+            Assert.True(OrganJobTests.FightUntil(p, () => added.Count > 0, hit: false), "no buff from row " + row);
+            Assert.IsType(buff, added[0]);
+            Assert.Equal(onPlayer ? p.TID : 2, added[0].Owner.TID); // actor 2: the enemy FightUntil places
+            GameBoot.RunUntil(() => false, 120);
+            Assert.True(GameBoot.Errors.Count == 0, string.Join("\n", GameBoot.Errors.Take(3)));
         }
     }
 }
