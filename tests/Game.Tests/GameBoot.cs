@@ -45,8 +45,8 @@ namespace Game.Tests
         /// <summary>A fresh process's start: the boot scene is loaded and runs until the start menu shows.</summary>
         public static UIStartGame Start()
         {
+            Player.SetPlayer(null); // the last run's skills and buffs end while its game still runs
             Engine.Reset();
-            Player.SetPlayer(null); // the last run's skills end while their systems still stand
             // What a new process would not carry over: the event hub's subscribers, the game's other singletons
             // (a second AnimationStateEventHub.Init would double every animation event), the screen cache.
             typeof(SingletonObj<EventHub>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

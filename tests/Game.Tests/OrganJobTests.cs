@@ -109,7 +109,7 @@ namespace Game.Tests
         /// Confirm puts it there (the picks offer random kinds) and is dropped on its slot (parent, child index); the
         /// workshop's Close button, then the lobby's Next level starts the level-2 battle and the brain.
         /// </summary>
-        private static Player BattleWith(params (Func<Player, SkillNode> parent, int index, int row)[] organs)
+        internal static Player BattleWith(params (Func<Player, SkillNode> parent, int index, int row)[] organs)
         {
             Player p = StartBattle();
             MenuRun.UntilWaitingForNextLevel();
@@ -133,14 +133,14 @@ namespace Game.Tests
         }
 
         private static SkillNode Brain(Player p) => p.Brains[0];
-        private static SkillNode StartTrigger(Player p) => p.Brains[0].GetChildNode[0];
-        private static SkillNode StartProjectile(Player p) => StartTrigger(p).GetChildNode[0];
+        internal static SkillNode StartTrigger(Player p) => p.Brains[0].GetChildNode[0];
+        internal static SkillNode StartProjectile(Player p) => StartTrigger(p).GetChildNode[0];
 
         /// <summary>
         /// Steps the battle with an enemy near until done: each bullet that comes reaches the enemy (the contact
         /// delivered by hand), and the enemy strikes the player once.
         /// </summary>
-        private static bool FightUntil(Player p, Func<bool> done, bool hit = true)
+        internal static bool FightUntil(Player p, Func<bool> done, bool hit = true)
         {
             Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 3, p.Pos.y);
             var bullets = new List<BulletObj>();
