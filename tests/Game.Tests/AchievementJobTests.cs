@@ -29,19 +29,6 @@ namespace Game.Tests
         }
 
 
-        private static Button BottomBtn(UIMain screen, string name)
-        {
-            return GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), name);
-        }
-
-        private static void PressKey(string control)
-        {
-            InputDriver.Press(control);
-            Engine.Step();
-            InputDriver.Release(control);
-            Engine.Step();
-        }
-
         private static readonly string[] RewardObjs = { "CharacterRewardObj", "OrganRewardObj", "DifficultyRewardObj",
             "EndlessDifficultyRewardObj", "EndlessReservePointObj", "FunModeObj", "DailyChallengObj" };
 
@@ -61,15 +48,15 @@ namespace Game.Tests
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start: " + string.Join("\n", GameBoot.Errors));
             if (GameBoot.Active<UITutorial>() != null)
             {
-                PressKey("<Keyboard>/escape");
+                MenuRun.Press("<Keyboard>/escape");
             }
             MenuRun.UntilWaitingForNextLevel();
             MenuRun.NextLevel();
             UIGameResult result = null;
             Assert.True(GameBoot.RunUntil(() => (result = GameBoot.Active<UIGameResult>()) != null, 60 * 12), "the last level did not end");
             Assert.True(GameBoot.RunUntil(() => GameBoot.Field<GameObject>(result, "HintObj").activeSelf, 300), "no hint");
-            PressKey("<Keyboard>/enter");
-            GameBoot.Click(BottomBtn(GameBoot.Active<UISummary>(), "ReturnToMainMenuBtn"));
+            MenuRun.Press("<Keyboard>/enter");
+            GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UISummary>(), "ReturnToMainMenuBtn"));
 
             var shown = new List<string>();
             for (UIAchievementReward reward; (reward = GameBoot.Active<UIAchievementReward>()) != null;)
@@ -77,7 +64,7 @@ namespace Game.Tests
                 shown.AddRange(RewardObjs.Where(o => GameBoot.Field<GameObject>(reward, o).activeSelf));
                 var bottom = GameBoot.Field<GeneralBottomBtns>(reward, "GeneralBottomBtns");
                 Assert.True(GameBoot.RunUntil(() => bottom.gameObject.activeSelf, 300), "the reveal never ended");
-                GameBoot.Click(BottomBtn(reward, "ConfirmBtn"));
+                GameBoot.Click(MenuRun.BottomBtn(reward, "ConfirmBtn"));
             }
             Assert.NotNull(GameBoot.Active<UIStartGame>());
             GameBoot.Quit();
@@ -90,7 +77,7 @@ namespace Game.Tests
             if (GameBoot.Field<GameObject>(menu, "StartNewObj").activeSelf)
             {
                 GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartNewBtn"));
-                GameBoot.Click(BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ConfirmBtn"));
+                GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ConfirmBtn"));
             }
             else
             {
@@ -100,7 +87,7 @@ namespace Game.Tests
             SelCharacterUnit unit = GameBoot.Field<SelCharacterUnit[]>(select, "selCharacterUnits")[character];
             GameBoot.Click(GameBoot.Field<Button>(unit, "UnitBtn"));
             Assert.Equal(GameData.GetData().IsCharacterUnlocked(unit.CID), GameBoot.Field<GameObject>(unit, "UnlockedObj").activeSelf);
-            GameBoot.Click(BottomBtn(select, "ConfirmBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(select, "ConfirmBtn"));
             return GameBoot.Active<UISelectDifficulty>();
         }
 
@@ -111,7 +98,7 @@ namespace Game.Tests
             UIFunMode fun = GameBoot.Active<UIFunMode>();
             var marks = GameBoot.Field<List<FunModeOrganMark>>(GameBoot.Field<FunModeOrganPool>(fun, pool), "funModeOrganMarks");
             List<int> organs = marks.Where(m => m.gameObject.activeSelf).Select(m => m.OID).ToList();
-            GameBoot.Click(BottomBtn(fun, "ReturnBtn"));
+            GameBoot.Click(MenuRun.BottomBtn(fun, "ReturnBtn"));
             return organs;
         }
 

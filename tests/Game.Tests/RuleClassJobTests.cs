@@ -36,21 +36,6 @@ namespace Game.Tests
             GameSaveData.SetData(null);
         }
 
-        /// <summary>A fresh start menu with no run to continue; tutorials already seen.</summary>
-        private static UIStartGame Boot()
-        {
-            if (File.Exists(GameSaveManager.SavePath))
-            {
-                File.Delete(GameSaveManager.SavePath);
-            }
-            UIStartGame menu = GameBoot.Start();
-            PlayerPrefs.SetInt("tutorial1", 1);
-            PlayerPrefs.SetInt("tutorial" + TutorialKey.DropedCells, 1);
-            return menu;
-        }
-
-        private static bool InBattle => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze;
-
         private static Actor EnemyOf(AIType type)
         {
             return MapSceneManager.CurMapScene.ActorDic.Keys.FirstOrDefault(a => a.Csv.team == 2 && a.Csv.ai_type == type);
@@ -74,7 +59,7 @@ namespace Game.Tests
         [Fact]
         public void CharacterSelectListsTheTalentWithItsNumber_AndTheRunCarriesIt()
         {
-            UIStartGame menu = Boot();
+            UIStartGame menu = MenuRun.Boot();
             UISelectCharacter select = OpenCharacterSelect(menu);
             CsvCharacterSkill talent = CsvManager.Instance.GetCsvCharacterSkill(CsvManager.Instance.GetCsvCharacter(1).TalentSkills.Single());
             Assert.Equal("DamageScaleChange", talent.func_name);
@@ -102,7 +87,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("DRADAVIO_NTP_PORT", port.ToString());
             SteamTestHooks.Reset();
             AchievementJobTests.PlayClearedRun(); // Rookie's reward
-            UIStartGame menu = Boot();
+            UIStartGame menu = MenuRun.Boot();
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "DailyChallengeBtn"));
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UIDailyChallenge>() != null, 600), "the daily challenge did not show");
             UIDailyChallenge daily = GameBoot.Active<UIDailyChallenge>();
@@ -114,7 +99,7 @@ namespace Game.Tests
             Assert.DoesNotContain("value", buff.desc + debuff.desc);
 
             GameBoot.Click(GameBoot.Field<Button>(daily, "StartGameBtn"));
-            Assert.True(GameBoot.RunUntil(() => InBattle, 600), "the daily run's battle did not start");
+            Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle, 600), "the daily run's battle did not start");
 
             Player p = Player.GetPlayer();
             Assert.True(p.DailyChallenge);
@@ -154,10 +139,10 @@ namespace Game.Tests
         [Fact]
         public void EnemiesOfEachAITypeChaseHoldOrKeepAway()
         {
-            EnterFromCharacterSelect(OpenCharacterSelect(Boot()));
+            EnterFromCharacterSelect(OpenCharacterSelect(MenuRun.Boot()));
             AIType[] types = { AIType.HoldAttack, AIType.Chase, AIType.ChaseAttack, AIType.ChaseEscapeAttack,
                 AIType.ExplosiveBot, AIType.TroubleMaker, AIType.StinkyBug, AIType.ExplosiveChild };
-            Assert.True(GameBoot.RunUntil(() => InBattle && types.All(t => EnemyOf(t) != null), 600), "level 1's ai_* formations did not spawn");
+            Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle && types.All(t => EnemyOf(t) != null), 600), "level 1's ai_* formations did not spawn");
             Player p = Player.GetPlayer();
             Dictionary<AIType, float> start = types.ToDictionary(t => t, t => EnemyOf(t).Distance(p));
 

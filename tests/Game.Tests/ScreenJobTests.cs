@@ -26,11 +26,6 @@ namespace Game.Tests
             GameSaveData.SetData(null);
         }
 
-        private static void ClickBottom(UIMain screen, string button)
-        {
-            GameBoot.Click(GameBoot.Field<Button>(GameBoot.Field<GeneralBottomBtns>(screen, "GeneralBottomBtns"), button));
-        }
-
         private static void NoErrors()
         {
             Assert.True(GameBoot.Errors.Count == 0, string.Join("\n", GameBoot.Errors.Take(3)));
@@ -40,7 +35,7 @@ namespace Game.Tests
         private static Player EnterRun(UIStartGame menu)
         {
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
-            ClickBottom(GameBoot.Active<UISelectCharacter>(), "ConfirmBtn");
+            GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UISelectCharacter>(), "ConfirmBtn"));
             GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UISelectDifficulty>(), "EnterGameBtn"));
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null && !GameDriver.I.TimeFreeze
                 && MapSceneManager.CurMapScene.ActorDic.ContainsKey(Player.GetPlayer()), 600), "the battle did not start");
@@ -144,7 +139,7 @@ namespace Game.Tests
             InputDriver.Release("<Keyboard>/enter");
             var summary = GameBoot.Active<UISummary>();
 
-            ClickBottom(summary, "InventoryBtn");
+            GameBoot.Click(MenuRun.BottomBtn(summary, "InventoryBtn"));
 
             var view = GameBoot.Active<UISkillViewOnly>();
             Assert.NotNull(view);
@@ -183,7 +178,7 @@ namespace Game.Tests
             for (int i = 0; GameBoot.Active<UILobby>() == null && i < 5; i++)
             {
                 UIMain screen = (UIMain)GameBoot.Active<UILevelReward>() ?? GameBoot.Active<UISelectSkillNodeReward>();
-                ClickBottom(screen, screen is UILevelReward ? "ContinueBtn" : "ConfirmBtn");
+                GameBoot.Click(MenuRun.BottomBtn(screen, screen is UILevelReward ? "ContinueBtn" : "ConfirmBtn"));
             }
             var btn = GameBoot.Field<LobbyBtn>(GameBoot.Active<UILobby>(), "WorkshopBtn");
             btn.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
