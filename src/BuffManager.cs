@@ -59,16 +59,16 @@ namespace Dradavio
                         }
                     }
 
-                    // A stacking buff that is already present only gains layers; the new instance
-                    // is never attached.
-                    oldBuff.AddBuffLayer(layer, actorBuff.DurationTime);
+                    // A stacking buff that is already present only gains layers, up to its cap; the
+                    // new instance is never attached.
+                    AddBuffLayer(oldBuff, actorBuff.DurationTime, layer);
                     return;
                 }
             }
 
-            // The starting layer count is limited by MaxLayer, e.g. asking for 5 with MaxLayer 3
+            // The starting layer count is limited by GetMaxOverLay, e.g. asking for 5 with MaxLayer 3
             // gives 3.
-            layer = layer.SetMax(actorBuff.MaxLayer);
+            layer = layer.SetMax(actorBuff.GetMaxOverLay);
 
             //挂载到角色身上
             actorBuff.Owner.AddActorBuff(actorBuff);
@@ -83,9 +83,11 @@ namespace Dradavio
 
         public void AddBuffLayer(ActorBuff actorBuff, float duration, int layer)
         {
-            // Single-layer buffs ignore extra layers.
+            // Single-layer buffs ignore extra layers; layers past GetMaxOverLay refresh the buff instead.
             if (actorBuff.MaxLayer == 1) return;
-            actorBuff.AddBuffLayer(layer, duration);
+            int room = Math.Max(0, actorBuff.GetMaxOverLay - actorBuff.BuffLayer);
+            if (room > 0) actorBuff.AddBuffLayer(layer.SetMax(room), duration);
+            if (layer > room) actorBuff.BuffLayerOverflow(layer - room, duration);
         }
 
         /// <summary>

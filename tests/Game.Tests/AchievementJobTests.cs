@@ -41,11 +41,27 @@ namespace Game.Tests
         /// </summary>
         internal static List<string> PlayClearedRun(int character = 0)
         {
-            UISelectDifficulty difficulty = OpenDifficultySelect(GameBoot.Start(), character);
-            SelDifficultyUnit one = GameBoot.Field<SelDifficultyUnit[]>(difficulty, "selDifficultyUnits").Single(u => u.DID == 1);
-            GameBoot.Click(GameBoot.Field<Button>(one, "IconBtn"));
+            EnterOn(OpenDifficultySelect(GameBoot.Start(), character), 1);
+            List<string> shown = ClearRunToMenu();
+            GameBoot.Quit();
+            return shown;
+        }
+
+        /// <summary>The difficulty screen's unit of that difficulty row clicked, then Enter, stepped until the combat HUD shows.</summary>
+        internal static void EnterOn(UISelectDifficulty difficulty, int did)
+        {
+            SelDifficultyUnit unit = GameBoot.Field<SelDifficultyUnit[]>(difficulty, "selDifficultyUnits").Single(u => u.DID == did);
+            GameBoot.Click(GameBoot.Field<Button>(unit, "IconBtn"));
             GameBoot.Click(GameBoot.Field<Button>(difficulty, "EnterGameBtn"));
             Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UICombatStage>() != null, 600), "the battle did not start: " + string.Join("\n", GameBoot.Errors));
+        }
+
+        /// <summary>
+        /// From the first battle of a Difficulty One run: both levels played, the result, the summary's return to
+        /// the menu, Confirm on each reward revealed. Returns the shown rewards' objects.
+        /// </summary>
+        internal static List<string> ClearRunToMenu()
+        {
             if (GameBoot.Active<UITutorial>() != null)
             {
                 MenuRun.Press("<Keyboard>/escape");
@@ -67,12 +83,11 @@ namespace Game.Tests
                 GameBoot.Click(MenuRun.BottomBtn(reward, "ConfirmBtn"));
             }
             Assert.NotNull(GameBoot.Active<UIStartGame>());
-            GameBoot.Quit();
             return shown;
         }
 
         /// <summary>The start menu's Start (or New run), the character at that index in the list, Confirm.</summary>
-        private static UISelectDifficulty OpenDifficultySelect(UIStartGame menu, int character)
+        internal static UISelectDifficulty OpenDifficultySelect(UIStartGame menu, int character)
         {
             if (GameBoot.Field<GameObject>(menu, "StartNewObj").activeSelf)
             {

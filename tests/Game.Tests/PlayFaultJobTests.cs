@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Dradavio;
@@ -11,8 +12,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Faults seen in play (issue 17), each run from the start menu as a player does: character select's
-    /// Return, a level's first wave at 0 ms, the shop's extra HP, continuing a cleared run at its summary.
+    /// Faults seen in play (issues 17, 21), each run from the start menu as a player does: character select's
+    /// Return, a level's first wave at 0 ms, the shop's extra HP, continuing a cleared run at its summary, later
+    /// runs in one session on other difficulties, a stacking buff fired past its cap.
     /// Each ends with no error logged and no bug report filed.
     /// </summary>
     public class PlayFaultJobTests : IDisposable
@@ -133,6 +135,77 @@ namespace Game.Tests
             GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
             Assert.NotNull(GameBoot.Active<UISummary>());
             Assert.True(Player.GetPlayer().Cleared);
+            NoErrorNoReport();
+        }
+
+        // Runs in one session: each difficulty row a run starts on names its own map (Difficulty.csv res), so a
+        // later run plays its own row's levels, not those of the map scene an earlier run built.
+        [Fact]
+        public void LaterRunsInOneSessionPlayTheirOwnDifficultysLevels()
+        {
+            string ntpPort = Environment.GetEnvironmentVariable("DRADAVIO_NTP_PORT");
+            Environment.SetEnvironmentVariable("DRADAVIO_NTP_PORT", NtpServer.Start(0).ToString());
+            try
+            {
+                GameBoot.DeleteSaves();
+                UIStartGame menu = MenuRun.Boot();
+                var levels = new List<int>();
+                EventHub.I.OnBattleStart += room => levels.Add(Player.GetPlayer().CurLevelID);
+
+                AchievementJobTests.EnterOn(AchievementJobTests.OpenDifficultySelect(menu, 0), 1);
+                AchievementJobTests.ClearRunToMenu(); // the first clear unlocks the daily challenge
+                AchievementJobTests.EnterOn(AchievementJobTests.OpenDifficultySelect(GameBoot.Active<UIStartGame>(), 0), 2);
+                MenuRun.UntilWaitingForNextLevel();
+                MenuRun.NextLevel();
+                Assert.Equal(new[] { 1, 2, 3, 4 }, levels);
+
+                MenuRun.Press("<Keyboard>/escape");
+                GameBoot.Click(GameBoot.Field<DradavioButton>(GameBoot.Active<UIPause>(), "ReturnToMainBtn"));
+                GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ConfirmBtn"));
+                GameBoot.Click(GameBoot.Field<DradavioButton>(GameBoot.Active<UIStartGame>(), "DailyChallengeBtn"));
+                Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UIDailyChallenge>() != null, 600), "the daily challenge did not show");
+                GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UIDailyChallenge>(), "StartGameBtn"));
+                GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ConfirmBtn")); // over the left run's save
+                Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle, 600), "the daily run's battle did not start");
+
+                Assert.Equal(new[] { 1, 2, 3, 4, 1 }, levels);
+                Assert.Equal(Difficulty.Daily, MapSceneManager.CurMapScene.MapRoomData.CsvDifficulty.difficulty);
+                NoErrorNoReport();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DRADAVIO_NTP_PORT", ntpPort);
+                NtpServer.Stop();
+            }
+        }
+
+        // A stacking buff stops at its cap: the blaze organ (SkillNode.csv 201: max_layer 5, duration 1 s) firing on
+        // one enemy again and again keeps its blaze at 5 layers, the adds past the cap refresh the buff's time (it
+        // outlives its duration), and a burst deals at most 5 layers' damage.
+        [Fact]
+        public void ABlazeFiredAgainAndAgainStopsAtItsMaxLayers_AndRefreshesItsTime()
+        {
+            Player p = OrganJobTests.BattleWith((OrganJobTests.StartProjectile, 0, 91), (pl => OrganJobTests.StartProjectile(pl).GetChildNode[0], 0, 201));
+            var layers = new List<int>();
+            var bursts = new List<int>();
+            var firstLayerAt = new Dictionary<BlazeBuff, float>();
+            EventHub.I.OnActorBuffAddLayer += (owner, b) =>
+            {
+                if (b is BlazeBuff blaze)
+                {
+                    firstLayerAt.TryAdd(blaze, Time.time);
+                    layers.Add(blaze.BuffLayer);
+                }
+            };
+            EventHub.I.OnBuffExplode += b => bursts.Add(GameBoot.Field<int>(b, "consumeLayer"));
+
+            Func<bool> outlived = () => firstLayerAt.Any(b => b.Key.Attach && Time.time - b.Value > 1.5f);
+            Assert.True(OrganJobTests.FightUntil(p, outlived, hit: false) || GameBoot.RunUntil(outlived, 240),
+                "no blaze outlived its duration: " + string.Join(",", layers));
+            Assert.Equal(5, layers.Max());
+            Assert.True(layers.Count(l => l == 5) > 3, "no adds past the cap: " + string.Join(",", layers));
+            Assert.NotEmpty(bursts);
+            Assert.All(bursts, l => Assert.InRange(l, 1, 5));
             NoErrorNoReport();
         }
     }
