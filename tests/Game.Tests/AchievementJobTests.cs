@@ -37,9 +37,9 @@ namespace Game.Tests
         /// continue), the character at <paramref name="character"/> in the list, Enter on Difficulty One
         /// (two short levels of waves, the screens between them), the result, the summary's return to the menu, then
         /// Confirm on each reward the reward screen reveals, and quit (the game saves). Returns the shown rewards'
-        /// objects, one per reward.
+        /// objects, one per reward (each reward screen also handed to <paramref name="onReward"/>).
         /// </summary>
-        internal static List<string> PlayClearedRun(int character = 0)
+        internal static List<string> PlayClearedRun(int character = 0, Action<UIAchievementReward> onReward = null)
         {
             UISelectDifficulty difficulty = OpenDifficultySelect(GameBoot.Start(), character);
             SelDifficultyUnit one = GameBoot.Field<SelDifficultyUnit[]>(difficulty, "selDifficultyUnits").Single(u => u.DID == 1);
@@ -62,6 +62,7 @@ namespace Game.Tests
             for (UIAchievementReward reward; (reward = GameBoot.Active<UIAchievementReward>()) != null;)
             {
                 shown.AddRange(RewardObjs.Where(o => GameBoot.Field<GameObject>(reward, o).activeSelf));
+                onReward?.Invoke(reward);
                 var bottom = GameBoot.Field<GeneralBottomBtns>(reward, "GeneralBottomBtns");
                 Assert.True(GameBoot.RunUntil(() => bottom.gameObject.activeSelf, 300), "the reveal never ended");
                 GameBoot.Click(MenuRun.BottomBtn(reward, "ConfirmBtn"));

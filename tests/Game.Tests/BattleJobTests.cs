@@ -290,7 +290,7 @@ namespace Game.Tests
             Assert.Equal(1000 - dealt[0], p.Shell);
 
             p.Shell = 2;
-            DamageCalc.Excute(enemy, p, 10);
+            DamageCalc.Excute(enemy, p, 3);
             Assert.Equal(0, p.Shell);
             Assert.Equal(hp - (dealt[1] - 2), p.HP);
             NoErrors(GameBoot.Errors);

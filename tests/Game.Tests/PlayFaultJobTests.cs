@@ -1,18 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Dradavio;
 using StandIn;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Faults seen in play (issue 17), each run from the start menu as a player does: character select's
-    /// Return, a level's first wave at 0 ms, the shop's extra HP, continuing a cleared run at its summary.
+    /// Faults seen in play (issues 17, 22), each run from the start menu as a player does: character select's
+    /// Return, a level's first wave at 0 ms, the shop's extra HP, continuing a cleared run at its summary; dying
+    /// among the enemies, the shop's texts, Legendary, a supply picked up, the reward screens' beam and character 2.
     /// Each ends with no error logged and no bug report filed.
     /// </summary>
     public class PlayFaultJobTests : IDisposable
@@ -23,19 +24,13 @@ namespace Game.Tests
 
         public PlayFaultJobTests()
         {
-            if (File.Exists(GameSaveManager.SavePath))
-            {
-                File.Delete(GameSaveManager.SavePath);
-            }
+            GameBoot.DeleteSaves();
             reportsBefore = Reports();
         }
 
         public void Dispose()
         {
-            if (File.Exists(GameSaveManager.SavePath))
-            {
-                File.Delete(GameSaveManager.SavePath);
-            }
+            GameBoot.DeleteSaves();
         }
 
         /// <summary>Bug reports the reporter has written (one .txt each).</summary>
@@ -49,6 +44,64 @@ namespace Game.Tests
             Engine.Step(); // a report is written at the end of the frame that logged it
             Assert.True(GameBoot.Errors.Count == 0, string.Join("\n", GameBoot.Errors.Take(3)));
             Assert.Empty(Reports().Except(reportsBefore));
+        }
+
+        /// <summary>The actor's object once born on the current map.</summary>
+        private static ActorObj ObjOf(Actor actor)
+        {
+            MapScene scene = MapSceneManager.CurMapScene;
+            return scene != null && scene.ActorDic.TryGetValue(actor, out ActorObj ao) ? ao : null;
+        }
+
+        /// <summary>
+        /// Steps the battle with the player standing still until done: each enemy that reaches it (chasers stop at
+        /// their attack range, 1) touches it. The stand-in physics raises no contacts, so the test delivers each to
+        /// the player's own trigger handler while the player is not phased (its ghost layer meets no enemy).
+        /// </summary>
+        private static bool StandAmongTheEnemies(Player p, Func<bool> done, int maxFrames)
+        {
+            return GameBoot.RunUntil(() =>
+            {
+                ActorObj me = ObjOf(p);
+                foreach (var enemy in me == null ? new() : MapSceneManager.CurMapScene.ActorDic.Where(kv => kv.Key.Csv.team == 2).ToList())
+                {
+                    if (!p.IsGhost && Vector2.Distance(enemy.Key.Pos.ToV2(), p.Pos.ToV2()) <= 1.5f)
+                    {
+                        me.OnTriggerEnter2D(enemy.Value.GetActorCollider);
+                    }
+                }
+                return done();
+            }, maxFrames);
+        }
+
+        // Issue 22: HP in hearts (a touch takes one). On Difficulty 2 the first level's enemies reach the player
+        // near its end; the boss level's waves kill it; its death clip (called by the test: the stand-in animator
+        // plays no clip events) shows the loss, then the summary.
+        [Fact]
+        public void APlayerStandingAmongTheEnemiesOnDifficulty2DiesAndTheRunEndsAtTheLossAndItsSummary()
+        {
+            MenuRun.Boot();
+            Player p = MenuRun.Enter(right: 1);
+            bool waiting = false;
+            EventHub.I.OnWaitForNextLevel += () => waiting = true;
+            AnimationDradavio.ActorAnimationStateEventBroadcast clip = null;
+            EventHub.I.OnActorDied += (a, by, node) => clip ??= a == p ? ObjOf(p).GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>() : null;
+            Assert.True(StandAmongTheEnemies(p, () => waiting || p.IsDead(), 60 * 11), "level 3 did not end");
+            if (!p.IsDead())
+            {
+                MenuRun.NextLevel();
+                Assert.Equal(4, p.CurLevelID);
+                Assert.True(StandAmongTheEnemies(p, () => p.IsDead(), 60 * 60), "the player did not die in the boss level");
+            }
+            clip.EvokeFailUI();
+
+            UIGameResult result = GameBoot.Active<UIGameResult>();
+            Assert.True(GameBoot.Field<GameObject>(result, "LoseObj").activeSelf);
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Field<GameObject>(result, "HintObj").activeSelf, 300), "no hint");
+            GameBoot.Click(GameBoot.Field<Button>(result, "BgBtn"));
+            Assert.NotNull(GameBoot.Active<UISummary>());
+            Assert.False(p.Cleared);
+            NoErrorNoReport();
         }
 
         [Fact]
@@ -80,8 +133,8 @@ namespace Game.Tests
             NoErrorNoReport();
         }
 
-        [Fact]
-        public void ExtraHpBoughtInTheShopBetweenLevelsRaisesMaxHp()
+        /// <summary>A new run's first level played to its end, the loot review and organ picks confirmed, the lobby's Shop.</summary>
+        private static UIShop ShopAfterTheFirstLevel()
         {
             MenuRun.Boot();
             MenuRun.Enter();
@@ -92,10 +145,120 @@ namespace Game.Tests
                 UIMain screen = (UIMain)GameBoot.Active<UILevelReward>() ?? GameBoot.Active<UISelectSkillNodeReward>();
                 GameBoot.Click(MenuRun.BottomBtn(screen, screen is UILevelReward ? "ContinueBtn" : "ConfirmBtn"));
             }
-            var lobbyBtn = GameBoot.Field<LobbyBtn>(GameBoot.Active<UILobby>(), "ShopBtn");
-            lobbyBtn.OnPointerEnter(new PointerEventData(EventSystem.current));
-            GameBoot.Click(GameBoot.Field<Button>(lobbyBtn, "Button"));
-            var shop = GameBoot.Active<UIShop>();
+            MenuRun.ClickLobbyBtn(GameBoot.Active<UILobby>(), "ShopBtn");
+            return GameBoot.Active<UIShop>();
+        }
+
+        /// <summary>The shop's row tid selected (a first click selects) and bought, an organ pick confirmed.</summary>
+        private static void Buy(UIShop shop, int tid)
+        {
+            var unit = GameBoot.Field<List<PurchaseContentUnit>>(shop, "purchaseContentUnits").First(u => u.TID == tid);
+            if (shop.CurUnit != unit)
+            {
+                GameBoot.Click(GameBoot.Field<Button>(unit, "UnitBtn"));
+            }
+            Player p = Player.GetPlayer();
+            p.Cell = PlayerManager.I.GetPurchaseCost(p, tid); // cells as LobbyJobTests give them
+            GameBoot.Click(MenuRun.BottomBtn(shop, "PurchaseBtn"));
+            if (GameBoot.Active<UISelectSkillNodeReward>() is UISelectSkillNodeReward pick)
+            {
+                GameBoot.Click(MenuRun.BottomBtn(pick, "ConfirmBtn"));
+            }
+        }
+
+        // Issue 22: the selected purchase's text shows its numbers (Extra HP's value is the heart it adds; move
+        // speed's ten-thousandths as a percentage).
+        [Fact]
+        public void TheShopsPurchaseTextsShowTheirValueAndTotal()
+        {
+            UIShop shop = ShopAfterTheFirstLevel();
+            Player p = Player.GetPlayer();
+            Text desc = GameBoot.Field<Text>(shop, "CurPurchaseDescText");
+            int maxHp = p.MaxHP;
+            Assert.Equal(1, shop.CurUnit.TID);
+            Assert.Equal("Max HP +1 (total 0)", desc.text);
+
+            Buy(shop, 1);
+            Assert.Equal(maxHp + 1, p.MaxHP);
+            Assert.Equal("Max HP +1 (total 1)", desc.text);
+            Buy(shop, 3);
+            Assert.Equal("Move speed +5% (total 5%)", desc.text);
+            NoErrorNoReport();
+        }
+
+        // Issue 22: Legendary ("Max out 3 purchases") is earned when the third purchase reaches its max, not by one.
+        [Fact]
+        public void LegendaryIsEarnedByMaxingOutThreePurchases()
+        {
+            UIShop shop = ShopAfterTheFirstLevel();
+            Dradavio.Achievement.Achievement legendary = Dradavio.Achievement.AchievementManager.Instance.GetAchievement(22);
+            Buy(shop, 2); // the organ pick, max 1
+            Assert.False(legendary.Finished);
+
+            foreach (int tid in new[] { 1, 1, 1, 3, 3 })
+            {
+                Buy(shop, tid);
+            }
+            Assert.False(legendary.Finished);
+            Buy(shop, 3);
+            Assert.True(legendary.Finished);
+            NoErrorNoReport();
+        }
+
+        // Issue 22: a supply dropped in battle (the supplies organ on the starting attack trigger) lies on the floor,
+        // is pulled to the player and picked up (the contact delivered to its own handler), and heals a heart.
+        [Fact]
+        public void ASupplyDroppedInBattleIsPickedUpAndHeals()
+        {
+            Player p = OrganJobTests.BattleWith((OrganJobTests.StartTrigger, 1, 251));
+            var supplies = new List<Actor>();
+            EventHub.I.OnAddActor += a => { if (a.SuppliesEffectNode != null) supplies.Add(a); };
+            // An enemy near fires the trigger; its strike takes a heart.
+            Assert.True(OrganJobTests.FightUntil(p, () => supplies.Count > 0, hit: false), "no supply dropped");
+            Actor supply = supplies[0];
+            int hp = p.HP;
+            Assert.True(hp < p.MaxHP);
+
+            Assert.True(GameBoot.RunUntil(() => ObjOf(supply) != null && Vector2.Distance(ObjOf(supply).transform.position, ObjOf(p).transform.position) <= 0.5f, 300), "the supply was not pulled to the player");
+            ObjOf(supply).OnTriggerEnter2D(ObjOf(p).GetActorCollider);
+            Engine.Step();
+            Assert.Equal(hp + 1, p.HP);
+            NoErrorNoReport();
+        }
+
+        // Issue 22: the first clear's reward screen shows character 2 with its preview; a clear with character 2
+        // names its rewards (the beam is organ 18); then character select shows character 2's preview with no
+        // "miss ActorUIShow" line.
+        [Fact]
+        public void TheRewardScreensShowCharacter2sPreviewAndNameTheBeam()
+        {
+            var previews = new List<GameObject>();
+            AchievementJobTests.PlayClearedRun(onReward: r =>
+            {
+                if (GameBoot.Field<GameObject>(r, "CharacterRewardObj").activeSelf)
+                {
+                    previews.Add(GameBoot.Field<GameObject>(GameBoot.Field<SelCharacterUnit>(r, "SelCharacterUnit"), "OrganObj"));
+                }
+            });
+            var names = new List<string>();
+            AchievementJobTests.PlayClearedRun(1, r => names.Add(GameBoot.Field<Text>(r, "RewardNameText").text));
+            Assert.NotNull(previews.Single());
+            Assert.Equal(new[] { "Indirect trigger", "Beam" }, names);
+
+            UIStartGame menu = GameBoot.Start();
+            var logs = new List<string>();
+            Application.logMessageReceived += (message, stack, type) => logs.Add(message);
+            GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "StartOrContinueBtn"));
+            var unit = GameBoot.Active<UISelectCharacter>().GetComponentsInChildren<SelCharacterUnit>().Single(u => u.CID == 2);
+            Assert.NotNull(GameBoot.Field<GameObject>(unit, "OrganObj"));
+            Assert.DoesNotContain(logs, l => l.StartsWith("miss ActorUIShow"));
+            NoErrorNoReport();
+        }
+
+        [Fact]
+        public void ExtraHpBoughtInTheShopBetweenLevelsRaisesMaxHp()
+        {
+            var shop = ShopAfterTheFirstLevel();
             var extraHp = GameBoot.Field<System.Collections.Generic.List<PurchaseContentUnit>>(shop, "purchaseContentUnits").First(u => u.TID == 1);
             GameBoot.Click(GameBoot.Field<Button>(extraHp, "UnitBtn"));
             Player p = Player.GetPlayer();
