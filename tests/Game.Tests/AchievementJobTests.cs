@@ -37,12 +37,12 @@ namespace Game.Tests
         /// continue), the character at <paramref name="character"/> in the list, Enter on Difficulty One
         /// (two short levels of waves, the screens between them), the result, the summary's return to the menu, then
         /// Confirm on each reward the reward screen reveals, and quit (the game saves). Returns the shown rewards'
-        /// objects, one per reward.
+        /// objects, one per reward (each reward screen also handed to <paramref name="onReward"/>).
         /// </summary>
-        internal static List<string> PlayClearedRun(int character = 0)
+        internal static List<string> PlayClearedRun(int character = 0, Action<UIAchievementReward> onReward = null)
         {
             EnterOn(OpenDifficultySelect(GameBoot.Start(), character), 1);
-            List<string> shown = ClearRunToMenu();
+            List<string> shown = ClearRunToMenu(onReward);
             GameBoot.Quit();
             return shown;
         }
@@ -58,9 +58,10 @@ namespace Game.Tests
 
         /// <summary>
         /// From the first battle of a Difficulty One run: both levels played, the result, the summary's return to
-        /// the menu, Confirm on each reward revealed. Returns the shown rewards' objects.
+        /// the menu, Confirm on each reward revealed (each reward screen also handed to <paramref name="onReward"/>).
+        /// Returns the shown rewards' objects.
         /// </summary>
-        internal static List<string> ClearRunToMenu()
+        internal static List<string> ClearRunToMenu(Action<UIAchievementReward> onReward = null)
         {
             if (GameBoot.Active<UITutorial>() != null)
             {
@@ -78,6 +79,7 @@ namespace Game.Tests
             for (UIAchievementReward reward; (reward = GameBoot.Active<UIAchievementReward>()) != null;)
             {
                 shown.AddRange(RewardObjs.Where(o => GameBoot.Field<GameObject>(reward, o).activeSelf));
+                onReward?.Invoke(reward);
                 var bottom = GameBoot.Field<GeneralBottomBtns>(reward, "GeneralBottomBtns");
                 Assert.True(GameBoot.RunUntil(() => bottom.gameObject.activeSelf, 300), "the reveal never ended");
                 GameBoot.Click(MenuRun.BottomBtn(reward, "ConfirmBtn"));
