@@ -28,15 +28,8 @@ namespace Game.Tests
         {
             MenuRun.Boot();
             MenuRun.Enter(right);
-            Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle && ObjOf(Player.GetPlayer()) != null, 300), "the battle did not start");
+            Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle && OrganJobTests.ObjOf(Player.GetPlayer()) != null, 300), "the battle did not start");
             return Player.GetPlayer();
-        }
-
-        /// <summary>The actor's object once born on the current map.</summary>
-        private static ActorObj ObjOf(Actor actor)
-        {
-            MapScene scene = MapSceneManager.CurMapScene;
-            return scene != null && scene.ActorDic.TryGetValue(actor, out ActorObj ao) ? ao : null;
         }
 
         private static List<Actor> Enemies()
@@ -70,7 +63,7 @@ namespace Game.Tests
             // The battle starts after the level transition.
             Assert.Equal(new[] { "level 1", "start" }, steps);
             Assert.Same(scene.MapRoomData, LevelManager.I.MapRoomData);
-            Assert.True(GameBoot.RunUntil(() => ObjOf(Player.GetPlayer()) != null, 60), "the player was not born on the map");
+            Assert.True(GameBoot.RunUntil(() => OrganJobTests.ObjOf(Player.GetPlayer()) != null, 60), "the player was not born on the map");
             Assert.Equal(new Vector2(30, 18), Player.GetPlayer().Pos.ToV2()); // map centre
             NoErrors(GameBoot.Errors);
         }
@@ -203,7 +196,7 @@ namespace Game.Tests
         public void ThePlayersDeathLosesTheBattleAndShowsTheLoseResult()
         {
             Player p = StartRun();
-            var clip = ObjOf(p).GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>();
+            var clip = OrganJobTests.ObjOf(p).GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>();
             var ended = new List<bool>();
             EventHub.I.OnBattleEndWithLevel += ended.Add;
 
@@ -229,7 +222,7 @@ namespace Game.Tests
         {
             Player p = StartRun();
             Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 5, p.Pos.y);
-            Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60), "the enemy was not born");
+            Assert.True(GameBoot.RunUntil(() => OrganJobTests.ObjOf(enemy) != null, 60), "the enemy was not born");
             Assert.Equal(20, enemy.HP);
 
             DamageCalc.Excute(p, enemy, 5);
@@ -252,7 +245,7 @@ namespace Game.Tests
         {
             Player p = StartRun();
             Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 1, p.Pos.y);
-            Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60));
+            Assert.True(GameBoot.RunUntil(() => OrganJobTests.ObjOf(enemy) != null, 60));
             var created = new List<Actor>();
             EventHub.I.OnAddActor += created.Add;
             int cells = p.Cell;
@@ -264,8 +257,8 @@ namespace Game.Tests
 
             // The chest is pulled to the player; then the physics contact does the pickup (the
             // stand-in has no physics world, so the test delivers the contact as Unity would).
-            Assert.True(GameBoot.RunUntil(() => ObjOf(chest) != null && Vector2.Distance(ObjOf(chest).transform.position, ObjOf(p).transform.position) <= 0.5f, 120), "the chest was not pulled to the player");
-            ObjOf(chest).OnTriggerEnter2D(ObjOf(p).GetActorCollider);
+            Assert.True(GameBoot.RunUntil(() => OrganJobTests.ObjOf(chest) != null && Vector2.Distance(OrganJobTests.ObjOf(chest).transform.position, OrganJobTests.ObjOf(p).transform.position) <= 0.5f, 120), "the chest was not pulled to the player");
+            OrganJobTests.ObjOf(chest).OnTriggerEnter2D(OrganJobTests.ObjOf(p).GetActorCollider);
             Engine.Step();
             Assert.Equal(cells + 1, p.Cell);
             Assert.Equal(0, p.RemainedCell);
@@ -310,8 +303,8 @@ namespace Game.Tests
 
             GameBoot.RunUntil(() => false, 10);
             Assert.Equal(new[] { far }, removed);
-            Assert.NotNull(ObjOf(near));
-            Assert.NotNull(ObjOf(farBoss));
+            Assert.NotNull(OrganJobTests.ObjOf(near));
+            Assert.NotNull(OrganJobTests.ObjOf(farBoss));
             NoErrors(GameBoot.Errors);
         }
     }

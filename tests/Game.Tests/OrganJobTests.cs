@@ -25,7 +25,7 @@ namespace Game.Tests
             return p;
         }
 
-        private static ActorObj ObjOf(Actor actor)
+        internal static ActorObj ObjOf(Actor actor)
         {
             MapScene scene = MapSceneManager.CurMapScene;
             return scene != null && scene.ActorDic.TryGetValue(actor, out ActorObj ao) ? ao : null;

@@ -47,13 +47,6 @@ namespace Game.Tests
             Assert.Empty(Reports().Except(reportsBefore));
         }
 
-        /// <summary>The actor's object once born on the current map.</summary>
-        private static ActorObj ObjOf(Actor actor)
-        {
-            MapScene scene = MapSceneManager.CurMapScene;
-            return scene != null && scene.ActorDic.TryGetValue(actor, out ActorObj ao) ? ao : null;
-        }
-
         /// <summary>
         /// Steps the battle with the player standing still until done: each enemy that reaches it (chasers stop at
         /// their attack range, 1) touches it. The stand-in physics raises no contacts, so the test delivers each to
@@ -63,7 +56,7 @@ namespace Game.Tests
         {
             return GameBoot.RunUntil(() =>
             {
-                ActorObj me = ObjOf(p);
+                ActorObj me = OrganJobTests.ObjOf(p);
                 foreach (var enemy in me == null ? new() : MapSceneManager.CurMapScene.ActorDic.Where(kv => kv.Key.Csv.team == 2).ToList())
                 {
                     if (!p.IsGhost && Vector2.Distance(enemy.Key.Pos.ToV2(), p.Pos.ToV2()) <= 1.5f)
@@ -86,7 +79,7 @@ namespace Game.Tests
             bool waiting = false;
             EventHub.I.OnWaitForNextLevel += () => waiting = true;
             AnimationDradavio.ActorAnimationStateEventBroadcast clip = null;
-            EventHub.I.OnActorDied += (a, by, node) => clip ??= a == p ? ObjOf(p).GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>() : null;
+            EventHub.I.OnActorDied += (a, by, node) => clip ??= a == p ? OrganJobTests.ObjOf(p).GetComponentInChildren<AnimationDradavio.ActorAnimationStateEventBroadcast>() : null;
             Assert.True(StandAmongTheEnemies(p, () => waiting || p.IsDead(), 60 * 11), "level 3 did not end");
             if (!p.IsDead())
             {
@@ -222,8 +215,8 @@ namespace Game.Tests
             int hp = p.HP;
             Assert.True(hp < p.MaxHP);
 
-            Assert.True(GameBoot.RunUntil(() => ObjOf(supply) != null && Vector2.Distance(ObjOf(supply).transform.position, ObjOf(p).transform.position) <= 0.5f, 300), "the supply was not pulled to the player");
-            ObjOf(supply).OnTriggerEnter2D(ObjOf(p).GetActorCollider);
+            Assert.True(GameBoot.RunUntil(() => OrganJobTests.ObjOf(supply) != null && Vector2.Distance(OrganJobTests.ObjOf(supply).transform.position, OrganJobTests.ObjOf(p).transform.position) <= 0.5f, 300), "the supply was not pulled to the player");
+            OrganJobTests.ObjOf(supply).OnTriggerEnter2D(OrganJobTests.ObjOf(p).GetActorCollider);
             Engine.Step();
             Assert.Equal(hp + 1, p.HP);
             NoErrorNoReport();
@@ -292,7 +285,6 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("DRADAVIO_NTP_PORT", NtpServer.Start(0).ToString());
             try
             {
-                GameBoot.DeleteSaves();
                 UIStartGame menu = MenuRun.Boot();
                 var levels = new List<int>();
                 EventHub.I.OnBattleStart += room => levels.Add(Player.GetPlayer().CurLevelID);
