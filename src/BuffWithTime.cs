@@ -109,6 +109,7 @@ namespace Dradavio
                 WrapList.RemoveAt(0);
                 SkillTimeEX.ResetTask(this, wrapinfo.Item1);
                 WrapList.Add(wrapinfo);
+                cl += wrapinfo.Item2.layer;
 
             }
         }

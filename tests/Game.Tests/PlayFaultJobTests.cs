@@ -318,7 +318,7 @@ namespace Game.Tests
 
         // A stacking buff stops at its cap: the blaze organ (SkillNode.csv 201: max_layer 5, duration 1 s) firing on
         // one enemy again and again keeps its blaze at 5 layers, the adds past the cap refresh the buff's time (it
-        // outlives its duration), and a burst deals at most 5 layers' damage.
+        // outlives its duration) by refreshing its oldest batch of layers only, and a burst deals at most 5 layers' damage.
         [Fact]
         public void ABlazeFiredAgainAndAgainStopsAtItsMaxLayers_AndRefreshesItsTime()
         {
@@ -326,21 +326,36 @@ namespace Game.Tests
             var layers = new List<int>();
             var bursts = new List<int>();
             var firstLayerAt = new Dictionary<BlazeBuff, float>();
+            var atCap = new HashSet<BlazeBuff>();
+            var pastCap = new HashSet<BlazeBuff>();
             EventHub.I.OnActorBuffAddLayer += (owner, b) =>
             {
                 if (b is BlazeBuff blaze)
                 {
                     firstLayerAt.TryAdd(blaze, Time.time);
                     layers.Add(blaze.BuffLayer);
+                    if (blaze.BuffLayer == 5 && !atCap.Add(blaze))
+                    {
+                        pastCap.Add(blaze);
+                    }
                 }
             };
             EventHub.I.OnBuffExplode += b => bursts.Add(GameBoot.Field<int>(b, "consumeLayer"));
 
-            Func<bool> outlived = () => firstLayerAt.Any(b => b.Key.Attach && Time.time - b.Value > 1.5f);
+            // After an add past the cap, the batches' times left still differ: not every batch was refreshed.
+            bool oldestOnly = false;
+            Func<BlazeBuff, List<float>> timesLeft = b => GameBoot.Field<List<(string, SkillTaskDataWrap)>>(b, "WrapList")
+                .Select(w => b.CheckTaskRemainTime(w.Item1)).ToList();
+            Func<bool> outlived = () =>
+            {
+                oldestOnly |= pastCap.Any(b => b.Attach && timesLeft(b).Max() - timesLeft(b).Min() > 0.05f);
+                return firstLayerAt.Any(b => b.Key.Attach && Time.time - b.Value > 1.5f);
+            };
             Assert.True(OrganJobTests.FightUntil(p, outlived, hit: false) || GameBoot.RunUntil(outlived, 240),
                 "no blaze outlived its duration: " + string.Join(",", layers));
             Assert.Equal(5, layers.Max());
             Assert.True(layers.Count(l => l == 5) > 3, "no adds past the cap: " + string.Join(",", layers));
+            Assert.True(oldestOnly, "an add past the cap refreshed every batch of layers");
             Assert.NotEmpty(bursts);
             Assert.All(bursts, l => Assert.InRange(l, 1, 5));
             NoErrorNoReport();
