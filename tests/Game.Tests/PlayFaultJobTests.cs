@@ -318,7 +318,8 @@ namespace Game.Tests
 
         // A stacking buff stops at its cap: the blaze organ (SkillNode.csv 201: max_layer 5, duration 1 s) firing on
         // one enemy again and again keeps its blaze at 5 layers, the adds past the cap refresh the buff's time (it
-        // outlives its duration) by refreshing its oldest batch of layers only, and a burst deals at most 5 layers' damage.
+        // outlives its duration) by refreshing its oldest batch of layers only, and a burst deals at most 5 layers'
+        // damage.
         [Fact]
         public void ABlazeFiredAgainAndAgainStopsAtItsMaxLayers_AndRefreshesItsTime()
         {
@@ -348,7 +349,7 @@ namespace Game.Tests
                 .Select(w => b.CheckTaskRemainTime(w.Item1)).ToList();
             Func<bool> outlived = () =>
             {
-                oldestOnly |= pastCap.Any(b => b.Attach && timesLeft(b).Max() - timesLeft(b).Min() > 0.05f);
+                oldestOnly |= pastCap.Where(b => b.Attach).Select(timesLeft).Any(t => t.Max() - t.Min() > 0.05f);
                 return firstLayerAt.Any(b => b.Key.Attach && Time.time - b.Value > 1.5f);
             };
             Assert.True(OrganJobTests.FightUntil(p, outlived, hit: false) || GameBoot.RunUntil(outlived, 240),
