@@ -288,6 +288,7 @@ namespace Dradavio
             gameObject.SetActive(false);
             active = false;
             this.ActorBuff = null;
+            FllowActorObj = null;
             ActorBuffCount = 0;
         }
     }
