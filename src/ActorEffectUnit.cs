@@ -149,6 +149,10 @@ namespace Dradavio
             {
                 PlayRandomEffectAni(IdleAniName, true);
             }
+            else if (CuridleAniname == null)
+            {
+                PlayRandomEffectAni(IdleAniName);
+            }
             else
             {
                 Animator_Effect.Play(CuridleAniname);
