@@ -18,7 +18,7 @@ namespace Dradavio
         public bool HasParam(string paramName)
         {
             Dictionary<string, object> dic = null;
-            return paramDict.TryGetValue(CurActorTid, out dic) && dic.ContainsKey(paramName);
+            return paramDict != null && paramDict.TryGetValue(CurActorTid, out dic) && dic.ContainsKey(paramName);
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Dradavio
         {
             Dictionary<string, object> dic = null;
             object value;
-            if (paramDict.TryGetValue(CurActorTid, out dic) && dic.TryGetValue(paramName, out value))
+            if (paramDict != null && paramDict.TryGetValue(CurActorTid, out dic) && dic.TryGetValue(paramName, out value))
             {
                 return (T)value;
             }
