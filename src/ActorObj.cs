@@ -655,11 +655,13 @@ namespace Dradavio
 
             if (IsMoving)
             {
-                // Each step moves MoveSpeed * dt toward m_Dest with no clamp. The last step can
-                // therefore pass the point, and nothing checks that the point was reached.
-                Vector3 rbMoveDest = RB.position + ((Vector2)m_Dest - RB.position).normalized * MoveSpeed * deltaTime;
+                // Each step moves at most MoveSpeed * dt toward m_Dest and stops on the point.
+                // Reaching it frees the next queued point to be taken.
+                Vector2 rbMoveDest = Vector2.MoveTowards(RB.position, (Vector2)m_Dest, MoveSpeed * deltaTime);
 
                 RB.MovePosition(rbMoveDest);
+                if (rbMoveDest == (Vector2)m_Dest)
+                    IsMoving = false;
 
                 // Once the queue is empty MoveEnd fires on the same step the last point is taken,
                 // so IsMoving clears and onMoveEnd runs before the actor covers that last stretch.
