@@ -520,10 +520,11 @@ namespace Dradavio
         {
             yield return new WaitUntil(() =>
                 m_ground_death && AreaUnitEffects.Count == 0);
+            var skill = areaSkill;
             LastEffectEnd();
-            if (areaSkill != null)
+            if (skill != null)
             {
-                SingletonObj<SkillManager>.I.RemoveAreaSkill(areaSkill);
+                SingletonObj<SkillManager>.I.RemoveAreaSkill(skill);
             }
         }
 
@@ -666,6 +667,7 @@ namespace Dradavio
             // Zeroing the radius makes the next SetSize regenerate positions.
             m_radius = 0;
             m_radius_square = 0;
+            areaSkill = null;
             GroundAnimator.speed = 1;
         }
 
