@@ -757,10 +757,10 @@ public class AssetManager : AssetManagerBase
     {
         LoadPrefabAsync(GetBeamPath(assetName), go =>
         {
-            // The loaded material m is not assigned here. Only the completion of its load is
-            // awaited before the callback runs.
+            // The loaded material m is set on the LineRenderer before the callback runs.
             LoadBeamMaterialAsync(assetName, go, m =>
             {
+                go.transform.GetComponent<LineRenderer>().sharedMaterial = m;
                 cb?.Invoke(go);
             });
         }, instantiate, parent);
