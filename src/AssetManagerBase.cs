@@ -60,6 +60,8 @@ public abstract class AssetManagerBase : MonoBehaviour
         if (_loadedAssets.ContainsKey(assetPath))
         {
             assetInfo = _loadedAssets[assetPath];
+            foreach (var dependAssetInfo in assetInfo.depends)
+                dependAssetInfo.RefCount++;
         }
         else if (IsInAtlas(assetPath))
         {
@@ -68,7 +70,7 @@ public abstract class AssetManagerBase : MonoBehaviour
             string spriteName = GetSpriteName(assetPath);
             Sprite resultSprite;
             
-            // The atlas entry is shared by all its sprites; each sprite entry adds one to the
+            // The atlas entry is shared by all its sprites; each sprite load adds one to the
             // atlas count, which ReleaseAsset takes back.
             if (_loadedAssets.ContainsKey(atlasPath))
             {
@@ -133,6 +135,11 @@ public abstract class AssetManagerBase : MonoBehaviour
     {
         LoadAsync_Internal<T>(assetPath, (assetInfo) =>
         {
+            if (assetInfo == null)
+            {
+                cb?.Invoke(null);
+                return;
+            }
             cb?.Invoke(assetInfo.mainAsset as T);
             if (refObj == null)
                 refObj = gameObject;
@@ -157,6 +164,8 @@ public abstract class AssetManagerBase : MonoBehaviour
         {
             var assetInfo = _loadedAssets[assetPath];
             assetInfo.RefCount++;
+            foreach (var dependAssetInfo in assetInfo.depends)
+                dependAssetInfo.RefCount++;
             cb?.Invoke(assetInfo);
             return;
         }
@@ -197,16 +206,22 @@ public abstract class AssetManagerBase : MonoBehaviour
                 }
                 
                 var atlas = handle.Result as SpriteAtlas;
-                atlasInfo = ObjectPool<AssetInfo>.I.Get().SetAssetPath(atlasPath);
-                atlasInfo.mainAsset = atlas;
-                _loadedAssets[atlasPath] = atlasInfo;
+                if (!_loadedAssets.TryGetValue(atlasPath, out atlasInfo))
+                {
+                    atlasInfo = ObjectPool<AssetInfo>.I.Get().SetAssetPath(atlasPath);
+                    atlasInfo.mainAsset = atlas;
+                    _loadedAssets[atlasPath] = atlasInfo;
+                }
                 
-                var resultSprite = atlasInfo.GetChildSprite(spriteName);
-                var assetInfo = ObjectPool<AssetInfo>.I.Get().SetAssetPath(assetPath); 
-                assetInfo.mainAsset = resultSprite;
-                assetInfo.depends.Add(atlasInfo);
-                atlasInfo.beDepends.Add(assetInfo);
-                _loadedAssets[assetPath] = assetInfo;
+                if (!_loadedAssets.TryGetValue(assetPath, out var assetInfo))
+                {
+                    var resultSprite = atlasInfo.GetChildSprite(spriteName);
+                    assetInfo = ObjectPool<AssetInfo>.I.Get().SetAssetPath(assetPath); 
+                    assetInfo.mainAsset = resultSprite;
+                    assetInfo.depends.Add(atlasInfo);
+                    atlasInfo.beDepends.Add(assetInfo);
+                    _loadedAssets[assetPath] = assetInfo;
+                }
 
                 atlasInfo.RefCount++;
                 assetInfo.RefCount++;
@@ -226,8 +241,8 @@ public abstract class AssetManagerBase : MonoBehaviour
         }
 
         {
-            // Each concurrent request for the same path creates its own AssetInfo on completion;
-            // the last one stored replaces earlier ones in _loadedAssets.
+            // Concurrent requests for the same path share one AssetInfo, created by the first
+            // completion.
             var handle = GetAsyncLoadHandle<T>(assetPath);
             handle.Completed += _h =>
             {
@@ -239,9 +254,12 @@ public abstract class AssetManagerBase : MonoBehaviour
                     return;
                 }
                 
-                var assetInfo = ObjectPool<AssetInfo>.I.Get().SetAssetPath(assetPath);
-                assetInfo.mainAsset = _h.Result as T;
-                _loadedAssets[assetPath] = assetInfo;
+                if (!_loadedAssets.TryGetValue(assetPath, out var assetInfo))
+                {
+                    assetInfo = ObjectPool<AssetInfo>.I.Get().SetAssetPath(assetPath);
+                    assetInfo.mainAsset = _h.Result as T;
+                    _loadedAssets[assetPath] = assetInfo;
+                }
                 
                 assetInfo.RefCount++;
                 cb?.Invoke(assetInfo);
@@ -259,8 +277,8 @@ public abstract class AssetManagerBase : MonoBehaviour
         if (!_loadedAssets.ContainsKey(assetPath))
             return;
 
-        // A sprite entry only decrements the atlas; the sprite entry itself stays cached with its
-        // own count.
+        // A sprite entry decrements the atlas; the sprite entry itself is dropped from the cache
+        // without an Addressables release once its own count reaches zero.
         if (IsInAtlas(assetPath))
         {
             var assetInfo = _loadedAssets[assetPath];
@@ -274,6 +292,16 @@ public abstract class AssetManagerBase : MonoBehaviour
                     assetInfo.depends.Remove(dependAssetInfo);
                     ReleaseAsset_Internal(dependAssetInfo);
                 }
+            }
+
+            if (assetInfo.RefCount <= 0)
+            {
+                foreach (var dependAssetInfo in assetInfo.depends)
+                    dependAssetInfo.beDepends.Remove(assetInfo);
+                assetInfo.depends.Clear();
+                assetInfo.mainAsset = null;
+                _loadedAssets.Remove(assetPath);
+                ObjectPool<AssetInfo>.I.Release(assetInfo);
             }
         }
         else
