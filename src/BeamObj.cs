@@ -304,6 +304,7 @@ namespace Dradavio
             gameObject.SetActive(false);
             count = 0;
             interval = 0;
+            updated = false;
             HeadLenth = 0;
             TailLenth = 0;
             EventHub.I.NotifyOnBeamObjRemove(this);
