@@ -54,6 +54,7 @@ namespace Dradavio
         public void SetSelState(NodeSelState state)
         {
             State = state;
+            MakeSureHighlightable();
             // Only Selected lights the highlight; every other state turns it off.
             Highlightable.UpdateHighlight(State == NodeSelState.Selected);
         }
