@@ -68,7 +68,7 @@ namespace Dradavio
             string taskID = null;
             if (Interval > 0)
             {
-                taskID=  SkillTimeEX.AddTimeTask(this, duration, ()=>DurationEndEffect(dataWrap), Interval,
+                taskID=  SkillTimeEX.AddTimeTask(this, duration == 0 ? bcAniLength : duration, ()=>DurationEndEffect(dataWrap), Interval,
                     () => IntervalTimeEndEffect(dataWrap));
             }
             else
