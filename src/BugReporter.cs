@@ -124,6 +124,7 @@ public class BugReporter : MonoBehaviour
         texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         texture.Apply();
         var imageBytes = texture.EncodeToPNG();
+        Destroy(texture);
         File.WriteAllBytes(jpgFileName, imageBytes);
 
 
