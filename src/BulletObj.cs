@@ -203,7 +203,7 @@ namespace Dradavio
                 }
                 // Targets with no scene object leave m_targetobj null, which turns off homing and
                 // the snap-to-target step in LinerMoveUpdate.
-                m_targetobj = m_target == null ? null : MapSceneManager.CurMapScene.GetActorObj(m_target).gameObject;
+                m_targetobj = m_target == null ? null : MapSceneManager.CurMapScene.GetActorObj(m_target)?.gameObject;
                 if (m_targetobj != null)
                     m_dir = (m_targetobj.transform.position - transform.position).normalized;
             }
