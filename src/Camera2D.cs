@@ -63,6 +63,11 @@ namespace Dradavio
             SetCamera();
         }
 
+        private void OnDestroy()
+        {
+            EventHub.I.OnScreenResolutionChanged -= SetCamera;
+        }
+
         //摄像机位置更新
         public void UpdatePos()
         {
