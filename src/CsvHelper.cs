@@ -1013,6 +1013,12 @@ namespace Dradavio
                     throw new Exception("no table header in file");
                 }
 
+                foreach (var key in title)
+                {
+                    if (dataDic.Count > 0 && key != "id" && key != "ID" && typeof(T).GetProperty(key) == null && typeof(T).GetField(key) == null)
+                        throw new Exception($"can not find value key {key}");
+                }
+
                 // Overwrite truncates the file and rewrites the header; append adds rows under the
                 // existing content without a header.
                 using (var fileStream = new FileStream(path, overwrite ? FileMode.Create : FileMode.Append, FileAccess.Write, FileShare.Read))
@@ -1069,8 +1075,7 @@ namespace Dradavio
                                         else
                                         {
                                             // A header column with no public property or field
-                                            // aborts the write midway, leaving the file already
-                                            // truncated when overwriting.
+                                            // is rejected before the file is opened.
                                             throw new Exception($"can not find value key {key} of data {rawId}");
                                         }
                                     }
@@ -1095,7 +1100,12 @@ namespace Dradavio
                                             rawdata = (bool)rawdata ? 1 : 0;
                                         if (rawdata != null && rawdata.GetType().IsEnum)
                                             rawdata = (int)rawdata;
-                                        stb.Append(rawdata == null ? null : rawdata.ToString());
+                                        var text = rawdata == null ? null : rawdata.ToString();
+                                        if (text != null)
+                                            text = text.Replace("\r\n", "\\n").Replace("\n", "\\n").Replace("\r", "\\n");
+                                        if (text != null && text.IndexOf(split) >= 0)
+                                            text = "\"" + text.Replace("\"", "\"\"") + "\"";
+                                        stb.Append(text);
                                     }                                    
                                 }
                                 if (i < title.Length - 1)
