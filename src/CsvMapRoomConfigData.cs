@@ -31,24 +31,23 @@ namespace Dradavio
         /// <returns></returns>
         public int GetRoomTypeWidth(MapRoomType roomType)
         {
-            // Every listed case reads the Large cell, so a change to one branch needs the same
-            // check in all of them.
+            // Each case reads its own room type's cell.
             switch (roomType)
             {
                 case MapRoomType.nomal:
-                    return int.Parse(Large.Split(SplitDot)[0]);
+                    return int.Parse(nomal.Split(SplitDot)[0]);
                 case MapRoomType.wide:
-                    return int.Parse(Large.Split(SplitDot)[0]);
+                    return int.Parse(wide.Split(SplitDot)[0]);
                 case MapRoomType.tall:
-                    return int.Parse(Large.Split(SplitDot)[0]);
+                    return int.Parse(tall.Split(SplitDot)[0]);
                 case MapRoomType.L1:
-                    return int.Parse(Large.Split(SplitDot)[0]);
+                    return int.Parse(L1.Split(SplitDot)[0]);
                 case MapRoomType.L2:
-                    return int.Parse(Large.Split(SplitDot)[0]);
+                    return int.Parse(L2.Split(SplitDot)[0]);
                 case MapRoomType.L3:
-                    return int.Parse(Large.Split(SplitDot)[0]);
+                    return int.Parse(L3.Split(SplitDot)[0]);
                 case MapRoomType.L4:
-                    return int.Parse(Large.Split(SplitDot)[0]);
+                    return int.Parse(L4.Split(SplitDot)[0]);
                 case MapRoomType.Large:
                     return int.Parse(Large.Split(SplitDot)[0]);
                 default:
@@ -66,19 +65,19 @@ namespace Dradavio
             switch (roomType)
             {
                 case MapRoomType.nomal:
-                    return int.Parse(Large.Split(SplitDot)[1]);
+                    return int.Parse(nomal.Split(SplitDot)[1]);
                 case MapRoomType.wide:
-                    return int.Parse(Large.Split(SplitDot)[1]);
+                    return int.Parse(wide.Split(SplitDot)[1]);
                 case MapRoomType.tall:
-                    return int.Parse(Large.Split(SplitDot)[1]);
+                    return int.Parse(tall.Split(SplitDot)[1]);
                 case MapRoomType.L1:
-                    return int.Parse(Large.Split(SplitDot)[1]);
+                    return int.Parse(L1.Split(SplitDot)[1]);
                 case MapRoomType.L2:
-                    return int.Parse(Large.Split(SplitDot)[1]);
+                    return int.Parse(L2.Split(SplitDot)[1]);
                 case MapRoomType.L3:
-                    return int.Parse(Large.Split(SplitDot)[1]);
+                    return int.Parse(L3.Split(SplitDot)[1]);
                 case MapRoomType.L4:
-                    return int.Parse(Large.Split(SplitDot)[1]);
+                    return int.Parse(L4.Split(SplitDot)[1]);
                 case MapRoomType.Large:
                     return int.Parse(Large.Split(SplitDot)[1]);
                 default:
