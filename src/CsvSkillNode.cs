@@ -34,7 +34,7 @@ namespace Dradavio
         }
 
         /// <summary>
-        /// A missing type is only logged; csv.GetContent then throws a NullReferenceException.
+        /// A missing type is logged and an empty name is returned.
         /// </summary>
         public string GetNodeTypeName(int _type)
         {
@@ -42,6 +42,7 @@ namespace Dradavio
             if (csv == null)
             {
                 Debug.Log("-------"+ _type);
+                return string.Empty;
             }
             return csv.GetContent("name");
         }
