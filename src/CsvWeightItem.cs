@@ -78,7 +78,7 @@ namespace Dradavio
             {
                 if (preskills == null)
                 {
-                    preskills = prepotion.SplitToIntArray('&');
+                    preskills = preskill.SplitToIntArray('&');
                 }
                 return preskills;
             }
@@ -95,7 +95,7 @@ namespace Dradavio
             {
                 if (prepotions == null)
                 {
-                    prepotions = preskill.SplitToIntArray('&');
+                    prepotions = prepotion.SplitToIntArray('&');
                 }
                 return prepotions;
             }
@@ -134,6 +134,7 @@ namespace Dradavio
             item.id = id;
             item.type = type;
             item.preskill = preskill;
+            item.prepotion = prepotion;
             item.ryuu0 = ryuu0;
             item.type0 = type0;
             item.weight0 = weight0;
