@@ -20,12 +20,16 @@ namespace Dradavio
 		private void Awake()
 		{
 			// Only the first instance becomes the singleton and is kept across scene loads; a
-			// later instance still runs Init and binds its own actions, so duplicates receive
-			// input too.
+			// later instance removes itself without binding any actions.
 			if (CustomInputManager._instance == null)
 			{
 				CustomInputManager._instance = this;
 				UnityEngine.Object.DontDestroyOnLoad(this);
+			}
+			else if (CustomInputManager._instance != this)
+			{
+				UnityEngine.Object.Destroy(this);
+				return;
 			}
 			if (!this.inited)
 			{
