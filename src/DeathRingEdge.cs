@@ -14,10 +14,24 @@ namespace Dradavio
         /// </summary>
         public Action Action_OnCollisionWithPlayer;
 
+        private bool moved;
+        private Vector2 target;
+
         public void Move(Vector3 v3)
         {
             // This goes through the rigidbody so physics contacts register as the edge moves.
-            Rigidbody2D.MovePosition(transform.position + v3);
+            // MovePosition applies at the next physics step, so moves between two steps add up on
+            // one target read from the body once per step.
+            if (!moved)
+                target = Rigidbody2D.position;
+            moved = true;
+            target += (Vector2)v3;
+            Rigidbody2D.MovePosition(target);
+        }
+
+        private void FixedUpdate()
+        {
+            moved = false;
         }
 
         private void OnCollisionEnter2D(Collision2D collision)
