@@ -108,7 +108,7 @@ namespace Dradavio
             if (d != null)
             {
                 // Writes only the in-memory record; recording alone does not touch the file.
-                using (BinaryWriter bw = new BinaryWriter(new FileStream(SavePath, FileMode.OpenOrCreate)))
+                using (BinaryWriter bw = new BinaryWriter(new FileStream(SavePath, FileMode.Create)))
                 {
                     var w = new Swift.WriteBuffer();
                     w.Write(d);

@@ -9,8 +9,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The save files go through Swift.WriteBuffer / Swift.RingBuffer as GameDataManager and
-    /// GameSaveManager use them: the whole file is read back, and the files are opened with
-    /// FileMode.OpenOrCreate, so stale bytes may follow a shorter save.
+    /// GameSaveManager use them: the whole file is read back, and each save rewrites the whole
+    /// file.
     /// </summary>
     [Collection("SaveFiles")]
     public class SerializationTests
@@ -294,8 +294,7 @@ namespace Game.Tests
             {
                 var manager = new GameSaveManager();
 
-                // A longer save first, so the shorter one below leaves stale bytes after it in
-                // the file (OpenOrCreate does not truncate).
+                // A longer save first; the shorter one below must leave no stale bytes after it.
                 var longer = SampleSave();
                 for (int i = 0; i < 20; i++)
                     longer.AllNodeDatas.Add(Tree());
@@ -305,7 +304,7 @@ namespace Game.Tests
                 var d = SampleSave();
                 GameSaveData.SetData(d);
                 manager.SaveData();
-                Assert.True(new FileInfo(GameSaveManager.SavePath).Length > Write(d).Length);
+                Assert.Equal(Write(d).Length, new FileInfo(GameSaveManager.SavePath).Length);
 
                 GameSaveData.SetData(null);
                 manager.Load();
