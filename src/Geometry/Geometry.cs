@@ -139,13 +139,12 @@ namespace Dradavio.Geometry {
         }
 
         /// <summary>
-        /// Tests against world axes and ignores DirW and DirH, so it is only correct for an
-        /// axis-parallel rectangle.
+        /// Tests along DirW and DirH, which are expected to be unit length.
         /// </summary>
         public bool Contains(Vector2 p) {
             Vector2 v = p - Center;
-            return Math.Abs(v.x) <= W / 2
-                && Math.Abs(v.y) <= H / 2;
+            return Math.Abs(Vector2.Dot(v, DirW)) <= W / 2
+                && Math.Abs(Vector2.Dot(v, DirH)) <= H / 2;
         }
 
         public void OnGet() { }
@@ -261,8 +260,8 @@ namespace Dradavio.Geometry {
         /// Avoid any operation causing GC alloc.
         /// </summary>
         public static bool RectangleIntersectRectangle_AxisParallel(this Rectangle rect0, Rectangle rect1) {
-            // Checks only whether a corner of one rectangle lies inside the other. Crossing shapes
-            // with no corner inside each other return false.
+            // Checks first whether a corner of one rectangle lies inside the other, then compares
+            // the extents along the world axes so crossing shapes are also caught.
             foreach (var v in rect0.Vertexes) {
                 if (rect1.Contains(v))
                     return true;
@@ -271,7 +270,12 @@ namespace Dradavio.Geometry {
                 if (rect0.Contains(v))
                     return true;
             }
-            return false;
+            float hx0 = Math.Abs(rect0.DirW.x) * rect0.W / 2 + Math.Abs(rect0.DirH.x) * rect0.H / 2;
+            float hy0 = Math.Abs(rect0.DirW.y) * rect0.W / 2 + Math.Abs(rect0.DirH.y) * rect0.H / 2;
+            float hx1 = Math.Abs(rect1.DirW.x) * rect1.W / 2 + Math.Abs(rect1.DirH.x) * rect1.H / 2;
+            float hy1 = Math.Abs(rect1.DirW.y) * rect1.W / 2 + Math.Abs(rect1.DirH.y) * rect1.H / 2;
+            return Math.Abs(rect0.Center.x - rect1.Center.x) <= hx0 + hx1
+                && Math.Abs(rect0.Center.y - rect1.Center.y) <= hy0 + hy1;
         }
 
         /// <summary>

@@ -78,6 +78,19 @@ namespace Game.Tests
             NoErrors();
         }
 
+        // A hit box as melee swings, bullets and beams search with it, facing straight right, reaches an enemy
+        // ahead of it though neither box holds a corner of the other.
+        [Fact]
+        public void AHitBoxFacingRightReachesTheEnemyAheadOfIt()
+        {
+            Player p = StartBattle();
+            Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 4.5f, p.Pos.y);
+            Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60));
+
+            var hit = MapSceneManager.CurMapScene.MapRoomData.GetActorsInRectangle(p.Pos.ToV2(), Vector2.right, 1, 6, a => a == enemy);
+            Assert.Equal(new[] { enemy }, hit);
+        }
+
         // The brain effects at battle start and its timer fires an INoActorTrigger child once per interval
         // (atk_speed 1000: 1 s); the battle's end ends it.
         [Fact]
