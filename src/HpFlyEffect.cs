@@ -32,6 +32,12 @@ namespace Dradavio
             SingletonObj<EventHub>.I.OnGameFreeze += OnGameFreeze;
             SingletonObj<EventHub>.I.OnClearBattleEffect += OnClearBattleEffect;
         }
+
+        void OnDestroy()
+        {
+            SingletonObj<EventHub>.I.OnGameFreeze -= OnGameFreeze;
+            SingletonObj<EventHub>.I.OnClearBattleEffect -= OnClearBattleEffect;
+        }
         
         private void OnGameFreeze(bool b)
         {
