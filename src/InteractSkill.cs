@@ -32,7 +32,7 @@ namespace Dradavio
 
         protected virtual void OnTouch(Actor actor)
         {
-            if(actor == null&&!canInteract)
+            if(actor == null||!canInteract)
                 return;
             
             onTouchActor = actor;  
