@@ -140,12 +140,16 @@ namespace Dradavio
             BeginSync();
 
             // Only the grid position and the gap flag are saved; RoomSize is not restored on read.
+            if (IsWrite)
+            {
+                data = new KeyValuePair<int, int>(GridPos.x, GridPos.y);
+            }
             SyncKeyPairII(ref data);
             SyncBool(ref IsGap);
             if (!IsWrite)
             {
-                // When reading, GridPos is rebuilt from the pair; when writing, data must already
-                // hold the current position.
+                // When reading, GridPos is rebuilt from the pair; when writing, the pair is
+                // taken from GridPos.
                 GridPos = new Vector2Int(data.Key, data.Value);
             }
 
