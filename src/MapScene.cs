@@ -661,6 +661,9 @@ namespace Dradavio
                 range = (range.Item1, v2_ranges[index].Item2);
                 a_range = (a_range.Item1,angle_ranges[index].Item2);
             }
+            // A wrapped arc such as (225,45) means 225..405; Range(225,45) would give (45,225].
+            if (a_range.Item2 < a_range.Item1)
+                a_range.Item2 += 360;
             // A standing player gets a random point anywhere on the in-map arc. A wave due on the
             // battle's first frame comes before the player's born state ends (it only runs once
             // time unfreezes), so a player not yet born counts as standing, as the caller allows.
@@ -669,7 +672,7 @@ namespace Dradavio
             {
                 while (!MapEx.CheckPointInMap(this.MapRoomData, pos))
                 {
-                    var angle = UnityEngine.Random.Range(a_range.Item1, a_range.Item2);
+                    var angle = UnityEngine.Random.Range(a_range.Item1, a_range.Item2) * Mathf.Deg2Rad;
                     pos = new Vector2(enemy_r * Mathf.Cos(angle), enemy_r * Mathf.Sin(angle)) + playerPos;
                 }
 
@@ -681,7 +684,7 @@ namespace Dradavio
             {
                 while (!MapEx.CheckPointInMap(this.MapRoomData, pos))
                 {
-                    var angle = UnityEngine.Random.Range(a_range.Item1, a_range.Item2);
+                    var angle = UnityEngine.Random.Range(a_range.Item1, a_range.Item2) * Mathf.Deg2Rad;
                     pos = new Vector2(enemy_r * Mathf.Cos(angle), enemy_r * Mathf.Sin(angle)) + playerPos;
                 }
                 return pos;
@@ -700,12 +703,12 @@ namespace Dradavio
                 }
             }, () => !found);
             //一半一半随机取
-            if (UnityEngine.Random.Range(0,1) == 0)
+            if (in_map[moveIndex] && UnityEngine.Random.Range(0,2) == 0)
             {
                 var a_index = angle_ranges[moveIndex];
                 while (!MapEx.CheckPointInMap(this.MapRoomData,pos))
                 {
-                    var angle = UnityEngine.Random.Range(a_index.Item1, a_index.Item2);
+                    var angle = UnityEngine.Random.Range(a_index.Item1, a_index.Item2) * Mathf.Deg2Rad;
                     pos = new Vector2(enemy_r * Mathf.Cos(angle), enemy_r * Mathf.Sin(angle)) + playerPos;
                 }
                 return pos;
@@ -720,10 +723,12 @@ namespace Dradavio
                     waitForSelLst.Add(i);
                 }
             }
+            if (waitForSelLst.Count == 0)
+                waitForSelLst.Add(first.Value);
             var angle_sel = angle_ranges[waitForSelLst.GetRandomOne(srandom)];
             while (!MapEx.CheckPointInMap(this.MapRoomData, pos))
             {
-                var angle = UnityEngine.Random.Range(angle_sel.Item1, angle_sel.Item2);
+                var angle = UnityEngine.Random.Range(angle_sel.Item1, angle_sel.Item2) * Mathf.Deg2Rad;
                 pos = new Vector2(enemy_r * Mathf.Cos(angle), enemy_r * Mathf.Sin(angle)) + playerPos;
             }
             return pos;
@@ -1482,11 +1487,12 @@ namespace Dradavio
                     ActorManager.I.RemoveActor(actorobj.Actor, "noani");
                 }
             }
-            foreach(var it in BorningActors)
+            foreach(var it in BorningActors.ToArray())
             {
                 if (it.Actor.Csv.tid == 20025)
                 {
                     removelst.Add(it.Actor);
+                    BorningActors.Remove(it);
                     it.ReleaseActorObj();
                 }
             }
