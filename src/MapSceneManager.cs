@@ -385,6 +385,7 @@ namespace Dradavio
 
         public void EnterMapScene(MapRoomData roomData)
         {
+            PlayerOrlPos = Player.GetPlayer().Pos;
             if (MapScenes.ContainsKey(roomData.Tid))
             {
                 ReOpenMapScene(roomData.Tid);
