@@ -14,9 +14,9 @@ namespace Dradavio
     {
         public void TriggerEvent(Actor sender, NodeEvent eve, IList<Actor> actors)
         {
-            // Only EffectDurationEnd fires effects; OnRemoveActor passes DeadTrigger, so removed
-            // actors reach this method but trigger nothing.
-            if (eve != NodeEvent.EffectDurationEnd)
+            // EffectDurationEnd and DeadTrigger fire effects; OnRemoveActor passes DeadTrigger, so
+            // removed actors trigger effects at their positions.
+            if (eve != NodeEvent.EffectDurationEnd && eve != NodeEvent.DeadTrigger)
             {
                 return;
             }
