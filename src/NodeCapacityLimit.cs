@@ -79,11 +79,13 @@ namespace Dradavio
 
         void OnAddBattleDebuff(BattleEffect punish)
         {           
-            // Casts the debuff owner to Player without a null check, unlike the remove handler,
-            // which tests the type first.
-            foreach (var brain in (punish.Owner as Player).Brains)
+            // Like the remove handler, only debuffs whose owner is a Player are considered.
+            if(punish.Owner is Player target)
             {
-                CheckBrain(brain);
+                foreach (var brain in target.Brains)
+                {
+                    CheckBrain(brain);
+                }
             }
         }
 
