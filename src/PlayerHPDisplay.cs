@@ -92,9 +92,8 @@ namespace Dradavio
                 index++;
             }
 
-            // Only permanent Shell gets icons here. Icons beyond MaxHP plus Shell are hidden,
-            // including the ones that would show temp shell.
-            for (int i = index; i < Player.MaxHP + Player.Shell; i++)
+            // Shell and temp shell get icons here. Icons beyond MaxHP plus all shell are hidden.
+            for (int i = index; i < Player.MaxHP + Player.Shell + Player.TempShell; i++)
             {
                 PlayerHPUnits[i].gameObject.SetActive(true);
                 PlayerHPUnits[i].SetUnitType(PlayerHPUnit.UnitType.Shell);
