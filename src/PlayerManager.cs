@@ -393,18 +393,17 @@ namespace Dradavio {
             if (Me.TempShell == 0) return;
             var count = Me.TempShellQueue.Count;
             // Rotates the queue once in place: each remaining duration is dequeued, reduced by the
-            // elapsed milliseconds and re-enqueued, so the order of entries is kept. Capturing
-            // Count first stops the loop from visiting re-enqueued items again.
+            // elapsed milliseconds and re-enqueued unless it has expired, so the order of entries
+            // is kept. Capturing Count first stops the loop from visiting re-enqueued items again.
+            int expired = 0;
             for (int i = 0; i < count; i++) {
-                Me.TempShellQueue.Enqueue(Me.TempShellQueue.Dequeue() - time);
+                var remain = Me.TempShellQueue.Dequeue() - time;
+                if (remain < 0) expired++;
+                else Me.TempShellQueue.Enqueue(remain);
             }
-            // After the rotation every entry has had the elapsed time subtracted, so the head
-            // holds the oldest enqueued duration; shells expire from the front one at a time until
-            // the head is non-negative or none remain.
-            while (Me.TempShell > 0 && Me.TempShellQueue.Peek() < 0) {
-                LoseTempShell(1);
+            if (expired > 0) {
+                EventHub.I.NotifyPlayerLoseTempShell(expired);
             }
-
         }
         #endregion
 
