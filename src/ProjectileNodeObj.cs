@@ -501,7 +501,7 @@ namespace Dradavio {
 
         void OnProjectileNodeLoseEffect(ProjectileNode obj)
         {
-            if (!active) return;
+            if (!active || obj != ProjectileNode) return;
             End();
         }
 
