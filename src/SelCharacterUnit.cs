@@ -115,13 +115,19 @@ namespace Dradavio
         {
             // Example: left with viewWidth 800 and headGap 50, a unit at x -200 heading to 100
             // first tweens to 450 over duration/2, then to 100.
+            if (curTween != null)
+            {
+                curTween.Kill();
+                CanvasGroup.alpha = 1;
+                CanvasGroup.interactable = true;
+            }
             if ((left && transform.localPosition.x < x) || (!left && transform.localPosition.x > x))
             {
                 // Hidden and non-interactive during the wrap leg so the jump across the view is
                 // not seen or clicked.
                 CanvasGroup.alpha = 0;
                 CanvasGroup.interactable = false;
-                // A tween already running is not killed here, so two tweens can act on the same
+                // A tween already running was killed above, so only one tween acts on the
                 // transform if calls overlap.
                 curTween = transform.DOLocalMoveX(left ? viewWidth / 2 + headGap : -viewWidth / 2 - headGap, duration / 2)
                     .SetEase(Ease.OutCirc);
