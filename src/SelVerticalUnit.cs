@@ -31,6 +31,10 @@ namespace Dradavio
         /// </summary>
         private void MoveTo(float x, bool left)
         {
+            if (curTween != null)
+            {
+                curTween.Kill();
+            }
             if ((left && transform.localPosition.x < x) || (!left && transform.localPosition.x > x))
             {
                 // Example: left with viewWidth 800, the unit exits to -400, reappears at 400, then
