@@ -328,9 +328,11 @@ namespace Dradavio
                         // is correct only when the slot list is exactly that long.
                         var children = n.GetChildNode;
                         var sum = 0f;
+                        var slotY = y;
                         foreach (var c in children)
                         {
-                            sum += resArr[i + 1].First(p => p.node == c).y;
+                            sum += c == null ? slotY : resArr[i + 1].First(p => p.node == c).y;
+                            slotY += c.IsEmpty() ? 1 : dic[c].size;
                         }
                         resArr[i].Add((n, x, sum / n.MaxChildNodeCount));
                     }
@@ -373,10 +375,13 @@ namespace Dradavio
                     if (child == null || child is EmptyNode)
                     {
                         count += 1;
-                        // Every null slot shares the single key null, so only the last null slot
-                        // is kept in dic. EmptyNode slots are keyed one by one.
-                        dic[child] = (depth + 1, 1);
-                        maxDepth = Math.Max(depth + 1, maxDepth);
+                        // Null slots are only counted and have no entry in dic. EmptyNode slots
+                        // are keyed one by one.
+                        if (child != null)
+                        {
+                            dic[child] = (depth + 1, 1);
+                            maxDepth = Math.Max(depth + 1, maxDepth);
+                        }
                     }
                     else
                     {
