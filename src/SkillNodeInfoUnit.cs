@@ -68,6 +68,7 @@ namespace Dradavio
 
         List<GameObject> PortObjs = new List<GameObject>();
         List<ItemSkillnodeProperty> PropertiesItems = new List<ItemSkillnodeProperty>();
+        private ItemSkillnodeProperty DamageSumItem;
 
         [SerializeField]
         private GameObject ObjPortModel;
@@ -323,15 +324,22 @@ namespace Dradavio
             }
             SegmentLineDescAndProperts.SetActive(SkillNode.ListProperty.Count > 0);
 
+            if (DamageSumItem != null)
+            {
+                DamageSumItem.gameObject.SetActive(false);
+            }
             if (damageIndex >= 0)
             {
                 if (SkillNode.LastWaveDamageSum != 0)
                 {
                     SkillNodeProperty preProp = new SkillNodeProperty("damage_sum", SkillNode.LastWaveDamageSum, SkillNode.CsvSkillNode);
-                    ItemSkillnodeProperty propItem = AssetManager.LoadUIPrefabs<ItemSkillnodeProperty>("StateUnit", true, TransformInfoParent).GetComponent<ItemSkillnodeProperty>();
-                    propItem.SetInfo(preProp);
-                    propItem.transform.SetSiblingIndex(damageIndex + 1);
-                    PropertiesItems.Add(propItem);
+                    if (DamageSumItem == null)
+                    {
+                        DamageSumItem = AssetManager.LoadUIPrefabs<ItemSkillnodeProperty>("StateUnit", true, TransformInfoParent).GetComponent<ItemSkillnodeProperty>();
+                    }
+                    DamageSumItem.gameObject.SetActive(true);
+                    DamageSumItem.SetInfo(preProp);
+                    DamageSumItem.transform.SetSiblingIndex(damageIndex + 1);
                 }
             }
         }
@@ -340,6 +348,10 @@ namespace Dradavio
 
         public void SetCsvSkillNode(CsvSkillNode csv)
         {
+            IsEmptyNode = false;
+            EmptyObj.SetActive(false);
+            DescObj.SetActive(true);
+            OrganMark.gameObject.SetActive(true);
             isNode = false;
             SkillNode = null;
             this.CsvSkillNode = csv;
@@ -427,6 +439,10 @@ namespace Dradavio
                     infoItem.gameObject.SetActive(true);
                     infoItem.SetInfo(properties[i]);
                 }
+            }
+            if (DamageSumItem != null)
+            {
+                DamageSumItem.gameObject.SetActive(false);
             }
         }
 
