@@ -77,10 +77,12 @@ namespace Dradavio
         {
             if (InForeach)
             {
-                nodesCacheAdd.Add(node);
                 // An add cancels a queued remove for the same node, so the last call in a frame
                 // wins.
-                nodesCacheRemove.Remove(node);
+                if (!nodesCacheRemove.Remove(node) || !nodeWithTimes.Contains(node))
+                {
+                    nodesCacheAdd.Add(node);
+                }
             }
             else
             {
