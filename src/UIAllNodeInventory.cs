@@ -80,8 +80,11 @@ namespace Dradavio
                     item.ShowData(Player.AllSkillNodes[i]);
                 }
             }
-            // Selects the first icon. With no nodes and an empty pool this index is out of range.
-            CurIcon = organIcons[0];
+            // Selects the first icon when the player owns any nodes.
+            if (Player.AllSkillNodes.Count > 0)
+            {
+                CurIcon = organIcons[0];
+            }
         }
 
         OrganIcon CurIcon
@@ -117,6 +120,10 @@ namespace Dradavio
             // Moves by sibling index, which assumes the pooled icons are the only children of
             // IconTrans, in list order. Moves past either end are ignored, so there is no
             // wrapping.
+            if (CurIcon == null)
+            {
+                return;
+            }
             int idx = CurIcon.transform.GetSiblingIndex() + i;
             if (idx < 0 || idx >= Player.AllSkillNodes.Count)
             {
