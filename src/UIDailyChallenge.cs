@@ -212,7 +212,7 @@ namespace Dradavio
             
             CurLeaderboardType = LeaderboardType.Global;
             RefreshLeaderboardType();
-            RefreshGlobalLeaderboard(0);
+            PageIndex = 0;
         }
 
         private void OnClickFriendBtn()
@@ -224,7 +224,7 @@ namespace Dradavio
 
             CurLeaderboardType = LeaderboardType.Friend;
             RefreshLeaderboardType();
-            RefreshFriendLeaderboard(0);
+            PageIndex = 0;
         }
 
         private void RefreshLeaderboardType()
