@@ -224,14 +224,15 @@ namespace Dradavio
 
         private void OnCustomLongPressStopInput(HotkeyDefine hotkey)
         {
-            // Stop is not gated by ActiveInput, so a release always resets hold state, even on a
+            // The reset is not gated by ActiveInput, so a release always resets hold state, even on a
             // screen that is hidden or not on top.
+            bool held = long_press_elapsed != null || long_press_button_repeat_elapsed != null || long_press_v2_repeat_elapsed != null;
             long_press_v2_repeat_elapsed = null;
             long_press_button_repeat_elapsed = null;
             long_press_elapsed = null;
             long_press_triggered = false;
             long_press_started = false;
-            if (CustomStopLongPressButtonActionDic.TryGetValue(hotkey, out var action))
+            if ((ActiveInput(hotkey) || held) && CustomStopLongPressButtonActionDic.TryGetValue(hotkey, out var action))
                 action?.Invoke();
         }
 
