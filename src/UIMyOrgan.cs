@@ -503,7 +503,7 @@ namespace Dradavio
 			CurSelNode = componentUnit.SkillNode;
 			
 			SetNodeMapAndInventoryIconDefault();
-			ShowMapSkillNodeReplaceableByNode();
+			ShowMapSkillNodeReplaceableByComponent();
 			ShowAvailableSlotToInventory();
 		}
 		
@@ -798,8 +798,9 @@ namespace Dradavio
 
 		private void OnClickBrainBtn(BrainNodeUnit unit)
 		{
+			CurSelNode = unit.BrainNode;
+			SetNodeMapAndInventoryIconDefault();
 			ShowBrainSelect();
-			ShowNodeInfoIfActive(unit.BrainNode);
 		}
 		
 		private void OnClickBasedOnSkillNode(SkillNodeIcon icon)
