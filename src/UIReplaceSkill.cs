@@ -109,6 +109,10 @@ namespace Dradavio
         {
             // Needs a current icon; nothing in this screen assigns one before a pointer enter or a
             // move.
+            if (CurIcon == null)
+            {
+                return;
+            }
             SelReplaceSkill(CurIcon.Skill);
         }
 
