@@ -325,6 +325,7 @@ namespace Dradavio
             }
             // Points are added before closing and before the end-of-reward event, so listeners see
             // the updated total.
+            Action_OnGainCellAniEnd?.Invoke();
             PM.AddTechPoint(GiveUpTechPoint);
             CloseUI();
             EventHub.I.NotifyEndGetReward();
