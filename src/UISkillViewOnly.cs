@@ -228,6 +228,8 @@ public class UISkillViewOnly : UIMain, IDrawSkillNodeMap
 
  protected override void OnDestroy()
  {
+  SingletonObj<EventHub>.I.OnInputModeChangeTo -= OnInputModeChangeTo;
+  SingletonObj<EventHub>.I.OnScreenResolutionChanged -= OnScreenResolutionChanged;
   base.OnDestroy();
  }
 
