@@ -395,8 +395,10 @@ namespace Dradavio {
             BasedOnSkillNode.ShowData(basedOn, SkillNodeIcon.Mode.Inventory);
             SkillIndex = 0;
             groupOpEnabled = false;
+            movingMapByGamepad = false;
             CursorObj.SetActive(false);
             CellNumText.text = Player.Cell.ToString();
+            ResetCursorPointEventData();
             ShowUIInternal();
             OnInputModeChangeTo(CustomInputManager.Instance.CurInputMode);
             // Opening with a node starts with that node selected, so the map shows where it can be
