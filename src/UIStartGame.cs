@@ -276,17 +276,17 @@ namespace Dradavio{
             this.ShowGeneralReturn(CsvLocalizeMiscExt.Localize("获取每日挑战数据提示"), () => stopped = true);
             // On success the window is shown after a delay; on failure a connection-failed message
             // appears.
-            DM.LoadData(content => StartCoroutine(WaitSomeTimeForNickName(content, stopped)), () => {
+            DM.LoadData(content => StartCoroutine(WaitSomeTimeForNickName(content, () => stopped)), () => {
                 // 连接失败
                 this.ShowGeneralConfirm(CsvLocalizeMiscExt.Localize("连接失败提示"));
             });
         }
 
 
-        private IEnumerator WaitSomeTimeForNickName(DailyChallengeContent content, bool stopped) {
+        private IEnumerator WaitSomeTimeForNickName(DailyChallengeContent content, System.Func<bool> stopped) {
             // Waits two seconds before replacing the waiting prompt with the challenge window.
             yield return new WaitForSeconds(2);
-            if (!stopped) {
+            if (!stopped()) {
                 UIManager.Instance.HideUIContent<UIGeneralConfirmWindow>();
                 UIManager.Instance.ShowUIContent<UIDailyChallenge>("UIDailyChallenge", 
                     UILayerType.General, null).ShowUI(content);

@@ -221,6 +221,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Job24_ReturnOnTheWaitingPrompt_KeepsTheChallengeClosed()
+        {
+            StartTimeServer();
+            SteamTestHooks.Reset();
+            UIStartGame menu = MenuWithDailyUnlocked();
+
+            GameBoot.Click(GameBoot.Field<DradavioButton>(menu, "DailyChallengeBtn"));
+            UIGeneralConfirmWindow prompt = GameBoot.Active<UIGeneralConfirmWindow>();
+            Assert.NotNull(prompt);
+            // Return during the two-second wait that follows the loaded data.
+            GameBoot.RunUntil(() => false, 30);
+            GameBoot.Click(MenuRun.BottomBtn(prompt, "ReturnBtn"));
+            GameBoot.RunUntil(() => false, 240);
+            Assert.Null(GameBoot.Active<UIDailyChallenge>());
+            Assert.Empty(GameBoot.Errors);
+        }
+
+        [Fact]
         public void Job24_DailyChallenge_IsRefusedWhenLockedOrNoTimeServerAnswers()
         {
             UseSilentTimePort();
