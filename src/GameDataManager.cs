@@ -105,9 +105,7 @@ namespace Dradavio
         {
             if (data == null)
                 return;
-            // OpenOrCreate does not truncate, so a shorter payload leaves old trailing bytes from
-            // a longer earlier save.
-            using (BinaryWriter bw = new BinaryWriter(new FileStream(path, FileMode.OpenOrCreate)))
+            using (BinaryWriter bw = new BinaryWriter(new FileStream(path, FileMode.Create)))
             {
                 var w = new Swift.WriteBuffer();
                 w.Write(data);

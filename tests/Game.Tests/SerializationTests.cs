@@ -409,6 +409,7 @@ namespace Game.Tests
                 for (int i = 0; i < 200; i++)
                     longer.DiscoverNode(i);
                 manager.Save(longer);
+                long longerLength = new FileInfo(GameDataManager.path).Length;
 
                 var d = new GameData();
                 d.GameLanguage = GameLanguage.Japanese;
@@ -422,7 +423,7 @@ namespace Game.Tests
                 using (var br = new BinaryReader(new FileStream(GameDataManager.path, FileMode.Open)))
                 {
                     byte[] raw = br.ReadBytes((int)br.BaseStream.Length);
-                    Assert.True(raw.Length > Write(d).Length);
+                    Assert.True(raw.Length < longerLength);
                     r = new Swift.RingBuffer(raw).Read<GameData>();
                 }
 
