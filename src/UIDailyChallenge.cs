@@ -136,6 +136,12 @@ namespace Dradavio
             SingletonObj<EventHub>.I.OnInputModeChangeTo += RefreshInputTip;
         }
 
+        protected override void OnDestroy()
+        {
+            SingletonObj<EventHub>.I.OnInputModeChangeTo -= RefreshInputTip;
+            base.OnDestroy();
+        }
+
         protected override void Update()
         {
             base.Update();

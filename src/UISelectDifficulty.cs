@@ -83,6 +83,12 @@ namespace Dradavio
             EventHub.I.OnInputModeChangeTo += OnInputModeChangeTo;
         }
 
+        protected override void OnDestroy()
+        {
+            EventHub.I.OnInputModeChangeTo -= OnInputModeChangeTo;
+            base.OnDestroy();
+        }
+
         public void ShowUI(int cid)
         {
             // The character id is stored on every call, because this screen is reused across

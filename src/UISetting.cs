@@ -119,6 +119,12 @@ namespace Dradavio
             SingletonObj<EventHub>.I.OnInputModeChangeTo += OnInputModeChangeTo;
         }
 
+        protected override void OnDestroy()
+        {
+            SingletonObj<EventHub>.I.OnInputModeChangeTo -= OnInputModeChangeTo;
+            base.OnDestroy();
+        }
+
         private SelState curState;
 
         /// <summary>
