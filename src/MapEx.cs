@@ -70,7 +70,7 @@ namespace Dradavio
                     continue;
                 var actorObj = MapSceneManager.CurMapScene.GetActorObj(actor);
                 // Actors without a collider can never be selected.
-                if (actorObj.GetActorCollider == null)
+                if (actorObj?.GetActorCollider == null)
                     continue;
                 // 碰撞后判断是否可选中为目标 
                 var actorRect = actorObj.Rectangle;
@@ -114,7 +114,7 @@ namespace Dradavio
                 if (filter != null && !filter(actor))
                     continue;
                 var actorObj = MapSceneManager.CurMapScene.GetActorObj(actor);
-                if (actorObj.GetActorCollider == null)
+                if (actorObj?.GetActorCollider == null)
                     continue;
                 var actorRect = actorObj.Rectangle;
                 var intersect = false;
