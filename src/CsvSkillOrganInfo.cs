@@ -17,7 +17,7 @@ namespace Dradavio
 
         public string Name {
             get {
-                return CM.GetLocalizeCsvSkillNodeType(id).GetContent("name");
+                return CM.GetLocalizeCsvSkillNodeType(id)?.GetContent("name") ?? string.Empty;
             }
         }
 
