@@ -9,7 +9,7 @@ namespace Dradavio
         }
         protected override void OnTouch(Actor actor)
         {
-            if(actor == null&&!canInteract)
+            if(actor == null||!canInteract)
                 return;
             onTouchActor = actor;
         }
@@ -34,7 +34,7 @@ namespace Dradavio
 
         protected virtual void OnInteract()
         {
-            if(onTouchActor == null)
+            if(onTouchActor == null || !canInteract)
                 return;
             if (!CheckInteract(onTouchActor))
             {
