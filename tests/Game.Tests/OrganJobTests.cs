@@ -11,7 +11,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Organs in battle (issue 14): the brain starts, its triggers fire their effectors, bullets, melee hits and
+    /// Organs in battle: the brain starts, its triggers fire their effectors, bullets, melee hits and
     /// areas hit enemies by the tables' values.
     /// </summary>
     public class OrganJobTests

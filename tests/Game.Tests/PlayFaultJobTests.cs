@@ -11,7 +11,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Faults seen in play (issues 17, 21, 22), each run from the start menu as a player does: character select's
+    /// Faults seen in play, each run from the start menu as a player does: character select's
     /// Return, a level's first wave at 0 ms, the shop's extra HP, continuing a cleared run at its summary; later
     /// runs in one session on other difficulties, a stacking buff fired past its cap; dying among the enemies, the
     /// shop's texts, Legendary, a supply picked up, the reward screens' beam and character 2.
@@ -68,7 +68,7 @@ namespace Game.Tests
             }, maxFrames);
         }
 
-        // Issue 22: HP in hearts (a touch takes one). On Difficulty 2 the first level's enemies reach the player
+        // HP in hearts (a touch takes one). On Difficulty 2 the first level's enemies reach the player
         // near its end; the boss level's waves kill it; its death clip (called by the test: the stand-in animator
         // plays no clip events) shows the loss, then the summary.
         [Fact]
@@ -160,8 +160,8 @@ namespace Game.Tests
             }
         }
 
-        // Issue 22: the selected purchase's text shows its numbers (Extra HP's value is the heart it adds; move
-        // speed's ten-thousandths as a percentage). Issue 17: Extra HP bought between levels, with no map, raises
+        // The selected purchase's text shows its numbers (Extra HP's value is the heart it adds; move
+        // speed's ten-thousandths as a percentage). Extra HP bought between levels, with no map, raises
         // max HP with no error.
         [Fact]
         public void TheShopsPurchaseTextsShowTheirValueAndTotal()
@@ -182,7 +182,7 @@ namespace Game.Tests
             NoErrorNoReport();
         }
 
-        // Issue 22: Legendary ("Max out 3 purchases") is earned when the third purchase reaches its max, not by one.
+        // Legendary ("Max out 3 purchases") is earned when the third purchase reaches its max, not by one.
         [Fact]
         public void LegendaryIsEarnedByMaxingOutThreePurchases()
         {
@@ -201,7 +201,7 @@ namespace Game.Tests
             NoErrorNoReport();
         }
 
-        // Issue 22: a supply dropped in battle (the supplies organ on the starting attack trigger) lies on the floor,
+        // A supply dropped in battle (the supplies organ on the starting attack trigger) lies on the floor,
         // is pulled to the player and picked up (the contact delivered to its own handler), and heals a heart.
         [Fact]
         public void ASupplyDroppedInBattleIsPickedUpAndHeals()
@@ -222,7 +222,7 @@ namespace Game.Tests
             NoErrorNoReport();
         }
 
-        // Issue 22: the first clear's reward screen shows character 2 with its preview; a clear with character 2
+        // The first clear's reward screen shows character 2 with its preview; a clear with character 2
         // names its rewards (the beam is organ 18); then character select shows character 2's preview with no
         // "miss ActorUIShow" line.
         [Fact]
