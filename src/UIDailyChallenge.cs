@@ -136,6 +136,12 @@ namespace Dradavio
             SingletonObj<EventHub>.I.OnInputModeChangeTo += RefreshInputTip;
         }
 
+        protected override void OnDestroy()
+        {
+            SingletonObj<EventHub>.I.OnInputModeChangeTo -= RefreshInputTip;
+            base.OnDestroy();
+        }
+
         protected override void Update()
         {
             base.Update();
@@ -212,7 +218,7 @@ namespace Dradavio
             
             CurLeaderboardType = LeaderboardType.Global;
             RefreshLeaderboardType();
-            RefreshGlobalLeaderboard(0);
+            PageIndex = 0;
         }
 
         private void OnClickFriendBtn()
@@ -224,7 +230,7 @@ namespace Dradavio
 
             CurLeaderboardType = LeaderboardType.Friend;
             RefreshLeaderboardType();
-            RefreshFriendLeaderboard(0);
+            PageIndex = 0;
         }
 
         private void RefreshLeaderboardType()

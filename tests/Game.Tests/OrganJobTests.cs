@@ -11,7 +11,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Organs in battle (issue 14): the brain starts, its triggers fire their effectors, bullets, melee hits and
+    /// Organs in battle: the brain starts, its triggers fire their effectors, bullets, melee hits and
     /// areas hit enemies by the tables' values.
     /// </summary>
     public class OrganJobTests
@@ -76,6 +76,19 @@ namespace Game.Tests
             Assert.Contains(drops, a => a.TID == 1040);
             GameBoot.RunUntil(() => false, 30); // the damage numbers show 0.1 s after the hits
             NoErrors();
+        }
+
+        // A hit box as melee swings, bullets and beams search with it, facing straight right, reaches an enemy
+        // ahead of it though neither box holds a corner of the other.
+        [Fact]
+        public void AHitBoxFacingRightReachesTheEnemyAheadOfIt()
+        {
+            Player p = StartBattle();
+            Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 4.5f, p.Pos.y);
+            Assert.True(GameBoot.RunUntil(() => ObjOf(enemy) != null, 60));
+
+            var hit = MapSceneManager.CurMapScene.MapRoomData.GetActorsInRectangle(p.Pos.ToV2(), Vector2.right, 1, 6, a => a == enemy);
+            Assert.Equal(new[] { enemy }, hit);
         }
 
         // The brain effects at battle start and its timer fires an INoActorTrigger child once per interval

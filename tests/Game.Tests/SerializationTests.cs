@@ -9,8 +9,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The save files go through Swift.WriteBuffer / Swift.RingBuffer as GameDataManager and
-    /// GameSaveManager use them: the whole file is read back, and the files are opened with
-    /// FileMode.OpenOrCreate, so stale bytes may follow a shorter save.
+    /// GameSaveManager use them: the whole file is read back, and each save rewrites the whole
+    /// file.
     /// </summary>
     [Collection("SaveFiles")]
     public class SerializationTests
@@ -294,8 +294,7 @@ namespace Game.Tests
             {
                 var manager = new GameSaveManager();
 
-                // A longer save first, so the shorter one below leaves stale bytes after it in
-                // the file (OpenOrCreate does not truncate).
+                // A longer save first; the shorter one below must leave no stale bytes after it.
                 var longer = SampleSave();
                 for (int i = 0; i < 20; i++)
                     longer.AllNodeDatas.Add(Tree());
@@ -305,7 +304,7 @@ namespace Game.Tests
                 var d = SampleSave();
                 GameSaveData.SetData(d);
                 manager.SaveData();
-                Assert.True(new FileInfo(GameSaveManager.SavePath).Length > Write(d).Length);
+                Assert.Equal(Write(d).Length, new FileInfo(GameSaveManager.SavePath).Length);
 
                 GameSaveData.SetData(null);
                 manager.Load();
@@ -410,6 +409,7 @@ namespace Game.Tests
                 for (int i = 0; i < 200; i++)
                     longer.DiscoverNode(i);
                 manager.Save(longer);
+                long longerLength = new FileInfo(GameDataManager.path).Length;
 
                 var d = new GameData();
                 d.GameLanguage = GameLanguage.Japanese;
@@ -423,7 +423,7 @@ namespace Game.Tests
                 using (var br = new BinaryReader(new FileStream(GameDataManager.path, FileMode.Open)))
                 {
                     byte[] raw = br.ReadBytes((int)br.BaseStream.Length);
-                    Assert.True(raw.Length > Write(d).Length);
+                    Assert.True(raw.Length < longerLength);
                     r = new Swift.RingBuffer(raw).Read<GameData>();
                 }
 
