@@ -11,7 +11,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// Screens reached from the start menu that rest on their placeholder prefabs' parts: the settings bars, the
-    /// gallery's organ detail, the summary's inventory view, the workshop's component detail, the character preview.
+    /// gallery's organ detail, the summary's inventory view, the workshop's component and organ details, the character
+    /// preview.
     /// </summary>
     public class ScreenJobTests : IDisposable
     {
@@ -194,6 +195,30 @@ namespace Game.Tests
             var detail = GameBoot.Active<UINodeComponentDetail>();
             Assert.NotNull(detail);
             Assert.Equal(new[] { trigger, trigger.GetChildNode.First(c => !c.IsEmpty()) }, detail.SkillNodeIcons.Select(i => i.SkillNode));
+            NoErrors();
+        }
+
+        // ---- workshop: an organ's detail with its last wave's damage (selecting the organ shows its detail) ----
+
+        [Fact]
+        public void AnOrgansDetailInTheWorkshopShowsTheDamageItDealtInTheLastWave()
+        {
+            MenuRun.Boot();
+            Player p = MenuRun.Enter();
+            Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle && OrganJobTests.ObjOf(p) != null, 300), "the battle did not start");
+            SkillNode projectile = OrganJobTests.StartProjectile(p);
+            Assert.True(OrganJobTests.FightUntil(p, () => projectile.LastWaveDamageSum > 0), "no damage dealt");
+            MenuRun.UntilWaitingForNextLevel();
+            MenuRun.NextLevel(lobby =>
+            {
+                MenuRun.ClickLobbyBtn(lobby, "WorkshopBtn");
+                var workshop = GameBoot.Active<UISkillWorkshop>();
+                GameBoot.Click(GameBoot.Field<Button>(workshop.SkillNodeIcons.First(u => u.SkillNode == projectile), "IconBtn"));
+
+                var rows = GameBoot.Field<SkillNodeInfoUnit>(workshop, "SkillNodeInfoUnit").GetComponentsInChildren<ItemSkillnodeProperty>();
+                Assert.Contains(rows, r => GameBoot.Field<Text>(r, "Textname").text == CsvManager.Instance.GetCsvSkillNodeProperty("damage_sum").name);
+                GameBoot.Click(GameBoot.Field<Button>(workshop, "CloseBtn"));
+            });
             NoErrors();
         }
     }
