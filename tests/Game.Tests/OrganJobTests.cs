@@ -17,7 +17,7 @@ namespace Game.Tests
     public class OrganJobTests
     {
         /// <summary>A new run from the start menu on difficulty 1, stepped until its first battle runs.</summary>
-        private static Player StartBattle()
+        internal static Player StartBattle()
         {
             MenuRun.Boot();
             Player p = MenuRun.Enter();

@@ -203,9 +203,7 @@ namespace Game.Tests
         [Fact]
         public void AnOrgansDetailInTheWorkshopShowsTheDamageItDealtInTheLastWave()
         {
-            MenuRun.Boot();
-            Player p = MenuRun.Enter();
-            Assert.True(GameBoot.RunUntil(() => MenuRun.InBattle && OrganJobTests.ObjOf(p) != null, 300), "the battle did not start");
+            Player p = OrganJobTests.StartBattle();
             SkillNode projectile = OrganJobTests.StartProjectile(p);
             Assert.True(OrganJobTests.FightUntil(p, () => projectile.LastWaveDamageSum > 0), "no damage dealt");
             MenuRun.UntilWaitingForNextLevel();
