@@ -9,8 +9,8 @@ namespace Dradavio
         public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
             base.OnStateExit(animator, stateInfo, layerIndex);
-            // The release flag is cleared only after half the clip played; a shorter release
-            // leaves the flag set and keeps idle from cycling.
+            // The release flag is cleared here only after half the clip played; the unit's
+            // pool release clears it too, so a reused unit cycles its idle again.
             if (count >= stateInfo.length / 2)
             {
                 animator.GetComponentInParent<ActorEffectUnit>().AniReleaseExit();

@@ -331,6 +331,7 @@ namespace Dradavio
             SkillEffectCtrl.EffectUnitEnd(this);
             Finish = false;
             StartEffect = false;
+            OnReleaseAni = false;
             Count = 0;
             Lenth = 0;
             active = false;

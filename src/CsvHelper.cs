@@ -176,21 +176,22 @@ namespace Dradavio
             return "Assets/Configs/" + fileName;
         }
         /// <summary>
-        /// Splits one line into cells; a quoted cell may hold commas and doubled quotes, and the
-        /// quotes are removed from the result. Example: a,"b,c",,d gives a, b,c, an empty cell and
-        /// d.
+        /// Splits one line into cells at the separator (a comma unless given); a quoted cell may
+        /// hold separators and doubled quotes, and the quotes are removed from the result.
+        /// Example: a,"b,c",,d gives a, b,c, an empty cell and d.
         /// </summary>
-        private static IEnumerable<string> EnumerateCsvLine(string line)
+        private static IEnumerable<string> EnumerateCsvLine(string line, char split = ',')
         {
-            // The first alternative matches an empty cell before a comma so that blank columns
+            var sep = Regex.Escape(split.ToString());
+            // The first alternative matches an empty cell before a separator so that blank columns
             // keep their position.
-            foreach (Match m in Regex.Matches(line, @"(((?<x>(?=[,\r\n]+))|""(?<x>([^""]|"""")+)""|(?<x>[^,\r\n]+)),?)", RegexOptions.ExplicitCapture))
+            foreach (Match m in Regex.Matches(line, $@"(((?<x>(?=[{sep}\r\n]+))|""(?<x>([^""]|"""")+)""|(?<x>[^{sep}\r\n]+)){sep}?)", RegexOptions.ExplicitCapture))
             {
                 yield return m.Groups[1].Value;
             }
-            // A trailing comma means an empty last cell that the regex does not emit, so one is
+            // A trailing separator means an empty last cell that the regex does not emit, so one is
             // added to keep the column count.
-            if (line.EndsWith(',')) //and useless , for last part
+            if (line.EndsWith(split)) //and useless , for last part
                 yield return string.Empty;
         }
         /// <summary>
@@ -218,7 +219,7 @@ namespace Dradavio
                         if (string.IsNullOrEmpty(line))
                             continue;
                         // A literal backslash-n in the file becomes a real newline in every cell.
-                        var strs = EnumerateCsvLine(line).Select(s => s.Replace("\\n", "\n")).ToArray();
+                        var strs = EnumerateCsvLine(line, split).Select(s => s.Replace("\\n", "\n")).ToArray();
                         if (strs.Length == 0)
                             continue;
                         // Rows whose first cell starts with # are skipped, including before the
@@ -474,7 +475,7 @@ namespace Dradavio
                         string line = reader.ReadLine();
                         if (string.IsNullOrEmpty(line))
                             continue;
-                        var strs = EnumerateCsvLine(line).Select(s => s.Replace("\\n", "\n")).ToArray();
+                        var strs = EnumerateCsvLine(line, split).Select(s => s.Replace("\\n", "\n")).ToArray();
                         if (strs.Length == 0)
                             continue;
                         if (strs[0].StartsWith("#", StringComparison.Ordinal)) //跳过注释行
@@ -541,7 +542,7 @@ namespace Dradavio
                         string line = reader.ReadLine();
                         if (string.IsNullOrEmpty(line))
                             continue;
-                        var strs = EnumerateCsvLine(line).Select(s => s.Replace("\\n", "\n")).ToArray();
+                        var strs = EnumerateCsvLine(line, split).Select(s => s.Replace("\\n", "\n")).ToArray();
                         if (strs.Length == 0)
                             continue;
                         if (strs[0].StartsWith("#", StringComparison.Ordinal)) //跳过注释行

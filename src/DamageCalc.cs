@@ -30,9 +30,7 @@ namespace Dradavio
 
             // The crit multiplier is a percentage. The base of 150 becomes 1.5x.
             float critdamage = ParameterCal.GetTargetCritDamageAddScale(DataWrap.attacker) / 100f;
-            // SufferDamageAdd is added here and again inside GetDamageCalculeteRes when the target
-            // is not null, so the flat bonus counts twice on this path.
-            originDamage += DataWrap.target.SufferDamageAdd;
+            // The target's flat SufferDamageAdd is added inside GetDamageCalculeteRes.
 
             result.Damage = DamageCalc.GetDamageCalculeteRes(originDamage, DataWrap.attacker,
                 DataWrap.target, criteRaw ? critdamage : 1, DataWrap.skillAddScale, DataWrap.skillEffiencyScale, DataWrap.SkillNode);
@@ -77,8 +75,8 @@ namespace Dradavio
         }
 
         /// <summary>
-        /// Plain path with no skill node and no crit roll. It builds its own pooled wrap, so a
-        /// caller must release result.Wrap along with the result.
+        /// Plain path with no skill node and no crit roll. It builds its own pooled wrap, which
+        /// goes back to its pool when the result is released.
         /// </summary>
         private static DamageCalcResult Calc(Actor atker, Actor target, int damage)
         {
@@ -126,9 +124,7 @@ namespace Dradavio
             isCrite = result.crit;
             SingletonObj<EventHub>.I.NotifyExcuteDamageResult(result);
             SingletonObj<EventHub>.I.NotifyAfterExcuteDamageResult(result);
-            // dataWrap is already attached to result.Wrap, so it reaches the wrap pool here and
-            // again through the result's OnRelease.
-            ObjectPool<DamageCalcInputDataWrap>.I.Release(dataWrap);
+            // dataWrap is attached to result.Wrap, so the result's OnRelease returns it to its pool.
             ObjectPool<DamageCalcResult>.I.Release(result);
 
             return flout;
@@ -140,7 +136,6 @@ namespace Dradavio
 
             SingletonObj<EventHub>.I.NotifyExcuteDamageResult(result);
             SingletonObj<EventHub>.I.NotifyAfterExcuteDamageResult(result);
-            ObjectPool<DamageCalcInputDataWrap>.I.Release(result.Wrap);
             ObjectPool<DamageCalcResult>.I.Release(result);
         }
 

@@ -329,7 +329,8 @@ namespace Dradavio
                 return (ps[0], 1);
             }
 
-            int res = int.MinValue;
+            // Points that no circle of radius r joins leave the first point as center, with count 1.
+            int res = 1;
             Vector2 center = ps[0];
             for (int i = 0; i < ps.Count; i++)
             {
@@ -399,9 +400,11 @@ namespace Dradavio
                 y1_ = v2.y;
             if (x0 == x1_)
             {
-                if (Vector2.Distance(v1, v2) != (2 * r))
-                    return res;
-                res.Add(new Vector2((float)x0, (float)((y0 + y1_) / 2)));
+                // Both centers lie level with the midpoint, on either side of the shared x.
+                var h = Math.Sqrt(Math.Pow(r, 2) - Math.Pow((y1_ - y0) / 2, 2));
+                res.Add(new Vector2((float)(x0 + h), (float)((y0 + y1_) / 2)));
+                res.Add(new Vector2((float)(x0 - h), (float)((y0 + y1_) / 2)));
+                return res;
             }
 
             // Centers equidistant from both points satisfy x = xm - k*y. Substituting into
@@ -586,7 +589,7 @@ namespace Dradavio
                     return (true, new Vector2(x22, y22));
                 case 3://两条线都不垂直
                     if (k1 == k2) //平行
-                        return (true, new Vector2(0, 0));
+                        return (false, new Vector2(0, 0));
                     // Solves k1*(x - x1) + y1 = k2*(x - x2) + y2. Example: slope 1 through (0,0)
                     // and slope -1 through (0,2) meet at (1,1).
                     var x3 = (k1 * lineFirstStar.x - k2 * lineSecondStar.x - lineFirstStar.y + lineSecondStar.y) /

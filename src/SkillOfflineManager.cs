@@ -56,6 +56,9 @@ namespace Dradavio
             SingletonObj<EventHub>.I.OnBulletAdd += OnBulletAdd;
             SingletonObj<EventHub>.I.OnBulletReleased += OnBulletReleased;
 
+            SingletonObj<EventHub>.I.OnAddAreaObj += OnAddAreaObj;
+            SingletonObj<EventHub>.I.OnRemoveAreaObj += OnRemoveAreaObj;
+
             SingletonObj<EventHub>.I.OnBeamObjEffect += OnBeamObjEffect;
             SingletonObj<EventHub>.I.OnBeamObjRemove += OnBeamObjRemove;
 

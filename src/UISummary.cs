@@ -138,12 +138,13 @@ namespace Dradavio
                                       m_Player.CalculateDailyChallengeScore(),
                                       (r, f) =>
                                       {
-                                          // The window is already gone. The score still counts as
-                                          // uploaded so that pressing again does not upload a
-                                          // second time.
+                                          // The window is already gone. A score that landed still
+                                          // counts as uploaded so that pressing again does not
+                                          // upload a second time; a failed one is tried again.
                                           if (stopped)
                                           {
-                                              m_ScoreUploaded = true;
+                                              if (!f)
+                                                  m_ScoreUploaded = true;
                                               return;
                                           }
 

@@ -24,9 +24,10 @@ namespace Dradavio{
 
 		public WorkshopOpTip.OpDefine CurOps { get; private set; }
 		public void Show(WorkshopOpTip.OpDefine ops) {
-			OnInputModeChangeTo(CustomInputManager.Instance.CurInputMode);
 			CurOps = ops;
 			gameObject.SetActive(true);
+			// Once active, so a mode change missed while hidden is applied now.
+			OnInputModeChangeTo(CustomInputManager.Instance.CurInputMode);
 			foreach (var tip in OpTips) {
 				// A tip shows when its bit is anywhere in ops; a zero set hides every tip.
 				tip.gameObject.SetActive((ops & tip.GetOp) != 0);

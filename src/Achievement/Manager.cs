@@ -46,8 +46,15 @@ namespace Dradavio.Achievement {
                 for (int i = 0; i < count; i++) {
                     var key = R.ReadInt();
                     // Each entry is rebuilt from its CSV row before its data is read, so the
-                    // current CSV script name picks the class.
-                    var achievenment = AchievementManager.CreateAchievement(CsvManager.Instance.GetCsvAchievement(key));
+                    // current CSV script name picks the class. An entry whose row or class is gone
+                    // has its frame skipped, and the rest of the save still loads.
+                    var csv = CsvManager.Instance.GetCsvAchievement(key);
+                    var achievenment = csv == null ? null : AchievementManager.CreateAchievement(csv);
+                    if (achievenment == null) {
+                        R.BeginFrame();
+                        R.EndFrame();
+                        continue;
+                    }
                     achievenment.Deserialize(R);
                     Achievements.Add(key, achievenment);
                 }

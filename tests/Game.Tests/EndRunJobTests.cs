@@ -237,6 +237,29 @@ namespace Game.Tests
             Assert.True(GameData.GetData().IsDailyChallengeUnlocked());
         }
 
+        // A stat file that holds an achievement whose row is gone (as a version with one more row wrote it) still
+        // loads: the earned achievement and the stats stay, and the unknown entry is dropped.
+        [Fact]
+        public void AnAchievementWhoseRowIsGoneLeavesTheRestOfTheStatFileLoaded()
+        {
+            GameBoot.Start();
+            Player p = NewRun();
+            AchievementManager.Instance.AddDataStatValue(DataStatType.MonsterKilled, 7);
+            p.Cleared = true;
+            EventHub.I.NotifyGameEnd(p);
+            GameBoot.Quit();
+            string stat = Path.Combine(AccountFolder, "stat");
+            var data = new Swift.RingBuffer(File.ReadAllBytes(stat)).Read<AchievementData>();
+            data.Achievements.Add(999, AchievementManager.CreateAchievement(1));
+            AchievementManager.Instance.SaveData(data);
+
+            GameBoot.Start();
+
+            Assert.True(AchievementManager.Instance.GetAchievement(1).Finished);
+            Assert.Equal(7, AchievementManager.Instance.GetDataStatValue(DataStatType.MonsterKilled));
+            Assert.Null(AchievementManager.Instance.GetAchievement(999));
+        }
+
         [Fact]
         public void FunModeRunsNeverAdvanceAchievements()
         {

@@ -238,6 +238,33 @@ namespace Game.Tests
             Assert.Empty(GameBoot.Errors);
         }
 
+        // The summary of a daily run that won a level sends its score at exit; when the player returned from the
+        // waiting prompt and the upload then failed, the next exit sends it again.
+        [Fact]
+        public void Job24_AScoreWhoseUploadFailedAfterReturnIsSentAgainAtTheNextExit()
+        {
+            StartTimeServer();
+            SteamTestHooks.Reset();
+            GameBoot.Click(GameBoot.Field<DradavioButton>(MenuWithDailyUnlocked(), "DailyChallengeBtn"));
+            Assert.True(GameBoot.RunUntil(() => GameBoot.Active<UIDailyChallenge>() != null, 600), "the daily challenge did not show");
+            GameBoot.Click(GameBoot.Field<Button>(GameBoot.Active<UIDailyChallenge>(), "StartGameBtn"));
+            MenuRun.UntilWaitingForNextLevel();
+            Assert.True(Player.GetPlayer().CalculateDailyChallengeScore() > 0);
+            UIManager.Instance.ShowUIContent<UISummary>("UISummary", UILayerType.General).ShowUI(); // as UIGameResult opens it
+            UISummary summary = GameBoot.Active<UISummary>();
+            Button exit = MenuRun.BottomBtn(summary, "ReturnToMainMenuBtn");
+
+            SteamTestHooks.Reset(); // today's board is gone, so the upload fails
+            exit.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+            GameBoot.Click(MenuRun.BottomBtn(GameBoot.Active<UIGeneralConfirmWindow>(), "ReturnBtn"));
+            GameBoot.RunUntil(() => false, 10);
+            Assert.Null(GameBoot.Active<UIGeneralConfirmWindow>());
+
+            GameBoot.Click(exit);
+            Assert.Same(summary, GameBoot.Active<UISummary>());
+            Assert.NotNull(GameBoot.Active<UIGeneralConfirmWindow>());
+        }
+
         [Fact]
         public void Job24_DailyChallenge_IsRefusedWhenLockedOrNoTimeServerAnswers()
         {

@@ -78,6 +78,29 @@ namespace Game.Tests
             NoErrors();
         }
 
+        // A bullet's hit (the organ's own pooled damage inputs) counts the target's flat taken-damage bonus
+        // (SufferDamageAdd, which BloodRage raises by 1 a stack) once: 15 + 2 less the horn decay, plus the talent's
+        // 10%, is 18. The inputs of each hit, an organ's or a plain one, go back to their pool once, so the next two
+        // hits get two of them.
+        [Fact]
+        public void AHitCountsTheTargetsFlatBonusOnceAndReturnsItsInputsToThePoolOnce()
+        {
+            Player p = StartBattle();
+            Actor enemy = ActorFactory.I.CreateActorAndAdd(2, p.Pos.x + 3, p.Pos.y);
+            var bullets = new List<BulletObj>();
+            EventHub.I.OnBulletAdd += bullets.Add;
+            var wraps = ObjectPool<DamageCalcInputDataWrap>.I;
+            Assert.True(GameBoot.RunUntil(() => bullets.Count > 0 && ObjOf(enemy) != null, 90), "no bullet");
+            enemy.SufferDamageAdd = 2;
+
+            Contact(bullets[0], enemy);
+            Assert.Equal(enemy.MaxHP - 18, enemy.HP);
+            Assert.NotSame(wraps.Get(), wraps.Get());
+
+            DamageCalc.Excute(p, enemy, 1);
+            Assert.NotSame(wraps.Get(), wraps.Get());
+        }
+
         // A hit box as melee swings, bullets and beams search with it, facing straight right, reaches an enemy
         // ahead of it though neither box holds a corner of the other.
         [Fact]
@@ -89,6 +112,21 @@ namespace Game.Tests
 
             var hit = MapSceneManager.CurMapScene.MapRoomData.GetActorsInRectangle(p.Pos.ToV2(), Vector2.right, 1, 6, a => a == enemy);
             Assert.Equal(new[] { enemy }, hit);
+        }
+
+        // The circle of radius 1 that aims at the most enemies (GetEnemysCenterPosInPlayerSight): two enemies one
+        // above the other share one; enemies too far apart for any circle count one each, the first kept; and the
+        // line geometry beside it finds no crossing of two parallel lines.
+        [Fact]
+        public void TheAimCircleJoinsPointsOneAboveTheOtherAndCountsALonePointOnce()
+        {
+            var (center, count) = MapEx.GetCircleMaxNum(new List<Vector2> { new Vector2(0, 0), new Vector2(0, 1) }, 1f);
+            Assert.Equal(2, count);
+            Assert.InRange(Vector2.Distance(center, new Vector2(0, 0)), 0f, 1.0001f);
+            Assert.InRange(Vector2.Distance(center, new Vector2(0, 1)), 0f, 1.0001f);
+
+            Assert.Equal((new Vector2(0, 0), 1), MapEx.GetCircleMaxNum(new List<Vector2> { new Vector2(0, 0), new Vector2(5, 0) }, 1f));
+            Assert.False(MapEx.GetIntersection(new Vector2(0, 0), new Vector2(1, 1), new Vector2(0, 2), new Vector2(1, 3)).Item1);
         }
 
         // The brain effects at battle start and its timer fires an INoActorTrigger child once per interval
@@ -254,6 +292,22 @@ namespace Game.Tests
             EventHub.I.OnBulletAdd += b => { if (b.SkillNode == trigger.GetChildNode[0]) bullets.Add(b); };
 
             Assert.True(FightUntil(p, () => bullets.Count > 0), $"{trigger.GetType().Name} did not fire");
+            NoErrors();
+        }
+
+        // The areas an area organ lays are tracked like bullets: a diffuse trigger under the area organ (laid along
+        // the starting projectile's flight by a diffuse trigger) fires from an area on its timer.
+        [Fact]
+        public void ADiffuseTriggerUnderAnAreaOrganFiresFromItsAreas()
+        {
+            Func<Player, SkillNode> flight = pl => StartProjectile(pl).GetChildNode[0];
+            Func<Player, SkillNode> area = pl => flight(pl).GetChildNode[0];
+            Player p = BattleWith((StartProjectile, 0, 91), (flight, 0, 191), (area, 0, 91));
+            SkillNode fromArea = area(p).GetChildNode[0];
+            int fired = 0;
+            EventHub.I.OnSkillNodeActivate += n => { if (n == fromArea) fired++; };
+
+            Assert.True(FightUntil(p, () => fired > 0, hit: false), "the trigger under the area organ did not fire");
             NoErrors();
         }
 
